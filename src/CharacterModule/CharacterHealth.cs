@@ -1,0 +1,125 @@
+using System;
+using UnityEngine;
+
+namespace CharacterModule
+{
+    /// <summary>
+    /// Health runs from 0 to _maxCharacterHealth. The change events pass (previous, new) values,
+    /// either absolute or as a percentage of max.
+    /// </summary>
+    public class CharacterHealth : MonoBehaviour
+    {
+        [SerializeField] private float _maxCharacterHealth;
+        [SerializeField] private float _currentCharacterHealth;
+
+        [SerializeField] private bool _immortal;
+
+        public Action<float, float> OnCharacterHealthChanged;
+        public Action<float, float> OnCharacterHealthChangedPercent;
+        public Action OnCharacterDead;
+
+        public float MaxCharacterHealth => _maxCharacterHealth;
+        public float CurrentCharacterHealth => _currentCharacterHealth;
+        /// <summary>
+        /// Divides by max. With a max of 0 this gives NaN or infinity. Example: 30 of 120 gives 25.
+        /// </summary>
+        public float CurrentCharacterHealthPercent => _currentCharacterHealth / _maxCharacterHealth * 100;
+
+        private void Awake()
+        {
+            _currentCharacterHealth = _maxCharacterHealth;
+        }
+
+        public void AddHealth(float amount)
+        {
+            float prevHealth = _currentCharacterHealth;
+            float prevHealthPercent = CurrentCharacterHealthPercent;
+
+            _currentCharacterHealth += amount;
+
+            if(_currentCharacterHealth > _maxCharacterHealth)
+            {
+                _currentCharacterHealth = _maxCharacterHealth;
+            }
+
+            // Death fires only when the raw result is below zero. Landing exactly on 0 clamps
+            // nothing and does not raise OnCharacterDead. It fires again on every later call that
+            // goes below zero.
+            if(_currentCharacterHealth < 0)
+            {
+                _currentCharacterHealth = 0;
+
+                // OnCharacterDead is raised before the change events, so handlers see health
+                // already at 0.
+                OnCharacterDead?.Invoke();
+            }
+
+            OnCharacterHealthChanged?.Invoke(prevHealth, _currentCharacterHealth);
+            OnCharacterHealthChangedPercent?.Invoke(prevHealthPercent, CurrentCharacterHealthPercent);
+        }
+
+        public void RemoveHealth(float amount)
+        {
+            // While immortal, damage is ignored entirely and no events fire. AddHealth still
+            // applies.
+            if (!_immortal)
+            {
+                float prevHealth = _currentCharacterHealth;
+                float prevHealthPercent = CurrentCharacterHealthPercent;
+
+                _currentCharacterHealth -= amount;
+
+                // A negative amount acts as healing here, so the max clamp still applies.
+                if (_currentCharacterHealth > _maxCharacterHealth)
+                {
+                    _currentCharacterHealth = _maxCharacterHealth;
+                }
+
+                if (_currentCharacterHealth < 0)
+                {
+                    _currentCharacterHealth = 0;
+
+                    OnCharacterDead?.Invoke();
+                }
+
+                OnCharacterHealthChanged?.Invoke(prevHealth, _currentCharacterHealth);
+                OnCharacterHealthChangedPercent?.Invoke(prevHealthPercent, CurrentCharacterHealthPercent);
+            }
+        }
+
+        public void AddHealthPercent(float amountPercent)
+        {
+            // The amount is a percentage of max, not of current health. Example: 10 with a max of
+            // 200 gives 20.
+            var amount = (amountPercent / 100) * _maxCharacterHealth;
+            AddHealth(amount);
+        }
+
+        public void RemoveHealthPercent(float amountPercent)
+        {
+            var amount = (amountPercent / 100) * _maxCharacterHealth;
+            RemoveHealth(amount);
+        }
+
+        public void SetImmortal(bool value)
+        {
+            _immortal = value;
+        }
+
+        /// <summary>
+        /// Sets health as a percentage of max with no clamping and no death event, even when it
+        /// gives 0 or a negative value.
+        /// </summary>
+        public void SetHealth(float healthPercent)
+        {
+            var prevHealth = _currentCharacterHealth;
+            float prevHealthPercent = CurrentCharacterHealthPercent;
+
+            var currentHealth = (healthPercent / 100) * _maxCharacterHealth;
+            _currentCharacterHealth = currentHealth;
+
+            OnCharacterHealthChanged?.Invoke(prevHealth, _currentCharacterHealth);
+            OnCharacterHealthChangedPercent?.Invoke(prevHealthPercent, CurrentCharacterHealthPercent);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Scripts.UI.Coins
+{
+    public class CoinsHelper : MonoBehaviour
+    {
+        public void ChangeShowState()
+        {
+        }
+    }
+}
