@@ -1,5 +1,5 @@
 using System;
-using Assets.Scripts.Utils.Constants;
+using static Assets.Scripts.Utils.Constants;
 using Scripts.UI.Options;
 using System.Collections;
 using System.Collections.Generic;

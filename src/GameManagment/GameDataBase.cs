@@ -4,7 +4,7 @@ using Object = UnityEngine.Object;
 using System.Collections.Generic;
 using System.Reflection;
 using Assets.Scripts.Managers;
-using Assets.Scripts.Utils.Constants;
+using static Assets.Scripts.Utils.Constants;
 using Achievements;
 using CatHackRaceTournament.Scripts.Tournament;
 using CatHackRaceTournament.Scripts.UI.Rewards;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Scripts;
-using Assets.Scripts.Utils.Constants;
+using static Assets.Scripts.Utils.Constants;
 using Scripts.UI.Options;
 using Scripts.UI.Menu;
 using Assets.Scripts.Utils.StateMashine;

@@ -1,4 +1,4 @@
-using Assets.Scripts.Utils.Constants;
+using static Assets.Scripts.Utils.Constants;
 using System;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Achievements;
-using Assets.Scripts.Utils.Constants;
+using static Assets.Scripts.Utils.Constants;
 using GameManagment;
 using Purchases;
 using Scripts.UI.Menu;

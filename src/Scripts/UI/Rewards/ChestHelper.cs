@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Utils.Constants;
+using static Assets.Scripts.Utils.Constants;
 using Scripts.UI.Menu;
 using TMPro;
 using UnityEngine;
