@@ -24,10 +24,12 @@ namespace UnityEngine
         public static float FrameTime { get; set; } = 1f / 60f;
 
         // Engine parts that run in the frame: physics after each FixedUpdate, input and network before Update,
-        // tweens after Update. Cleared runs when the scene is thrown away.
+        // tweens after Update, per-frame input flags reset at the end of the frame. Cleared runs when the
+        // scene is thrown away.
         public static event Action FixedStep;
         public static event Action BeforeUpdate;
         public static event Action AfterUpdate;
+        public static event Action FrameEnded;
         public static event Action Cleared;
 
         // While a scene loads, objects are built and their fields set; Awake and OnEnable come at EndSceneLoad.
@@ -104,6 +106,7 @@ namespace UnityEngine
             CallAll("LateUpdate");
             ResumeCoroutines(true);
             ProcessDestroyQueue();
+            Raise(FrameEnded);
         }
 
         // Runs frames until the given real time has passed (also while the game's time scale is 0).
