@@ -5,7 +5,6 @@ using System.Linq;
 using Assets.Scripts.Events;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.MessagesSystem;
-using ProjectileModule;
 using UnityEngine;
 using WeaponModule.Interfaces;
 using InputModule;

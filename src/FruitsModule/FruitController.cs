@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Events;
 using Assets.Scripts.Utils.MessagesSystem;
-using General;
 using QuickPool;
 using UnityEngine;
 using Random = UnityEngine.Random;

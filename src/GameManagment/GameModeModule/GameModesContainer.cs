@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GameManagment.GameModeModule.Enums;
+using GameManagment.GameModeModule.TypeOfGameMode;
 using GameModeModule.Interfaces;
 using UnityEngine;
 

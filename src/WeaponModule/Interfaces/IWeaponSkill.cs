@@ -1,0 +1,8 @@
+namespace WeaponModule.Interfaces
+{
+    public interface IWeaponSkill
+    {
+        IWeapon OwnerWeapon { get; }
+        bool IsUsable { get; }
+    }
+}
