@@ -106,6 +106,14 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                if (!componentType.IsInstanceOfType(m_Transform))
+                {
+                    ReplaceTransform(componentType);
+                }
+                return m_Transform;
+            }
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (var required in new[] { require.m_Type0, require.m_Type1 })
