@@ -69,7 +69,7 @@ namespace Assets.Scripts.WeaponModule
             float t = targetTime;   
            
             Vector3 velocity = GetVelocity(force, direction);
-            Vector3 pos = startingPos + velocity * t + 0.5f * Physics2D.gravity * t * t;
+            Vector3 pos = startingPos + velocity * t + (Vector3)(0.5f * Physics2D.gravity * t * t);
             return pos;
         }
 
