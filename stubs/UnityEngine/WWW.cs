@@ -1,5 +1,4 @@
-// Stand-in for Unity's WWW (UnityEngine): asks only this machine. GAME_WWW_MAP ("prefix=target;...") maps a requested URL
-// prefix to a local file or to a loopback http address (the rest of the URL is appended); anything else fails.
+// Stand-in for Unity's WWW (UnityEngine): asks only this machine, through the local files or loopback addresses that GAME_WWW_MAP maps URLs to.
 using System;
 using System.IO;
 using System.Net;
@@ -73,7 +72,8 @@ namespace UnityEngine
             m_IsDone = true;
         }
 
-        // The longest mapped prefix decides; an http target must be a loopback address.
+        // GAME_WWW_MAP is "prefix=target;..." (a prefix ends at its first '='); the longest matching prefix decides. A file
+        // target is read as it is; an http target, which must be a loopback address, gets the rest of the URL appended.
         private static bool Resolve(string url, out string local, out string error)
         {
             local = null;
