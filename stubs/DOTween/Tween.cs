@@ -8,7 +8,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        public TweenCallback onPlay;
+        internal TweenCallback m_OnPlay;
         public TweenCallback onComplete;
         public TweenCallback onKill;
 
@@ -64,7 +64,7 @@ namespace DG.Tweening
             {
                 m_Started = true;
                 Startup();
-                Call(onPlay);
+                Call(m_OnPlay);
                 if (!m_Active || !m_Target)
                 {
                     return;

@@ -18,7 +18,7 @@ namespace DG.Tweening
 
         public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
         {
-            t.onPlay = action;
+            t.m_OnPlay = action;
             return t;
         }
 
