@@ -1,5 +1,4 @@
-// Stand-in for DOTween's UI module (DG.Tweening): tweens of a CanvasGroup's alpha, a Graphic's colour and a
-// RectTransform's anchored position.
+// Stand-in for DOTween's UI module (DG.Tweening): tweens of CanvasGroup alpha, Graphic colour and RectTransform anchored position.
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for DOTween's Tween, Tweener and TweenCallback (DG.Tweening): a value animated over time, its loops,
-// ease and callbacks. Tweens start by themselves and advance each frame (see Core/TweenManager.cs).
+// Stand-in for DOTween's Tween, Tweener and TweenCallback (DG.Tweening): an animated value with loops, ease and callbacks.
 using System;
 
 namespace DG.Tweening

@@ -1,5 +1,4 @@
-// Part of the DOTween stand-in (DG.Tweening.Core): runs the live tweens once per frame, after the scripts' Update,
-// on the game's scaled time.
+// Part of the DOTween stand-in (DG.Tweening.Core): runs the live tweens each frame after the scripts' Update, on scaled time.
 using System.Collections.Generic;
 using UnityEngine;
 

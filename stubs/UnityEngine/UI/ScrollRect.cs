@@ -1,5 +1,4 @@
-// Stand-in for Unity's ScrollRect (UnityEngine.UI): a pointer drag moves the content; after release it glides on
-// with decaying velocity when inertia is on.
+// Stand-in for Unity's ScrollRect (UnityEngine.UI): a pointer drag moves the content, which glides on after release with inertia.
 using System;
 using UnityEngine.EventSystems;
 
