@@ -33,7 +33,7 @@ namespace DG.Tweening
 
         // Stops the tween and calls onKill; with complete, first sets the end value and calls onComplete (not for
         // infinite loops). A killed tween stays dead.
-        public void Kill(bool complete = false)
+        internal void DoKill(bool complete)
         {
             if (!m_Active)
             {

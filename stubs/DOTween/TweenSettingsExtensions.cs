@@ -34,4 +34,17 @@ namespace DG.Tweening
             return t;
         }
     }
+
+    // DOTween's TweenExtensions: Kill is an extension, so it may be called on a tween that is null.
+    public static class TweenExtensions
+    {
+        // Stops the tween and calls onKill; with complete, first sets the end value and calls onComplete.
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+            {
+                t.DoKill(complete);
+            }
+        }
+    }
 }

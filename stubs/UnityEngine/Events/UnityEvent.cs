@@ -13,6 +13,16 @@ namespace UnityEngine.Events
         [NonSerialized]
         private readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
+        // Calls set in the scene (the inspector's list): RemoveAllListeners leaves them in place.
+        [NonSerialized]
+        private readonly List<UnityAction> m_PersistentCalls = new List<UnityAction>();
+
+        // Not Unity API: how the host program sets a call in the scene, as the inspector does.
+        public void AddPersistentListener(UnityAction call)
+        {
+            m_PersistentCalls.Add(call);
+        }
+
         public void AddListener(UnityAction call)
         {
             m_Calls.Add(call);
@@ -31,6 +41,10 @@ namespace UnityEngine.Events
         // Listeners added or removed while the event runs take effect from the next Invoke.
         public void Invoke()
         {
+            foreach (var call in m_PersistentCalls.ToArray())
+            {
+                call();
+            }
             foreach (var call in m_Calls.ToArray())
             {
                 call();
