@@ -16,6 +16,7 @@ namespace UnityEngine
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, Object> s_Resources = new Dictionary<string, Object>();
+        private static readonly List<Object> s_Assets = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         private static bool s_Loading;
         private static double s_FixedAccumulator;
@@ -60,6 +61,12 @@ namespace UnityEngine
         public static void RegisterResource(string path, Object asset)
         {
             s_Resources[path] = asset;
+            s_Assets.Add(asset);
+        }
+
+        internal static void RegisterAsset(Object asset)
+        {
+            s_Assets.Add(asset);
         }
 
         internal static Object LoadResource(string path)
@@ -146,9 +153,22 @@ namespace UnityEngine
             }
         }
 
-        // Throws the scene away (for a new game in the same process): objects, coroutines, assets and the clock.
+        // Throws the scene away as a quitting player does (for a new game in the same process): the scene's objects
+        // are destroyed with their OnDisable/OnDestroy, then every object, coroutine, asset and the clock go.
         public static void Clear()
         {
+            foreach (var gameObject in s_GameObjects.ToArray())
+            {
+                if (!gameObject.m_Destroyed && !gameObject.IsAsset && ReferenceEquals(gameObject.transform.m_Parent, null))
+                {
+                    DestroyNow(gameObject);
+                }
+            }
+            foreach (var asset in s_Assets)
+            {
+                asset.m_Destroyed = true;
+            }
+            s_Assets.Clear();
             foreach (var gameObject in s_GameObjects)
             {
                 gameObject.m_Destroyed = true;

@@ -14,6 +14,7 @@ namespace UnityEngine
         {
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
             SerializedFields.FillSerializedFields(instance);
+            EngineHost.RegisterAsset(instance);
             return instance;
         }
     }
