@@ -61,6 +61,6 @@ public class PhotonView : MonoBehaviour
 
     public void TransferOwnership(PhotonPlayer newOwner)
     {
-        ownerId = newOwner.ID;
+        PhotonNetwork.TransferOwnership(this, newOwner.ID);
     }
 }

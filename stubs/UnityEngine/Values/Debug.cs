@@ -6,6 +6,9 @@ namespace UnityEngine
 {
     public static class Debug
     {
+        // Each written line, for the stand-ins that show the log (RuntimeLogWindow).
+        internal static event Action<string> LineWritten;
+
         public static void Log(object message)
         {
             Write("[Log]", message);
@@ -68,6 +71,7 @@ namespace UnityEngine
             string text = message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture);
             text = text.Replace("\r\n", " | ").Replace("\n", " | ").Replace("\r", " | ");
             Console.Error.WriteLine(prefix + " " + text);
+            LineWritten?.Invoke(prefix + " " + text);
         }
     }
 }
