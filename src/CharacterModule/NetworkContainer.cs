@@ -1,5 +1,6 @@
 using Assets.Scripts;
 using GameManagment.GameModeModule.Enums;
+using GameManagment.GameModeModule.TypeOfGameMode;
 using UnityEngine;
 
 namespace CharacterModule

@@ -9,7 +9,7 @@ public static class AppStore
 {
     private const decimal Price = 0.99m;
 
-    private static readonly Queue<Action> s_Answers = new Queue<Action>();
+    private static readonly Queue<KeyValuePair<int, Action>> s_Answers = new Queue<KeyValuePair<int, Action>>();
 
     static AppStore()
     {
@@ -36,17 +36,17 @@ public static class AppStore
     {
         var paid = PaysForTests;
         Debug.Log("AppStore: purchase of " + productId + (paid ? " paid" : " failed: payment declined"));
-        s_Answers.Enqueue(() => onAnswer(paid));
+        s_Answers.Enqueue(new KeyValuePair<int, Action>(Time.frameCount, () => onAnswer(paid)));
     }
 
     private static void DeliverAnswers()
     {
-        var count = s_Answers.Count;
-        for (var i = 0; i < count && s_Answers.Count > 0; i++)
+        // Only what was queued in an earlier frame.
+        while (s_Answers.Count > 0 && s_Answers.Peek().Key < Time.frameCount)
         {
             try
             {
-                s_Answers.Dequeue()();
+                s_Answers.Dequeue().Value();
             }
             catch (Exception e)
             {

@@ -11,7 +11,7 @@ namespace PlayFab.Internal
 {
     internal static class PlayFabHttp
     {
-        private static readonly Queue<Action> s_Replies = new Queue<Action>();
+        private static readonly Queue<KeyValuePair<int, Action>> s_Replies = new Queue<KeyValuePair<int, Action>>();
 
         static PlayFabHttp()
         {
@@ -43,7 +43,7 @@ namespace PlayFab.Internal
                     error = new PlayFabError { ErrorMessage = "Service unavailable: " + e.Message };
                 }
             }
-            s_Replies.Enqueue(() =>
+            s_Replies.Enqueue(new KeyValuePair<int, Action>(Time.frameCount, () =>
             {
                 if (error != null)
                 {
@@ -53,17 +53,17 @@ namespace PlayFab.Internal
                 {
                     resultCallback?.Invoke(result);
                 }
-            });
+            }));
         }
 
         private static void DeliverReplies()
         {
-            var count = s_Replies.Count;
-            for (var i = 0; i < count && s_Replies.Count > 0; i++)
+            // Only what was queued in an earlier frame.
+            while (s_Replies.Count > 0 && s_Replies.Peek().Key < Time.frameCount)
             {
                 try
                 {
-                    s_Replies.Dequeue()();
+                    s_Replies.Dequeue().Value();
                 }
                 catch (Exception e)
                 {
