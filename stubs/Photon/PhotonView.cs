@@ -3,10 +3,13 @@ using UnityEngine;
 
 public class PhotonView : MonoBehaviour
 {
+    // Saved with the object, as the editor saves scene objects' ids; a prefab has 0, and PhotonNetwork.Instantiate
+    // gives its copies fresh ids.
+    [SerializeField]
     private int _viewId;
 
     // The owning player's id (0: a scene object, owned by the master client).
-    public int ownerId;
+    internal int ownerId;
 
     public int viewID
     {
@@ -39,11 +42,7 @@ public class PhotonView : MonoBehaviour
 
     private void Awake()
     {
-        // Scene objects get their id here (the editor's job in Unity); PhotonNetwork.Instantiate sets its own.
-        if (_viewId == 0 && !PhotonNetwork.s_Instantiating)
-        {
-            viewID = PhotonNetwork.AllocateSceneViewId();
-        }
+        PhotonNetwork.RegisterView(this, 0);
     }
 
     private void OnDestroy()
