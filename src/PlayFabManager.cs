@@ -14,7 +14,21 @@ public class PlayFabManager : MonoBehaviour
 
     private bool _isLoggingIn;
 
-    public static PlayFabManager Instance => _instance;
+    /// <summary>
+    /// Found on first use, because GameDataBase asks for it in its Awake, which may run before
+    /// this Awake.
+    /// </summary>
+    public static PlayFabManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<PlayFabManager>();
+            }
+            return _instance;
+        }
+    }
 
     public bool IsLoggedIn => PlayFabClientAPI.IsClientLoggedIn();
 
