@@ -32,7 +32,7 @@ public class HowToUseSkillButton : MonoBehaviour
                 // shows the lesson.
                 _helpPanelRoot.DOAnchorPosX(-500.0f, 0.6f).SetEase(Ease.InCubic).OnKill(() =>
                 {
-                    TutorialManager.Instance.TriggerShowTutorial(TutorialLessonIndex);
+                    TutorialManager.Instance.TriggerShowTutorial(TutorialLessonIndex, null, false);
                     HelpPanel.SetActive(false);
                 });
             }

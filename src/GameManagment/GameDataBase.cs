@@ -6,10 +6,9 @@ using System.Reflection;
 using Assets.Scripts.Managers;
 using static Assets.Scripts.Utils.Constants;
 using Achievements;
-using CatHackRaceTournament.Scripts.Tournament;
-using CatHackRaceTournament.Scripts.UI.Rewards;
+using Scripts.Tournament;
+using Scripts.UI.Rewards;
 using PlayFab.ClientModels;
-using SoundManagment;
 
 
 

@@ -6,7 +6,6 @@ using Assets.Scripts.Utils.MessagesSystem;
 using Assets.Scripts.Utils.StateMashine;
 using CameraModule;
 using CharacterModule;
-using CharacterModule.AnimationModule;
 using CharacterModule.Enums;
 using CharacterModule.Interfaces;
 using GameEnvironment.GameMap;

@@ -23,7 +23,6 @@ using Scripts.UI.InGame.DiedPanel;
 using Scripts.UI.InGame.BirdHunt;
 using Scripts.UI.Tournament;
 using Scripts.UI.HeroSelection;
-using Scripts.UI.InGame.Timers;
 
 namespace Scripts.UI.Menu
 {

@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityNotifications;
-using Logger = Global.Logger;
 
 namespace Scripts.UI.Rewards
 {

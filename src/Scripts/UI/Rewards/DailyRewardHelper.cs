@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using GameManagment;
 using Purchases;
-using Scripts.UI.GlobalActions;
 using Scripts.UI.HeroSelection;
 using Scripts.UI.Menu;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityNotifications;
-using UtilsModule;
 using Random = UnityEngine.Random;
 
 namespace Scripts.UI.Rewards

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using DatabaseCore;
 using GameManagment;
 using Purchases;
 using DG.Tweening;
-using Scripts.HTTPData;
 using Scripts.UI.HeroSelection;
 using Scripts.UI.Menu;
 using Scripts.UI.Rewards;
