@@ -2,12 +2,23 @@ using System;
 
 namespace GameHost
 {
-    // The host program; it builds the scene and runs the game (see README.md).
+    // The host program: builds the scene, runs the game and reads one command a line (see README.md).
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Console.WriteLine("The game's scene is not built yet.");
+            var game = Game.Start();
+            Console.WriteLine(game.Describe());
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (line.Trim().Equals("quit", StringComparison.OrdinalIgnoreCase))
+                {
+                    break;
+                }
+                Console.WriteLine(game.Execute(line));
+            }
+            game.Quit();
             return 0;
         }
     }
