@@ -1,18 +1,17 @@
 // Part of the Photon PUN classic stand-in, not PUN API: how PhotonNetwork reaches the server and the other
-// players. OfflineTransport is the one in use: there is no server, so nothing connects and nothing is sent.
+// players. RelayTransport talks to the relay server (stubs/PhotonServer); OfflineTransport is the state without a
+// server: nothing connects and nothing is sent.
 using UnityEngine;
 
 internal interface IPunTransport
 {
+    // Signed in to the server.
     bool IsConnected { get; }
 
-    // Tries to reach the server; false when there is none.
-    bool Connect(string gameVersion);
+    // Room operations; the server's answers come back through PhotonNetwork's handlers during Service.
+    void JoinRandomRoom(PhotonPlayer player);
 
-    // Room operations; the server's answers come back through PhotonNetwork's callbacks.
-    void JoinRandomRoom();
-
-    void CreateRoom(string roomName, byte maxPlayers);
+    void CreateRoom(string roomName, byte maxPlayers, PhotonPlayer player);
 
     void LeaveRoom();
 
@@ -26,23 +25,21 @@ internal interface IPunTransport
 
     // Called once a frame, before Update, to take in what arrived.
     void Service();
+
+    // Drops the connection.
+    void Close();
 }
 
-// No server: connecting fails and the game is alone, so nothing is ever sent.
+// No server: nothing connects and the game is alone, so nothing is ever sent.
 internal sealed class OfflineTransport : IPunTransport
 {
     public bool IsConnected => false;
 
-    public bool Connect(string gameVersion)
-    {
-        return false;
-    }
-
-    public void JoinRandomRoom()
+    public void JoinRandomRoom(PhotonPlayer player)
     {
     }
 
-    public void CreateRoom(string roomName, byte maxPlayers)
+    public void CreateRoom(string roomName, byte maxPlayers, PhotonPlayer player)
     {
     }
 
@@ -63,6 +60,10 @@ internal sealed class OfflineTransport : IPunTransport
     }
 
     public void Service()
+    {
+    }
+
+    public void Close()
     {
     }
 }
