@@ -89,11 +89,22 @@ namespace GameHost
             {
                 return $"button '{name}' is not interactable";
             }
+            // A finger on the screen: pressed on one frame, lifted on the next, and the click arrives in the lift's
+            // frame before the scripts' Update, as Unity's event system delivers it.
+            var point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+            EngineInput.SetPointer(point, true);
             foreach (var handler in button.GetComponents<IPointerDownHandler>())
             {
                 handler.OnPointerDown(new PointerEventData(null));
             }
-            button.onClick.Invoke();
+            EngineHost.Frame();
+            EngineInput.SetPointer(point, false);
+            void Click()
+            {
+                EngineHost.BeforeUpdate -= Click;
+                button.onClick.Invoke();
+            }
+            EngineHost.BeforeUpdate += Click;
             EngineHost.Frame();
             return $"tapped {Path(button.transform)}";
         }
