@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
+using Scripts.Tournament;
 using Scripts.UI.HeroSelection;
 using Scripts.UI.Menu;
 using Scripts.UI.Rewards;
@@ -163,9 +164,16 @@ namespace GameHost
             var panel = Make.Panel("TournamentEndPanel", canvas).transform;
             var score = Make.Text("TotalScore", panel);
             var ribbon = Make.Text("Ribbon", panel);
-            Make.Image("Cup", panel, "Cup");
-            Make.Button("NextBattleButton", panel, "Next battle");
-            Make.Button("SaveAndExitButton", panel, "Save & exit");
+            var cup = Make.Image("Cup", panel, "Cup");
+            var nextBattle = Make.Button("NextBattleButton", panel, "Next battle");
+            var saveAndExit = Make.Button("SaveAndExitButton", panel, "Save & exit");
+            var manager = Object.FindObjectOfType<TournamentManager>();
+            if (manager != null)
+            {
+                Make.Set(manager, "_nextBattleButton", nextBattle);
+                Make.Set(manager, "_saveAndExitButton", saveAndExit);
+                Make.Set(manager, "_cupImage", cup);
+            }
             Make.Add<ChestPanelHelper>(panel,
                 ("_totalScoreText", score),
                 ("_ribbonText", ribbon),
