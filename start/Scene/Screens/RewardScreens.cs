@@ -4,7 +4,6 @@ using Scripts.Tournament;
 using Scripts.UI.HeroSelection;
 using Scripts.UI.Menu;
 using Scripts.UI.Rewards;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
