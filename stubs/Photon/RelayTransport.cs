@@ -1,7 +1,9 @@
 // Part of the Photon PUN classic stand-in, not PUN API: the connection to the relay server that stands in for
 // Photon's cloud (stubs/PhotonServer), at GAME_PHOTON_HOST (default 127.0.0.1) and GAME_PHOTON_PORT (default 5055).
 // Reading and writing run on background threads; what arrives reaches PhotonNetwork on the main thread, in the
-// order it came, when the frame loop calls Service. Messages are JSON objects, each after its length (4 bytes, big
+// order it came, when the frame loop calls Service: what a player sent in one frame arrives in one frame, and what it
+// sent in a later frame arrives in a later frame, as over a real network (the games' clocks run faster than the
+// wall clock, so many frames' messages may wait at once). Messages are JSON objects, each after its length (4 bytes, big
 // endian); RPC arguments and properties carry their type, so floats and enums arrive as what was sent.
 using System;
 using System.Buffers.Binary;
@@ -59,6 +61,7 @@ internal sealed class RelayTransport : IPunTransport
         Send(new JsonObject
         {
             ["op"] = "instantiate",
+            ["frame"] = Time.frameCount,
             ["prefab"] = prefabName,
             ["position"] = new JsonArray(position.x, position.y, position.z),
             ["rotation"] = new JsonArray(rotation.x, rotation.y, rotation.z, rotation.w),
@@ -68,7 +71,7 @@ internal sealed class RelayTransport : IPunTransport
 
     public void SendOwnership(int viewId, int ownerId)
     {
-        Send(new JsonObject { ["op"] = "ownership", ["view"] = viewId, ["owner"] = ownerId });
+        Send(new JsonObject { ["op"] = "ownership", ["frame"] = Time.frameCount, ["view"] = viewId, ["owner"] = ownerId });
     }
 
     public void SendRpc(int viewId, string methodName, PhotonTargets target, object[] parameters)
@@ -76,6 +79,7 @@ internal sealed class RelayTransport : IPunTransport
         Send(new JsonObject
         {
             ["op"] = "rpc",
+            ["frame"] = Time.frameCount,
             ["view"] = viewId,
             ["method"] = methodName,
             ["target"] = target.ToString(),
@@ -90,8 +94,20 @@ internal sealed class RelayTransport : IPunTransport
         {
             return;
         }
-        while (!_closed && _incoming.TryDequeue(out var message))
+        // The sender and frame of what the other players sent that is taken in this frame.
+        (int, int)? sentIn = null;
+        while (!_closed && _incoming.TryPeek(out var message))
         {
+            if (message != null && message["frame"] != null)
+            {
+                var sent = ((int)message["sender"], (int)message["frame"]);
+                if (sentIn != null && sentIn != sent)
+                {
+                    return;
+                }
+                sentIn = sent;
+            }
+            _incoming.TryDequeue(out _);
             if (message == null)
             {
                 var wasConnected = _connected;
