@@ -1,19 +1,29 @@
 using System;
 using System.IO;
+using GameHost;
 using UnityEngine;
 
 namespace Tests
 {
-    // A fresh world for one test: an empty scene and PlayerPrefs in a folder of its own.
+    // A fresh world for one test: an empty scene, and PlayerPrefs and the cloud stand-in in folders of their own.
     public static class Sandbox
     {
         public static string NewPrefsFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("GAME_PREFS_DIR", folder);
+            Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(folder, "prefs"));
+            Environment.SetEnvironmentVariable("GAME_CLOUD_DIR", Path.Combine(folder, "cloud"));
             EngineHost.Clear();
             return folder;
+        }
+
+        // The program as a user starts it, on a fresh device, with the random numbers seeded.
+        public static Game StartGame(int seed = 1)
+        {
+            NewPrefsFolder();
+            UnityEngine.Random.InitState(seed);
+            return Game.Start();
         }
     }
 }

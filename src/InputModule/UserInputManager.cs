@@ -1,5 +1,6 @@
 using InputModule.Interfaces;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace InputModule
 {
@@ -29,7 +30,8 @@ namespace InputModule
 
             Vector2 pointerPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-            if (Input.GetMouseButtonDown(0))
+            // A press on a UI element (a button) is the UI's, not a drag.
+            if (Input.GetMouseButtonDown(0) && !(EventSystem.current != null && EventSystem.current.IsPointerOverGameObject()))
             {
                 _isDragging = true;
                 _currentControllable.BeginDrag(pointerPosition);

@@ -92,13 +92,13 @@ namespace GameHost
             // A finger on the screen: pressed on one frame, lifted on the next, and the click arrives in the lift's
             // frame before the scripts' Update, as Unity's event system delivers it.
             var point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
-            EngineInput.SetPointer(point, true);
+            EngineInput.SetPointer(point, true, true);
             foreach (var handler in button.GetComponents<IPointerDownHandler>())
             {
                 handler.OnPointerDown(new PointerEventData(null));
             }
             EngineHost.Frame();
-            EngineInput.SetPointer(point, false);
+            EngineInput.SetPointer(point, false, true);
             void Click()
             {
                 EngineHost.BeforeUpdate -= Click;

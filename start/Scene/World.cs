@@ -8,6 +8,7 @@ using Purchases;
 using Scripts.Audio;
 using Scripts.UI.Options;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace GameHost
 {
@@ -23,6 +24,7 @@ namespace GameHost
             BuildCamera();
             assets.TrajectoryHelper = BuildTrajectories();
             Make.Add<UserInputManager>(Make.Object("UserInputManager"));
+            Make.Add<EventSystem>(Make.Object("EventSystem"));
             Make.Add<GameItemsManager>(Make.Object("GameItemsManager"));
             BuildAudio();
             Make.Add<AchievementManager>(Make.Object("AchievementManager"));

@@ -36,6 +36,7 @@ namespace UnityEngine
         {
             internal Vector2 m_Position;
             internal bool m_Pressed;
+            internal bool m_OverUi;
         }
 
         private static readonly Queue<PointerEvent> s_PointerEvents = new Queue<PointerEvent>();
@@ -45,6 +46,7 @@ namespace UnityEngine
         internal static bool s_Pressed;
         internal static bool s_PressedThisFrame;
         internal static bool s_ReleasedThisFrame;
+        internal static bool s_OverUi;
 
         static EngineInput()
         {
@@ -53,10 +55,11 @@ namespace UnityEngine
             EngineHost.Cleared += Reset;
         }
 
-        // Moves the pointer (screen pixels, (0,0) bottom-left) and presses or releases it.
-        public static void SetPointer(Vector2 screenPosition, bool pressed)
+        // Moves the pointer (screen pixels, (0,0) bottom-left) and presses or releases it; overUi tells the event
+        // system that the pointer is on a UI element (a button being tapped).
+        public static void SetPointer(Vector2 screenPosition, bool pressed, bool overUi = false)
         {
-            s_PointerEvents.Enqueue(new PointerEvent { m_Position = screenPosition, m_Pressed = pressed });
+            s_PointerEvents.Enqueue(new PointerEvent { m_Position = screenPosition, m_Pressed = pressed, m_OverUi = overUi });
         }
 
         public static void PressKey(KeyCode key)
@@ -83,6 +86,7 @@ namespace UnityEngine
                     s_ReleasedThisFrame = !s_Pressed;
                 }
                 s_Position = pointer.m_Position;
+                s_OverUi = pointer.m_OverUi;
                 s_PointerEvents.Dequeue();
             }
             s_KeysDownThisFrame.UnionWith(s_PendingKeys);
@@ -102,6 +106,7 @@ namespace UnityEngine
             s_PendingKeys.Clear();
             EndFrame();
             s_Pressed = false;
+            s_OverUi = false;
             s_Position = Vector3.zero;
         }
     }
