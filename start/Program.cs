@@ -8,6 +8,8 @@ namespace GameHost
         public static int Main(string[] args)
         {
             var game = Game.Start();
+            Console.WriteLine(game.StartupScreen);
+            Console.WriteLine();
             Console.WriteLine(game.Describe());
             string line;
             while ((line = Console.ReadLine()) != null)

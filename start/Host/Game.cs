@@ -20,11 +20,16 @@ namespace GameHost
     {
         private const int DragFrames = 12;
 
+        // What the first frame showed (the loader, before the sign-in answers).
+        public string StartupScreen { get; private set; }
+
         public static Game Start()
         {
             EngineHost.Clear();
             SceneBuilder.Build();
             var game = new Game();
+            EngineHost.Frame();
+            game.StartupScreen = game.Describe();
             EngineHost.RunFor(0.5f);
             return game;
         }
