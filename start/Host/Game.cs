@@ -20,11 +20,16 @@ namespace GameHost
     {
         private const int DragFrames = 12;
 
+        // What the first frame showed (the loader, before the sign-in answers).
+        public string StartupScreen { get; private set; }
+
         public static Game Start()
         {
             EngineHost.Clear();
             SceneBuilder.Build();
             var game = new Game();
+            EngineHost.Frame();
+            game.StartupScreen = game.Describe();
             EngineHost.RunFor(0.5f);
             return game;
         }
@@ -92,13 +97,13 @@ namespace GameHost
             // A finger on the screen: pressed on one frame, lifted on the next, and the click arrives in the lift's
             // frame before the scripts' Update, as Unity's event system delivers it.
             var point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
-            EngineInput.SetPointer(point, true);
+            EngineInput.SetPointer(point, true, true);
             foreach (var handler in button.GetComponents<IPointerDownHandler>())
             {
                 handler.OnPointerDown(new PointerEventData(null));
             }
             EngineHost.Frame();
-            EngineInput.SetPointer(point, false);
+            EngineInput.SetPointer(point, false, true);
             void Click()
             {
                 EngineHost.BeforeUpdate -= Click;
