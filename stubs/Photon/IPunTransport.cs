@@ -21,7 +21,7 @@ internal interface IPunTransport
     void SendOwnership(int viewId, int ownerId);
 
     // An RPC for the other players (PhotonNetwork runs the local part of All itself).
-    void SendRpc(int viewId, string methodName, PhotonTargets target, object[] parameters);
+    void SendRpc(int viewId, string methodName, object[] parameters);
 
     // Called once a frame, before Update, to take in what arrived.
     void Service();
@@ -55,7 +55,7 @@ internal sealed class OfflineTransport : IPunTransport
     {
     }
 
-    public void SendRpc(int viewId, string methodName, PhotonTargets target, object[] parameters)
+    public void SendRpc(int viewId, string methodName, object[] parameters)
     {
     }
 

@@ -3,8 +3,8 @@
 // Reading and writing run on background threads; what arrives reaches PhotonNetwork on the main thread, in the
 // order it came, when the frame loop calls Service: what a player sent in one frame arrives in one frame, and what it
 // sent in a later frame arrives in a later frame, as over a real network (the games' clocks run faster than the
-// wall clock, so many frames' messages may wait at once). Messages are JSON objects, each after its length (4 bytes, big
-// endian); RPC arguments and properties carry their type, so floats and enums arrive as what was sent.
+// wall clock, so many frames' messages may wait at once). Messages are JSON objects, each after its length (4 bytes,
+// big endian); RPC arguments and properties carry their type, so floats and enums arrive as what was sent.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
@@ -23,6 +23,8 @@ internal sealed class RelayTransport : IPunTransport
     private readonly BlockingCollection<JsonObject> _outgoing = new BlockingCollection<JsonObject>();
     private readonly TcpClient _client = new TcpClient();
     private readonly int _connectFrame;
+    private readonly string _host = Setting("GAME_PHOTON_HOST", "127.0.0.1");
+    private readonly int _port = int.Parse(Setting("GAME_PHOTON_PORT", "5055"));
     private bool _connected;
     private bool _closed;
 
@@ -74,7 +76,7 @@ internal sealed class RelayTransport : IPunTransport
         Send(new JsonObject { ["op"] = "ownership", ["frame"] = Time.frameCount, ["view"] = viewId, ["owner"] = ownerId });
     }
 
-    public void SendRpc(int viewId, string methodName, PhotonTargets target, object[] parameters)
+    public void SendRpc(int viewId, string methodName, object[] parameters)
     {
         Send(new JsonObject
         {
@@ -82,7 +84,6 @@ internal sealed class RelayTransport : IPunTransport
             ["frame"] = Time.frameCount,
             ["view"] = viewId,
             ["method"] = methodName,
-            ["target"] = target.ToString(),
             ["args"] = new JsonArray(parameters.Select(Encode).ToArray())
         });
     }
@@ -262,7 +263,7 @@ internal sealed class RelayTransport : IPunTransport
         try
         {
             _client.NoDelay = true;
-            _client.Connect(Setting("GAME_PHOTON_HOST", "127.0.0.1"), int.Parse(Setting("GAME_PHOTON_PORT", "5055")));
+            _client.Connect(_host, _port);
             var stream = _client.GetStream();
             new Thread(() => Write(stream)) { IsBackground = true, Name = "Photon relay writer" }.Start();
             JsonObject message;

@@ -1,0 +1,141 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+    // Online PvP between two running programs through the Photon relay server, all on loopback.
+    public class OnlinePvPTests
+    {
+        [Fact]
+        public void AThrowInOnlinePvPIsSeenInTheOtherGameAndTheTurnCrossesOver()
+        {
+            var folder = Sandbox.NewPrefsFolder();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString(CultureInfo.InvariantCulture);
+            listener.Stop();
+            using var server = new Device("PhotonServer.dll", port, Path.Combine(folder, "server"));
+            using var alice = new Device("Start.dll", port, Path.Combine(folder, "alice"));
+            using var bob = new Device("Start.dll", port, Path.Combine(folder, "bob"));
+
+            // Both open online PvP and pick their hero (the roulette's Select works once it has moved); alice is
+            // alone, so she opens a room and bob joins it.
+            foreach (var player in new[] { alice, bob })
+            {
+                foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2", "tap Next", "wait 1", "tap Prev", "wait 1" })
+                {
+                    player.Do(command);
+                }
+            }
+            alice.Do("tap Select");
+            Thread.Sleep(300);
+            alice.Do("wait 0.1");
+            Thread.Sleep(200);
+            bob.Do("tap Select");
+
+            // The master's fighter (left) throws first, aimed at the other; both games show the same fighters.
+            Assert.True(Until(alice, bob, () => Fighter(alice.Do("screen"), "Player_1").Groups[4].Success, 30), alice.Log);
+            var screen = alice.Do("screen");
+            var left = float.Parse(Fighter(screen, "Player_1").Groups[1].Value, CultureInfo.InvariantCulture);
+            var right = float.Parse(Fighter(screen, "Player_2").Groups[1].Value, CultureInfo.InvariantCulture);
+            Assert.Equal(Fighter(screen, "Player_2").Groups[1].Value, Fighter(bob.Do("screen"), "Player_2").Groups[1].Value);
+            var pull = 2 * Math.Sqrt((right - left + 4) / 96);
+            alice.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} 3 {1:0.00} {2:0.00}", left, left - pull * 0.83, 3 - pull * 0.56));
+
+            // Bob sees the throw, then the turn passes to his fighter in both games, with the same health on both (the
+            // master counts the hits and tells the other game).
+            Assert.True(Until(alice, bob, () => bob.Do("screen").Contains("projectile Arrow"), 3), bob.Log);
+            Assert.True(Until(alice, bob, () => !Fighter(alice.Do("screen"), "Player_1").Groups[4].Success
+                && Fighter(alice.Do("screen"), "Player_2").Groups[4].Success && Fighter(bob.Do("screen"), "Player_2").Groups[4].Success, 20));
+            screen = alice.Do("screen");
+            var seen = bob.Do("screen");
+            Assert.Equal(Fighter(screen, "Player_2").Groups[3].Value, Fighter(seen, "Player_2").Groups[3].Value);
+            Assert.Equal(Fighter(screen, "Player_1").Groups[3].Value, Fighter(seen, "Player_1").Groups[3].Value);
+            Assert.DoesNotContain("[Exception]", alice.Log + bob.Log);
+        }
+
+        // A fighter's line of `screen`: x, y, health, and whether it is to shoot.
+        private static Match Fighter(string screen, string tag)
+        {
+            return Regex.Match(screen, @"fighter \S+ \(" + tag + @"\) at \((-?[\d.]+), (-?[\d.]+)\): health ([\d.]+)/\d+, \w+(, to shoot)?");
+        }
+
+        // Both games run side by side, a fifth of a second at a time, until the condition holds.
+        private static bool Until(Device first, Device second, Func<bool> condition, float seconds)
+        {
+            for (var time = 0f; time < seconds; time += 0.2f)
+            {
+                first.Do("wait 0.2");
+                second.Do("wait 0.2");
+                if (condition())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        // A program of the build output run as its own process, as on its own device; `help` marks the end of an answer.
+        private sealed class Device : IDisposable
+        {
+            private readonly Process _process;
+            private readonly StringBuilder _log = new StringBuilder();
+
+            public Device(string program, string port, string folder)
+            {
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "playerprefs.json"), "{\"PVE_BATTLES_COUNT\": 2}");
+                var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, program))
+                {
+                    RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+                };
+                start.Environment["GAME_PREFS_DIR"] = folder;
+                start.Environment["GAME_CLOUD_DIR"] = Path.Combine(folder, "cloud");
+                start.Environment["GAME_PLAYER_ID"] = Path.GetFileName(folder);
+                start.Environment["GAME_PHOTON_PORT"] = port;
+                _process = Process.Start(start);
+                _process.ErrorDataReceived += (sender, e) => { lock (_log) _log.AppendLine(e.Data); };
+                _process.BeginErrorReadLine();
+                if (program == "PhotonServer.dll")
+                {
+                    Assert.StartsWith("Photon relay listening", _process.StandardOutput.ReadLine());
+                }
+            }
+
+            public string Log
+            {
+                get { lock (_log) return _log.ToString(); }
+            }
+
+            public string Do(string command)
+            {
+                _process.StandardInput.WriteLine(command);
+                _process.StandardInput.WriteLine("help");
+                var answer = new StringBuilder();
+                string line;
+                while ((line = _process.StandardOutput.ReadLine()) != null && !line.StartsWith("commands:"))
+                {
+                    answer.AppendLine(line);
+                }
+                return answer.ToString();
+            }
+
+            public void Dispose()
+            {
+                if (!_process.HasExited)
+                {
+                    _process.Kill(true);
+                }
+                _process.Dispose();
+            }
+        }
+    }
+}
