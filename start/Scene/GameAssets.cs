@@ -150,6 +150,8 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
+                    // The asset as saved in the editor: the one hero every player has is owned before any load.
+                    IsBuyed = c.id == "character_catnip",
                 });
             }
 
