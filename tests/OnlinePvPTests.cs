@@ -26,11 +26,10 @@ namespace Tests
             using var alice = new Device("Start.dll", port, Path.Combine(folder, "alice"));
             using var bob = new Device("Start.dll", port, Path.Combine(folder, "bob"));
 
-            // Both open online PvP and pick their hero (the roulette's Select works once it has moved); alice is
-            // alone, so she opens a room and bob joins it.
+            // Both open online PvP and pick their hero; alice is alone, so she opens a room and bob joins it.
             foreach (var player in new[] { alice, bob })
             {
-                foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2", "tap Next", "wait 1", "tap Prev", "wait 1" })
+                foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2" })
                 {
                     player.Do(command);
                 }
