@@ -44,6 +44,7 @@ namespace GameHost
             Make.Add<GameIAPManager>(Make.Object("GameIAPManager"));
             Make.Add<FacebookManager>(Make.Object("FacebookManager"));
             Make.Add<RuntimeLogWindow>(Make.Object("RuntimeLogWindow"));
+            Make.Add<VersionCheckManager>(Make.Object("VersionCheckManager"));
         }
 
         private static void BuildCamera()

@@ -81,7 +81,7 @@ namespace GameHost
                 ("_disconnectedConfirmButton", MenuParts.Button("DisconnectedOK", disconnected, "OK")));
         }
 
-        // Never opened by the code (no version check runs); the store link stays on this machine.
+        // Opened when the store page holds a newer version; the store link stays on this machine.
         private static UpdateVersionPopup BuildUpdateVersionPopup(Transform canvas)
         {
             var panel = Make.Panel("UpdateVersionPopup", canvas).transform;

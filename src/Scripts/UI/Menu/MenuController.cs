@@ -169,6 +169,15 @@ namespace Scripts.UI.Menu
                 // exists at Start, map colour changes are never followed.
                 EnvironmentController.Instance.OnMapChanged += (settings) => { SetTextColors(settings.TextsColor); };
             }
+
+            // The store's version is read once at start; a newer one than the application's offers the update.
+            FindObjectOfType<VersionCheckManager>()?.Checking(storeVersion =>
+            {
+                if (new System.Version(storeVersion) > new System.Version(Application.version))
+                {
+                    ShowUpdateVersionPopup(storeVersion, Application.version);
+                }
+            }, null);
         }
 
         /// <summary>
