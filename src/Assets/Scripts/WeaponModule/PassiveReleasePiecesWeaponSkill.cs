@@ -33,6 +33,7 @@ namespace Assets.Scripts.WeaponModule
         [SerializeField] private string _activateSFX;
 
         private int _completePieces = 0;
+        private List<GameObject> _releasedPieces = new List<GameObject>();
 
         private void Awake()
         {
@@ -63,6 +64,7 @@ namespace Assets.Scripts.WeaponModule
             // The counter is reset before spawning because it counts PieceHitMessage events for
             // this split only.
             _completePieces = 0;
+            _releasedPieces.Clear();
 
             var projectilePosition = ActiveProjectile.transform.position;
 
@@ -74,6 +76,7 @@ namespace Assets.Scripts.WeaponModule
             {
                 var piece = PoolsManager.Spawn(PiecePrefab,
                         projectilePosition + (Vector3) Pieces[i].Direction * 0.25f, Quaternion.identity);
+                _releasedPieces.Add(piece);
                 
                 FindObjectOfType<GameItemsManager>().RegisterItem(piece);
                 
@@ -127,9 +130,9 @@ namespace Assets.Scripts.WeaponModule
                 OnGroundHit(groundHitMessage);
             }
 
-            // Every PieceHitMessage is counted, whoever sent it; with an empty Pieces list the
+            // Only the pieces of this split are counted, each once; with an empty Pieces list the
             // count never equals zero, so no complete message is sent.
-            if (parameter is PieceHitMessage)
+            if (parameter is PieceHitMessage pieceHit && _releasedPieces.Remove(pieceHit.ProjectileController.gameObject))
             {
                 _completePieces += 1;
                 if (_completePieces == Pieces.Count)
