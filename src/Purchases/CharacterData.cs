@@ -31,7 +31,8 @@ namespace Purchases
 
         /// <summary>
         /// Marks the hero owned and stores the owned heroes at once, so a purchase is kept even if
-        /// the game stops before the next autosave. Call it on the entry of the game data.
+        /// the game stops before the next autosave. Call it on the entry of the game data. The hero
+        /// roulette is not rebuilt here: callers unlock the hero's plate in place (UnlockCharacter).
         /// </summary>
         public void BuyCharacter()
         {
@@ -39,7 +40,6 @@ namespace Purchases
             if (GameDataBase.Instance != null)
             {
                 GameDataBase.Instance.SaveCharacters();
-                GameDataBase.Instance.SetDirty();
             }
         }
     }

@@ -150,6 +150,9 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
+                    // The asset's own state before any progress loads (the roulette's buttons are set then):
+                    // the first hero is owned, as GameDataBase.SetDefaultCharacters leaves it.
+                    IsBuyed = c.id == "character_catnip",
                 });
             }
 

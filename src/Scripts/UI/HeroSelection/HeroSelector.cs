@@ -900,7 +900,7 @@ namespace Scripts.UI.HeroSelection
 
             icon.color = temp;
 
-            _firstButton.GetComponentInChildren<TextMeshProUGUI>().text = "select";
+            _firstButton.GetComponentInChildren<TextMeshProUGUI>(true).text = "select";
             _firstButton.GetComponent<Button>().onClick.RemoveAllListeners();
 
             _firstButton.gameObject.GetComponent<Button>().onClick.AddListener(delegate ()
