@@ -150,8 +150,7 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
-                    // The asset's own state before any progress loads (the roulette's buttons are set then):
-                    // the first hero is owned, as GameDataBase.SetDefaultCharacters leaves it.
+                    // The first hero is owned from the start (the roulette sets its Select button before the saved state loads).
                     IsBuyed = c.id == "character_catnip",
                 });
             }
