@@ -150,6 +150,8 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
+                    // The asset ships with the default hero owned, as SetDefaultCharacters leaves it.
+                    IsBuyed = c.id == "character_catnip",
                 });
             }
 

@@ -1212,6 +1212,9 @@ namespace Scripts.UI.Menu
             CanvasGroup tournamentReward = FindCanvas(CanvasGroupList, "TournamentEndPanel");
             if (tournamentReward != null)
             {
+                // Shown first: a hide switched the panel off, and the button labels are found only
+                // while it is active.
+                ShowMenu(tournamentReward);
                 tournamentReward.GetComponent<ChestPanelHelper>().SetRibbonText(message);
                 tournamentReward.GetComponent<ChestPanelHelper>().SetTotalScore(score);
                 tournamentReward.GetComponent<ChestPanelHelper>().RefreshButtons();
@@ -1234,7 +1237,6 @@ namespace Scripts.UI.Menu
                 }
 
                 HideMenu("PauseButton");
-                ShowMenu(tournamentReward);
             }
             else
             {

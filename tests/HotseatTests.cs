@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using GameHost;
+using GameManagment;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class HotseatTests
+    {
+        [Fact]
+        public void TwoPlayersTakeTurnsUntilTheFatalityThenTheMainMenuComesBackWithTheCountersUnchanged()
+        {
+            Sandbox.NewPrefsFolder();
+            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Random.InitState(1);
+            var game = Game.Start();
+            foreach (var command in new[] { "tap Play", "tap Hotseat", "tap Select", "tap Select" })
+            {
+                game.Execute(command);
+            }
+
+            // Each head hit takes half the health: 1 hits, 2 hits, 1 drains 2, then 1 has the fatality turn.
+            var shooters = new List<string>();
+            var banners = new List<string>();
+            for (int i = 0; i < 400 && !game.Describe().Contains("[MainMenu]"); i++)
+            {
+                var screen = game.Describe();
+                foreach (var banner in new[] { "texts: Player 1", "texts: Player 2" })
+                {
+                    if (screen.Contains(banner) && (banners.Count == 0 || banners[^1] != banner))
+                    {
+                        banners.Add(banner);
+                    }
+                }
+                var shooter = Throws.Shooter("Player_1") ?? Throws.Shooter("Player_2");
+                if (shooter != null)
+                {
+                    shooters.Add(shooter.tag);
+                    Throws.AtHead(game, shooter);
+                }
+                game.Wait(0.25f);
+            }
+
+            Assert.Equal(new[] { "Player_1", "Player_2", "Player_1", "Player_1" }, shooters);
+            Assert.Equal(new[] { "texts: Player 2", "texts: Player 1" }, banners);
+            var menu = game.Describe();
+            Assert.Contains("[MainMenu]", menu);
+            Assert.DoesNotContain("fighter", menu);
+            Assert.DoesNotContain("[ChestPanel]", menu);
+            Assert.Equal(0, GameManager.Instance.GamesStats.TotalGamesCount);
+            Assert.Equal(2, GameManager.Instance.GamesStats.PveGamesCount);
+        }
+    }
+}
