@@ -150,7 +150,7 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
-                    // The asset ships with the default hero owned, as SetDefaultCharacters leaves it.
+                    // The asset as saved in the editor: the one hero every player has is owned before any load.
                     IsBuyed = c.id == "character_catnip",
                 });
             }
