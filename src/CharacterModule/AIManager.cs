@@ -92,6 +92,10 @@ namespace CharacterModule
             float time = FindTime(character, (BaseMover)mover, currentPos, targetPos, _startTime, maxTime, _timeStep) + timeOffset;
 
             Vector2 vel = mover.CalculateTrajectoryVelocity(currentPos, targetPos, time);
+            // The start is offset along the weapon's last aim, which a weapon's first aim lacks: aim, then solve again.
+            character.GetWeapon().UpdateParameters(0f, vel.normalized);
+            currentPos = GetCurrentPosition(character);
+            vel = mover.CalculateTrajectoryVelocity(currentPos, targetPos, time);
 
             Vector2 dir = vel.normalized;
             float maxForce = character.GetWeapon().MaxShootingForce;

@@ -150,6 +150,8 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
+                    // The first hero is owned from the start (the roulette sets its Select button before the saved state loads).
+                    IsBuyed = c.id == "character_catnip",
                 });
             }
 
