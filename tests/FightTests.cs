@@ -36,7 +36,7 @@ namespace Tests
             var game = StartMatch(1);
             var weapon = (BaseWeapon)Fighter("Player_1").GetWeapon();
             var messages = new Messages();
-            game.Drag(new Vector2(-35f, 3f), new Vector2(-35.6f, 2.4f));
+            Throw(game, Short);
             var arrow = Fighter("Player_1").CurrentWeaponProjectile;
             var mover = arrow.GetComponent<BaseMover>();
             float force = Make.Get<float>(weapon, "_currentForce");
@@ -76,9 +76,9 @@ namespace Tests
             var messages = new Messages();
             var damage = new List<float>();
             enemy.HealthComponent.OnCharacterHealthChanged += (before, after) => damage.Add(before - after);
-            game.Drag(LegShot.Item1, LegShot.Item2);
+            Throw(game, LegShot);
             PlayerTurn(game);
-            game.Drag(HeadShot.Item1, HeadShot.Item2);
+            Throw(game, HeadShot);
             Until(game, () => damage.Count == 2);
             messages.StopListening();
 
@@ -88,7 +88,7 @@ namespace Tests
             Assert.Equal(new[] { 12.5f, 50f }, damage);
 
             PlayerTurn(game);
-            game.Drag(HeadShot.Item1, HeadShot.Item2);
+            Throw(game, HeadShot);
             Until(game, () => enemy.HealthComponent.CurrentCharacterHealth == 0f);
             PlayerTurn(game);
             Assert.Equal(CharacterModule.AnimationState.Fatality, enemy.GetComponent<CharacterAnimation>().CurrentState);
@@ -101,7 +101,7 @@ namespace Tests
             var weapon = Fighter("Player_1").GetWeapon();
             Assert.Null(weapon.GetWeaponSkill());
             var messages = new Messages();
-            game.Drag(new Vector2(-35f, 3f), new Vector2(-35.6f, 2.4f));
+            Throw(game, Short);
             var arrow = Fighter("Player_1").CurrentWeaponProjectile.GetComponent<Rigidbody2D>();
             Until(game, () => messages.First<WeaponCompleteMessage>() != null, 5f);
             messages.StopListening();

@@ -12,10 +12,11 @@ namespace Tests
 {
     public class VsComputerTests
     {
-        // Throws from the left spawn at 45°: 63 % power reaches the head of a fighter 35 units away, 25 % falls short.
-        internal static readonly (Vector2, Vector2) HeadShot = (new Vector2(-35f, 3f), new Vector2(-35.89f, 2.11f));
-        internal static readonly (Vector2, Vector2) LegShot = (new Vector2(-35f, 3f), new Vector2(-35.85f, 2.15f));
-        private static readonly (Vector2, Vector2) Miss = (new Vector2(-35f, 3f), new Vector2(-34.5f, 3f));
+        // Throws to the right at 45° (a drag pulls back): at 63 % power the arrow reaches the head of a fighter 35 units
+        // away, at 60 % the legs, at 42 % it lands on the ground between them.
+        internal static readonly (Vector2 from, Vector2 to) HeadShot = (new Vector2(-35f, 3f), new Vector2(-35.89f, 2.11f));
+        internal static readonly (Vector2 from, Vector2 to) LegShot = (new Vector2(-35f, 3f), new Vector2(-35.85f, 2.15f));
+        internal static readonly (Vector2 from, Vector2 to) Short = (new Vector2(-35f, 3f), new Vector2(-35.6f, 2.4f));
 
         // A returning player taps VS Computer and selects the first hero; returns at the player's first turn.
         // Before the tutorial's lessons are done the computer never hits and a lesson panel opens first.
@@ -55,7 +56,7 @@ namespace Tests
             }
         }
 
-        private static void Throw(Game game, (Vector2 from, Vector2 to) shot)
+        internal static void Throw(Game game, (Vector2 from, Vector2 to) shot)
         {
             game.Drag(shot.from, shot.to);
         }
@@ -67,7 +68,7 @@ namespace Tests
         {
             var game = StartMatch(1);
             var enemy = Fighter("Player_2");
-            Assert.Contains("aim: 45° 60%", game.Drag(LegShot.Item1, LegShot.Item2));
+            Assert.Contains("aim: 45° 60%", game.Drag(LegShot.from, LegShot.to));
             Until(game, () => enemy.HealthComponent.CurrentCharacterHealth < 100f);
             Assert.Equal(0.875f, Bar("PlayerTwo"));
 
@@ -103,7 +104,7 @@ namespace Tests
             bool Died() => game.Describe().Contains("[DiedPanel]");
             do
             {
-                Throw(game, Miss);
+                Throw(game, Short);
                 PlayerTurn(game, Died);
             }
             while (!Died());
@@ -115,7 +116,7 @@ namespace Tests
             PlayerTurn(game);
             do
             {
-                Throw(game, Miss);
+                Throw(game, Short);
                 PlayerTurn(game, Died);
             }
             while (!Died());
