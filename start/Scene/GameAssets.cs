@@ -150,7 +150,7 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
-                    // The first hero is owned from the start (the roulette sets its Select button before the saved state loads).
+                    // The asset as saved in the editor: the one hero every player has is owned before any load.
                     IsBuyed = c.id == "character_catnip",
                 });
             }
