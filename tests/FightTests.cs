@@ -12,7 +12,8 @@ using static Tests.VsComputerTests;
 
 namespace Tests
 {
-    // The fighters and weapons of a match against the computer (Catnip's bow, which has no skill), as the program spawns them.
+    // The fighters and weapons of a match against the computer (Catnip with a bow), as the program spawns them. That a
+    // skill-less weapon completes once its projectile lies is WeaponTests.ASkillLessKnifeCompletesOnceItLiesInTheGround.
     public class FightTests
     {
         private class Messages : IMessageListener
@@ -84,7 +85,7 @@ namespace Tests
 
             var hits = messages.Received.OfType<BodyPartHitMessage>().ToList();
             Assert.Equal(new[] { BodyPartType.Leg, BodyPartType.Head }, hits.Select(h => h.BodyPartController.HandlerBodyType));
-            Assert.Equal(new[] { 25f * 0.5f, 25f * 2f }, hits.Select(h => h.ProjectileController.Damage * h.BodyPartController.GetMultiplier()));
+            Assert.Equal(hits.Select(h => h.ProjectileController.Damage * h.BodyPartController.GetMultiplier()), damage);
             Assert.Equal(new[] { 12.5f, 50f }, damage);
 
             PlayerTurn(game);
@@ -92,24 +93,6 @@ namespace Tests
             Until(game, () => enemy.HealthComponent.CurrentCharacterHealth == 0f);
             PlayerTurn(game);
             Assert.Equal(CharacterModule.AnimationState.Fatality, enemy.GetComponent<CharacterAnimation>().CurrentState);
-        }
-
-        [Fact]
-        public void ASkilllessWeaponsShotEndsInWeaponCompleteOnceItLies()
-        {
-            var game = StartMatch(1);
-            var weapon = Fighter("Player_1").GetWeapon();
-            Assert.Null(weapon.GetWeaponSkill());
-            var messages = new Messages();
-            Throw(game, Short);
-            var arrow = Fighter("Player_1").CurrentWeaponProjectile.GetComponent<Rigidbody2D>();
-            Until(game, () => messages.First<WeaponCompleteMessage>() != null, 5f);
-            messages.StopListening();
-
-            var landed = messages.Received.IndexOf(messages.First<GroundHitMessage>());
-            Assert.InRange(landed, 0, messages.Received.IndexOf(messages.First<WeaponCompleteMessage>()) - 1);
-            Assert.Same(weapon, messages.First<WeaponCompleteMessage>().Weapon);
-            Assert.True(arrow.velocity.magnitude < 0.1f);
         }
     }
 }
