@@ -159,12 +159,16 @@ namespace GameHost
         {
             var text = new StringBuilder();
             var menu = MenuController.Instance;
-            var panels = menu == null ? new List<CanvasGroup>() : menu.CanvasGroupList.Where(p => p != null && IsShown(p.gameObject)).ToList();
+            var panels = menu == null ? new List<Transform>() : menu.transform.Cast<Transform>().Where(p => IsShown(p.gameObject)).ToList();
             foreach (var panel in panels)
             {
-                var buttons = panel.GetComponentsInChildren<Button>().Where(b => Owner(b.transform, panels) == panel && IsShown(b.gameObject)).ToList();
-                var texts = panel.GetComponentsInChildren<TextMeshProUGUI>().Where(t => Owner(t.transform, panels) == panel && IsShown(t.gameObject)
+                var buttons = panel.GetComponentsInChildren<Button>().Where(b => IsShown(b.gameObject)).ToList();
+                var texts = panel.GetComponentsInChildren<TextMeshProUGUI>().Where(t => IsShown(t.gameObject)
                     && !string.IsNullOrWhiteSpace(t.text) && t.GetComponentInParent<Button>() == null).ToList();
+                if (buttons.Count == 0 && texts.Count == 0)
+                {
+                    continue;
+                }
                 text.AppendLine($"[{panel.name}]");
                 if (buttons.Count > 0)
                 {
@@ -175,6 +179,15 @@ namespace GameHost
                     text.AppendLine("  texts: " + string.Join(" | ", texts.Select(t => t.text.Replace("\n", " ").Trim())));
                 }
             }
+            var logWindow = UnityEngine.Object.FindObjectOfType<RuntimeLogWindow>();
+            if (logWindow != null && logWindow.IsShown)
+            {
+                text.AppendLine("[LogWindow]");
+                foreach (var line in logWindow.Lines.Skip(Math.Max(0, logWindow.Lines.Count - 5)))
+                {
+                    text.AppendLine("  " + line);
+                }
+            }
             if (CurrencyManager.Instance != null)
             {
                 text.AppendLine($"coins: {CurrencyManager.Instance.CurrentCurrency}");
@@ -183,11 +196,17 @@ namespace GameHost
             {
                 text.AppendLine("fighter " + DescribeCharacter(character));
             }
-            foreach (var projectile in UnityEngine.Object.FindObjectsOfType<ProjectileController>())
+            foreach (var projectile in UnityEngine.Object.FindObjectsOfType<ProjectileController>().Where(InFlight))
             {
                 text.AppendLine($"projectile {projectile.name} at {Format(projectile.transform.position)}");
             }
             return text.ToString().TrimEnd();
+        }
+
+        private static bool InFlight(ProjectileController projectile)
+        {
+            var body = projectile.GetComponent<Rigidbody2D>();
+            return body != null && body.simulated && body.velocity.magnitude > 0.1f;
         }
 
         private static string DescribeCharacter(Character character)
@@ -212,19 +231,6 @@ namespace GameHost
         private static string Format(Vector3 position)
         {
             return string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0})", position.x, position.y);
-        }
-
-        private static CanvasGroup Owner(Transform transform, List<CanvasGroup> panels)
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var group = t.GetComponent<CanvasGroup>();
-                if (group != null && panels.Contains(group))
-                {
-                    return group;
-                }
-            }
-            return null;
         }
 
         // Shown: active and not faded out by a CanvasGroup above it.
