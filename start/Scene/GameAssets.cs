@@ -150,6 +150,8 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
+                    // The default hero ships owned: the roulette sets its Select button in Start, before the saves load.
+                    IsBuyed = c.id == "character_catnip",
                 });
             }
 
