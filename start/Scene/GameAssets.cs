@@ -150,7 +150,7 @@ namespace GameHost
                     CanBuyForGameCurrency = c.coins,
                     CanBuyForRealCurrency = c.real,
                     GameCurrencyPrice = c.price,
-                    // The default hero ships owned: the roulette sets its Select button in Start, before the saves load.
+                    // The asset as saved in the editor: the one hero every player has is owned before any load.
                     IsBuyed = c.id == "character_catnip",
                 });
             }

@@ -169,6 +169,15 @@ namespace Scripts.UI.Menu
                 // exists at Start, map colour changes are never followed.
                 EnvironmentController.Instance.OnMapChanged += (settings) => { SetTextColors(settings.TextsColor); };
             }
+
+            // The store's version is read once at start; a newer one than the application's offers the update.
+            FindObjectOfType<VersionCheckManager>()?.Checking(storeVersion =>
+            {
+                if (new System.Version(storeVersion) > new System.Version(Application.version))
+                {
+                    ShowUpdateVersionPopup(storeVersion, Application.version);
+                }
+            }, null);
         }
 
         /// <summary>
@@ -1212,6 +1221,9 @@ namespace Scripts.UI.Menu
             CanvasGroup tournamentReward = FindCanvas(CanvasGroupList, "TournamentEndPanel");
             if (tournamentReward != null)
             {
+                // Shown first: a hide switched the panel off, and the button labels are found only
+                // while it is active.
+                ShowMenu(tournamentReward);
                 tournamentReward.GetComponent<ChestPanelHelper>().SetRibbonText(message);
                 tournamentReward.GetComponent<ChestPanelHelper>().SetTotalScore(score);
                 tournamentReward.GetComponent<ChestPanelHelper>().RefreshButtons();
@@ -1234,7 +1246,6 @@ namespace Scripts.UI.Menu
                 }
 
                 HideMenu("PauseButton");
-                ShowMenu(tournamentReward);
             }
             else
             {
