@@ -4,8 +4,10 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Assets.Scripts.WeaponModule;
+using BirdsModule;
 using CharacterModule;
 using CharacterModule.Interfaces;
+using FruitsModule;
 using Scripts.UI.InGame;
 using Scripts.UI.Menu;
 using TMPro;
@@ -165,7 +167,8 @@ namespace GameHost
                 var buttons = panel.GetComponentsInChildren<Button>().Where(b => IsShown(b.gameObject)).ToList();
                 var texts = panel.GetComponentsInChildren<TextMeshProUGUI>().Where(t => IsShown(t.gameObject)
                     && !string.IsNullOrWhiteSpace(t.text) && t.GetComponentInParent<Button>() == null).ToList();
-                if (buttons.Count == 0 && texts.Count == 0)
+                var toggles = panel.GetComponentsInChildren<Toggle>().Where(t => IsShown(t.gameObject)).ToList();
+                if (buttons.Count == 0 && texts.Count == 0 && toggles.Count == 0)
                 {
                     continue;
                 }
@@ -177,6 +180,10 @@ namespace GameHost
                 if (texts.Count > 0)
                 {
                     text.AppendLine("  texts: " + string.Join(" | ", texts.Select(t => t.text.Replace("\n", " ").Trim())));
+                }
+                if (toggles.Count > 0)
+                {
+                    text.AppendLine("  toggles: " + string.Join(", ", toggles.Select(t => t.name + (t.isOn ? " on" : " off"))));
                 }
             }
             var logWindow = UnityEngine.Object.FindObjectOfType<RuntimeLogWindow>();
@@ -195,6 +202,14 @@ namespace GameHost
             foreach (var character in UnityEngine.Object.FindObjectsOfType<Character>())
             {
                 text.AppendLine("fighter " + DescribeCharacter(character));
+            }
+            foreach (var fruit in UnityEngine.Object.FindObjectsOfType<FruitController>())
+            {
+                text.AppendLine($"fruit {fruit.name} at {Format(fruit.transform.position)}");
+            }
+            foreach (var bird in UnityEngine.Object.FindObjectsOfType<BirdController>())
+            {
+                text.AppendLine($"bird {bird.BirdType} at {Format(bird.transform.position)}");
             }
             foreach (var projectile in UnityEngine.Object.FindObjectsOfType<ProjectileController>().Where(InFlight))
             {
