@@ -1,10 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -18,10 +14,7 @@ namespace Tests
         public void AThrowInOnlinePvPIsSeenInTheOtherGameAndTheTurnCrossesOver()
         {
             var folder = Sandbox.NewPrefsFolder();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString(CultureInfo.InvariantCulture);
-            listener.Stop();
+            var port = Device.FreePort();
             using var server = new Device("PhotonServer.dll", port, Path.Combine(folder, "server"));
             using var alice = new Device("Start.dll", port, Path.Combine(folder, "alice"));
             using var bob = new Device("Start.dll", port, Path.Combine(folder, "bob"));
@@ -80,61 +73,6 @@ namespace Tests
                 }
             }
             return false;
-        }
-
-        // A program of the build output run as its own process, as on its own device; `help` marks the end of an answer.
-        private sealed class Device : IDisposable
-        {
-            private readonly Process _process;
-            private readonly StringBuilder _log = new StringBuilder();
-
-            public Device(string program, string port, string folder)
-            {
-                Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, "playerprefs.json"), "{\"PVE_BATTLES_COUNT\": 2}");
-                var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, program))
-                {
-                    RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
-                };
-                start.Environment["GAME_PREFS_DIR"] = folder;
-                start.Environment["GAME_CLOUD_DIR"] = Path.Combine(folder, "cloud");
-                start.Environment["GAME_PLAYER_ID"] = Path.GetFileName(folder);
-                start.Environment["GAME_PHOTON_PORT"] = port;
-                _process = Process.Start(start);
-                _process.ErrorDataReceived += (sender, e) => { lock (_log) _log.AppendLine(e.Data); };
-                _process.BeginErrorReadLine();
-                if (program == "PhotonServer.dll")
-                {
-                    Assert.StartsWith("Photon relay listening", _process.StandardOutput.ReadLine());
-                }
-            }
-
-            public string Log
-            {
-                get { lock (_log) return _log.ToString(); }
-            }
-
-            public string Do(string command)
-            {
-                _process.StandardInput.WriteLine(command);
-                _process.StandardInput.WriteLine("help");
-                var answer = new StringBuilder();
-                string line;
-                while ((line = _process.StandardOutput.ReadLine()) != null && !line.StartsWith("commands:"))
-                {
-                    answer.AppendLine(line);
-                }
-                return answer.ToString();
-            }
-
-            public void Dispose()
-            {
-                if (!_process.HasExited)
-                {
-                    _process.Kill(true);
-                }
-                _process.Dispose();
-            }
         }
     }
 }

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Threading;
+using Assets.Scripts;
+using GameHost;
+using GameManagment;
+using GameManagment.GameModeModule.Enums;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // Online PvP with the relay server running but no second player: the search falls back to a bot, or is cancelled.
+    public class PseudoPvPTests : IDisposable
+    {
+        private readonly Device _server;
+        private readonly Game _game;
+
+        // A returning player, signed in to a relay server of the test's own, taps Online PvP and selects a hero.
+        public PseudoPvPTests()
+        {
+            var folder = Sandbox.NewPrefsFolder();
+            var port = Device.FreePort();
+            _server = new Device("PhotonServer.dll", port, Path.Combine(folder, "server"));
+            Environment.SetEnvironmentVariable("GAME_PHOTON_PORT", port);
+            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            UnityEngine.Random.InitState(1);
+            _game = Game.Start();
+            for (var i = 0; i < 500 && !PhotonNetworkManager.Instance.LoggedIn; i++)
+            {
+                Thread.Sleep(10);
+                _game.Wait(0.02f);
+            }
+            foreach (var command in new[] { "tap Play", "tap OnlinePvP", "tap Select" })
+            {
+                _game.Execute(command);
+            }
+            Assert.Contains("Estimated waiting time", _game.Describe());
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_PHOTON_PORT", null);
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void WhenTheWaitRunsOutAPseudoPvPMatchStartsAgainstANamedBot()
+        {
+            _game.Wait(4.9f);
+            Assert.Null(GameManager.Instance.CurrentGameMode);
+            VsComputerTests.Until(_game, () => GameManager.Instance.CurrentGameMode != null, 11f);
+
+            var mode = GameManager.Instance.CurrentGameMode;
+            Assert.Equal(GameModeType.PseudoPvP, mode.GameModeType);
+            Assert.Matches(@"^Player\d+$", mode.SecondSelectedCharacterData.Name);
+            var screen = _game.Describe();
+            Assert.Contains(mode.SecondSelectedCharacterData.Name, screen);
+            Assert.DoesNotContain("FindingPlayersPanel", screen);
+        }
+
+        [Fact]
+        public void CancellingTheSearchReturnsToTheMainMenuAndNoMatchStartsLater()
+        {
+            _game.Execute("tap Cancel");
+            _game.Wait(16f);
+
+            var screen = _game.Describe();
+            Assert.Contains("[MainMenu]", screen);
+            Assert.DoesNotContain("FindingPlayersPanel", screen);
+            Assert.Null(GameManager.Instance.CurrentGameMode);
+        }
+    }
+}
