@@ -13,8 +13,7 @@ namespace Tests
         // A returning player picks the first hero for apple shooting and waits for the first throw.
         private static Game StartRound(int savedBest = 0)
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             if (savedBest > 0)
             {
                 PlayerPrefs.SetInt("APPLESHOOTING_BEST", savedBest);

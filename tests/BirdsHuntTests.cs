@@ -44,8 +44,7 @@ namespace Tests
 
         private static Game StartHunt(Hits hits = null)
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             UnityEngine.Random.InitState(1);
             var game = Game.Start();
             hits?.Listen();

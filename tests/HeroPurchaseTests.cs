@@ -12,8 +12,7 @@ namespace Tests
         // A returning player (the tutorial is behind) with this many coins, at the VS computer hero roulette.
         private static Game AtRoulette(int coins = 1000)
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             PlayerPrefs.SetInt("USER_CURRENCY", coins);
             var game = Game.Start();
             game.Execute("tap Play");

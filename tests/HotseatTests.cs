@@ -11,8 +11,7 @@ namespace Tests
         [Fact]
         public void TwoPlayersTakeTurnsUntilTheFatalityThenTheMainMenuComesBackWithTheCountersUnchanged()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             Random.InitState(1);
             var game = Game.Start();
             foreach (var command in new[] { "tap Play", "tap Hotseat", "tap Select", "tap Select" })

@@ -27,8 +27,7 @@ namespace Tests
         [Fact]
         public void LeavingTheHeroRouletteGoesThroughTheSplashAndKeepsTheRouletteActive()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             var game = Game.Start();
             game.Execute("tap Play");
             game.Execute("tap VsComputer");

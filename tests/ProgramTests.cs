@@ -9,8 +9,7 @@ namespace Tests
         [Fact]
         public void AReturningPlayerReachesTheMainMenuAndEachModeOpensTheHeroRoulette()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             var game = Game.Start();
             Assert.Contains("Loading...", game.StartupScreen);
             Assert.Contains("[GameMenu]", game.Describe());

@@ -52,8 +52,7 @@ namespace Tests
         [Fact]
         public void TheDailyHeroIsGrantedAfterAMatchHasStarted()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             SaveDailyDay(29, DateTime.Today);
             var game = Game.Start();
             game.Execute("tap Play");
@@ -71,8 +70,7 @@ namespace Tests
         [Fact]
         public void TheFreeChestPaysSlotZeroAndCountsDownFourHoursAcrossARestart()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             UnityEngine.Random.InitState(3);
             var game = Game.Start();
             game.Execute("tap Play");
@@ -97,8 +95,7 @@ namespace Tests
         [Fact]
         public void AnAchievementPaysItsCoinsOnlyWhenItReachesAStage()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             var game = Game.Start();
             game.Execute("tap Play");
 

@@ -14,8 +14,16 @@ namespace Tests
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(folder, "prefs"));
             Environment.SetEnvironmentVariable("GAME_CLOUD_DIR", Path.Combine(folder, "cloud"));
+            Environment.SetEnvironmentVariable("GAME_PHOTON_PORT", null);
             EngineHost.Clear();
             return folder;
+        }
+
+        // A device whose player is past the tutorial's two games: Play leads to the main menu.
+        public static void NewReturningPlayer()
+        {
+            NewPrefsFolder();
+            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
         }
 
         // The program as a user starts it, on a fresh device, with the random numbers seeded.

@@ -13,8 +13,7 @@ namespace Tests
         [Fact]
         public void AnEasyRunSavedAfterTwoWinsContinuesAfterARestartAndItsClaimGrantsTheAchievementAndDeletesTheRun()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             Random.InitState(1);
             var game = Game.Start();
             game.Execute("tap Play");

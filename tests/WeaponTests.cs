@@ -28,8 +28,7 @@ namespace Tests
         [Fact]
         public void ACardThrownInAMatchFansOutOnADragAndTheTurnPasses()
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             PlayerPrefs.SetInt("TUTORIAL_LESSON", 2);
             PlayerPrefs.SetString("DATA_VERSION", "1");
             PlayerPrefs.SetString("PLAYERS_CHARACTERS_DATA", "{\"PlayerData\":[{\"Id\":\"character_cardshark\",\"State\":1}]}");
@@ -151,8 +150,7 @@ namespace Tests
         // The program's scene with the data's first hero at x -10 holding the weapon, and targets of the same hero.
         private void Arm(string weaponId, params float[] targetsX)
         {
-            Sandbox.NewPrefsFolder();
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            Sandbox.NewReturningPlayer();
             _game = Game.Start();
             var prefab = GameDataBase.Instance.Data.Characters[0].Prefab;
             Character Spawn(float x) => Object.Instantiate(prefab, new Vector3(x, 1.6f, 0f), Quaternion.identity).GetComponent<Character>();
