@@ -113,11 +113,9 @@ namespace GameHost
         private static HitCounter BuildAppleShootingItems(Transform canvas)
         {
             var panel = Make.Panel("AppleShootingItems", canvas).transform;
-            var counter = Make.Object("ApplesCounter", panel);
-            Make.Add<RectTransform>(counter);
+            var counter = Make.Rect("ApplesCounter", panel).gameObject;
             var hits = Make.Add<HitCounter>(counter, ("_counterText", Make.Text("Text", counter.transform, "0")));
-            var signs = Make.Object("MissedSigns", panel);
-            Make.Add<RectTransform>(signs);
+            var signs = Make.Rect("MissedSigns", panel).gameObject;
             var toggles = new List<Toggle>();
             for (int i = 1; i <= 3; i++)
             {
@@ -130,11 +128,9 @@ namespace GameHost
         private static HitCounter BuildBirdsHuntItems(Transform canvas)
         {
             var panel = Make.Panel("BirdsHuntItems", canvas).transform;
-            var counter = Make.Object("BirdsCounter", panel);
-            Make.Add<RectTransform>(counter);
+            var counter = Make.Rect("BirdsCounter", panel).gameObject;
             var hits = Make.Add<HitCounter>(counter, ("_counterText", Make.Text("Text", counter.transform, "0")));
-            var timer = Make.Object("Timer", panel);
-            Make.Add<RectTransform>(timer);
+            var timer = Make.Rect("Timer", panel).gameObject;
             Make.Add<UITimer>(timer,
                 ("_textComponent", Make.Text("Text", timer.transform, "00:00")),
                 ("_scale", 1.3f),

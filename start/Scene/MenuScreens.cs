@@ -68,7 +68,7 @@ namespace GameHost
         {
             var panel = Make.Panel("LoadingScreen", canvas);
             Make.Text("Text", panel.transform, "Loading...");
-            Make.Add<Slider>(MenuParts.Rect("LoadingSlider", panel.transform));
+            Make.Add<Slider>(Make.Rect("LoadingSlider", panel.transform));
             return panel;
         }
 
@@ -76,12 +76,12 @@ namespace GameHost
         private static GameMenuHelper BuildGameMenu(Transform canvas)
         {
             var panel = Make.Panel("GameMenu", canvas, true).transform;
-            var loader = MenuParts.Rect("Loader", panel);
+            var loader = Make.Rect("Loader", panel);
             Make.Text("Text", loader, "Loading...");
-            var buttons = Make.Add<CanvasGroup>(MenuParts.Rect("Buttons", panel));
+            var buttons = Make.Add<CanvasGroup>(Make.Rect("Buttons", panel));
             return Make.Add<GameMenuHelper>(panel,
-                ("_playButton", MenuParts.Button("Play", buttons.transform, "Play")),
-                ("_optionsButton", MenuParts.Button("Options", buttons.transform, "Options")),
+                ("_playButton", Make.Button("Play", buttons.transform, "Play")),
+                ("_optionsButton", Make.Button("Options", buttons.transform, "Options")),
                 ("_buttonsGroup", buttons),
                 ("Loader", loader.gameObject));
         }
@@ -90,15 +90,15 @@ namespace GameHost
         private static Transform BuildMainMenu(Transform canvas, MenuController menu)
         {
             var panel = Make.Panel("MainMenu", canvas).transform;
-            MenuParts.Button("VsComputer", panel, "VS Computer", menu.SelectVSComputerMode);
-            MenuParts.Button("Hotseat", panel, "Hotseat", menu.SelectHotseatGameMode);
-            MenuParts.Button("BirdsHunt", panel, "Birds hunt", menu.SelectBirdsHuntGameMode);
-            MenuParts.Button("AppleShooting", panel, "Apple shooting", menu.SelectAppleShootingGameMode);
-            MenuParts.Button("OnlinePvP", panel, "Online PvP", menu.SelectPvPMode);
-            MenuParts.Button("Tournament", panel, "Tournament", menu.SelectTournamenGameMode);
-            MenuParts.Button("Achievements", panel, "Achievements", menu.ShowAchievements);
-            MenuParts.Button("Options", panel, "Options", menu.ShowMenuOptions);
-            MenuParts.Button("BackToStart", panel, "Start screen", () =>
+            Make.Button("VsComputer", panel, "VS Computer", menu.SelectVSComputerMode);
+            Make.Button("Hotseat", panel, "Hotseat", menu.SelectHotseatGameMode);
+            Make.Button("BirdsHunt", panel, "Birds hunt", menu.SelectBirdsHuntGameMode);
+            Make.Button("AppleShooting", panel, "Apple shooting", menu.SelectAppleShootingGameMode);
+            Make.Button("OnlinePvP", panel, "Online PvP", menu.SelectPvPMode);
+            Make.Button("Tournament", panel, "Tournament", menu.SelectTournamenGameMode);
+            Make.Button("Achievements", panel, "Achievements", menu.ShowAchievements);
+            Make.Button("Options", panel, "Options", menu.ShowMenuOptions);
+            Make.Button("BackToStart", panel, "Start screen", () =>
             {
                 menu.ShowGameMenu();
                 menu.HideMenu("MainMenu");
@@ -117,7 +117,7 @@ namespace GameHost
         private static void BuildPauseButton(Transform canvas, MenuController menu)
         {
             var panel = Make.Panel("PauseButton", canvas);
-            MenuParts.Button("Pause", panel.transform, "II", menu.ShowInGameOptions);
+            Make.Button("Pause", panel.transform, "II", menu.ShowInGameOptions);
         }
 
         private static Button ButtonIn(Transform panel, string name)

@@ -19,14 +19,14 @@ namespace GameHost
         {
             var panel = Make.Panel("\u0421haracterRoulette", canvas).transform;
 
-            var roulette = MenuParts.Rect("Roulette", panel);
+            var roulette = Make.Rect("Roulette", panel);
             roulette.sizeDelta = new Vector2(RouletteWidth, 400f);
-            var content = MenuParts.Rect("Content", roulette);
+            var content = Make.Rect("Content", roulette);
             content.anchoredPosition = new Vector2(FirstHeroX, 0f);
             Make.Add<HorizontalLayoutGroup>(content);
             Make.Add<ScrollRect>(roulette, ("content", content), ("horizontal", true), ("vertical", false));
 
-            var info = MenuParts.Rect("CharacterInfo", panel);
+            var info = Make.Rect("CharacterInfo", panel);
             Make.Text("CharacterName", info);
 
             var selector = Make.Add<HeroSelector>(panel,
@@ -47,16 +47,16 @@ namespace GameHost
             // Selection buttons: the code writes their labels and listeners for the hero in the middle.
             Make.Set(selector, "_firstButton", SelectionButton("Select", panel, true));
             Make.Set(selector, "_secondButton", SelectionButton("Buy", panel, false));
-            Make.Set(selector, "_moveToPrevButton", MenuParts.Button("Prev", panel, "<", selector.MoveToPrevCharacter).gameObject);
-            Make.Set(selector, "_moveToNextButton", MenuParts.Button("Next", panel, ">", selector.MoveToNextCharacter).gameObject);
-            MenuParts.Button("Back", panel, "Back", () => menu.HideСharacterRoulette(false));
+            Make.Set(selector, "_moveToPrevButton", Make.Button("Prev", panel, "<", selector.MoveToPrevCharacter).gameObject);
+            Make.Set(selector, "_moveToNextButton", Make.Button("Next", panel, ">", selector.MoveToNextCharacter).gameObject);
+            Make.Button("Back", panel, "Back", () => menu.HideСharacterRoulette(false));
             return selector;
         }
 
         // The label is the button's only text; the first button also has a coin icon beside it.
         private static RectTransform SelectionButton(string name, Transform panel, bool withCoin)
         {
-            var button = MenuParts.Button(name, panel);
+            var button = Make.Button(name, panel);
             if (withCoin)
             {
                 Make.Image("Coin", button.transform, "Coin").enabled = false;
@@ -69,8 +69,8 @@ namespace GameHost
         public static void BuildPurchaseMenu(Transform canvas)
         {
             var panel = Make.Panel("PurchaseMenu", canvas).transform;
-            var confirm = MenuParts.Button("Confirm", panel, "Buy");
-            var loader = MenuParts.Rect("Loader", panel);
+            var confirm = Make.Button("Confirm", panel, "Buy");
+            var loader = Make.Rect("Loader", panel);
             Make.Text("Text", loader, "Please wait...");
             loader.gameObject.SetActive(false);
             Make.Add<PurchaseHelper>(panel,
@@ -78,7 +78,7 @@ namespace GameHost
                 ("_name", Make.Text("Name", panel)),
                 ("_purchaseText", Make.Text("PurchaseText", panel)),
                 ("_confirmButton", confirm),
-                ("_closeButton", MenuParts.Button("Close", panel, "Close")),
+                ("_closeButton", Make.Button("Close", panel, "Close")),
                 ("_loader", loader.gameObject));
 
             var waiting = Make.Panel("PurchaseLoader", canvas);

@@ -38,8 +38,8 @@ namespace GameHost
             var panel = Make.Panel("OptionsMenu", canvas).transform;
             Make.Text("Title", panel, "Options");
 
-            var social = MenuParts.Rect("SocialItems", panel);
-            var facebook = MenuParts.Button("Facebook", social, "Connect to Facebook");
+            var social = Make.Rect("SocialItems", panel);
+            var facebook = Make.Button("Facebook", social, "Connect to Facebook");
             Make.Add<SocialNetworks>(social,
                 ("_fbButton", facebook),
                 ("_connectImage", Make.Sprite("FacebookConnect")),
@@ -47,11 +47,11 @@ namespace GameHost
                 ("_fbLabel", facebook.GetComponentInChildren<TextMeshProUGUI>()));
 
             Make.Add<OptionsHelper>(panel,
-                ("_continueButton", MenuParts.Button("LeaveBattle", panel, "Leave battle").GetComponent<RectTransform>()),
-                ("_closeButton", MenuParts.Button("Close", panel, "Close").GetComponent<RectTransform>()),
-                ("_exitButton", MenuParts.Button("Exit", panel, "X").GetComponent<RectTransform>()),
+                ("_continueButton", Make.Button("LeaveBattle", panel, "Leave battle").GetComponent<RectTransform>()),
+                ("_closeButton", Make.Button("Close", panel, "Close").GetComponent<RectTransform>()),
+                ("_exitButton", Make.Button("Exit", panel, "X").GetComponent<RectTransform>()),
                 ("_socialItemsRoot", social),
-                ("_resotrePurchasesButton", MenuParts.Button("RestorePurchases", panel, "Restore purchases").GetComponent<RectTransform>()),
+                ("_resotrePurchasesButton", Make.Button("RestorePurchases", panel, "Restore purchases").GetComponent<RectTransform>()),
                 ("_versionText", Make.Text("VersionText", panel)));
 
             var corners = new[] { RectType.LeftUpper, RectType.RightUpper, RectType.LeftBottom, RectType.RightBottom };
@@ -60,7 +60,7 @@ namespace GameHost
             {
                 containers[i] = new CheatSecretContainer
                 {
-                    ContainerButton = MenuParts.Button("Corner" + corners[i], panel),
+                    ContainerButton = Make.Button("Corner" + corners[i], panel),
                     RectType = corners[i],
                 };
             }
@@ -70,15 +70,15 @@ namespace GameHost
         private static FacebookPopupPresenter BuildFacebookPopup(Transform canvas)
         {
             var panel = Make.Panel("FacebookPopup", canvas).transform;
-            var connected = MenuParts.Rect("ConnectedPopup", panel);
+            var connected = Make.Rect("ConnectedPopup", panel);
             Make.Text("Text", connected, "Connected to Facebook");
-            var disconnected = MenuParts.Rect("DisconnectedPopup", panel);
+            var disconnected = Make.Rect("DisconnectedPopup", panel);
             Make.Text("Text", disconnected, "Disconnected from Facebook");
             return Make.Add<FacebookPopupPresenter>(panel,
                 ("_connectedPopup", connected.gameObject),
                 ("_disconnectedPopup", disconnected.gameObject),
-                ("_connectedConfirmButton", MenuParts.Button("ConnectedOK", connected, "OK")),
-                ("_disconnectedConfirmButton", MenuParts.Button("DisconnectedOK", disconnected, "OK")));
+                ("_connectedConfirmButton", Make.Button("ConnectedOK", connected, "OK")),
+                ("_disconnectedConfirmButton", Make.Button("DisconnectedOK", disconnected, "OK")));
         }
 
         // Opened when the store page holds a newer version; the store link stays on this machine.
@@ -87,8 +87,8 @@ namespace GameHost
             var panel = Make.Panel("UpdateVersionPopup", canvas).transform;
             return Make.Add<UpdateVersionPopup>(panel,
                 ("_textConponent", Make.Text("Message", panel)),
-                ("_skipButton", MenuParts.Button("Skip", panel, "Skip")),
-                ("_storeButton", MenuParts.Button("Update", panel, "Update")),
+                ("_skipButton", Make.Button("Skip", panel, "Skip")),
+                ("_storeButton", Make.Button("Update", panel, "Update")),
                 ("_iosStorePath", "http://127.0.0.1/store"),
                 ("_androidStorePath", "http://127.0.0.1/store"),
                 ("_messageText", "New version {0} is available (yours: {1})"));
@@ -99,8 +99,8 @@ namespace GameHost
             var panel = Make.Panel("LeaveBattlePopup", canvas).transform;
             Make.Text("Text", panel, "Leave the battle?");
             Make.Add<PvpLeaveBattlePopup>(panel,
-                ("_leaveButton", MenuParts.Button("Leave", panel, "Leave")),
-                ("_stayInGameButton", MenuParts.Button("Stay", panel, "Stay")));
+                ("_leaveButton", Make.Button("Leave", panel, "Leave")),
+                ("_stayInGameButton", Make.Button("Stay", panel, "Stay")));
         }
 
         // A message with OK. The chest picture behind it is shown with every message.
@@ -110,7 +110,7 @@ namespace GameHost
             var chest = Make.Image("ChestSpriteMask", panel, "ChestMask");
             chest.gameObject.SetActive(false);
             return Make.Add<PopupMessage>(panel,
-                ("_okButton", MenuParts.Button("OK", panel, "OK")),
+                ("_okButton", Make.Button("OK", panel, "OK")),
                 ("ChestSpriteMask", chest.gameObject),
                 ("_messageTMUGUI", Make.Text("Message", panel)));
         }
@@ -120,7 +120,7 @@ namespace GameHost
         {
             var panel = Make.Panel("FindingPlayersPanel", canvas).transform;
             Make.Text("Title", panel, "Looking for an opponent...");
-            MenuParts.Button("Cancel", panel, "Cancel", () => GameManager.Instance.StopLookingForOpponent(false));
+            Make.Button("Cancel", panel, "Cancel", () => GameManager.Instance.StopLookingForOpponent(false));
             return Make.Add<FindingPlayersPanel>(panel,
                 ("_formattedText", "Estimated waiting time: {0} sec."),
                 ("_timerTextComponent", Make.Text("Timer", panel)));

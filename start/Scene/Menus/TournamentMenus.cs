@@ -25,18 +25,18 @@ namespace GameHost
         {
             var panel = Make.Panel("Tournament", canvas).transform;
             Make.Text("Title", panel, "Tournament");
-            var easy = MenuParts.Rect("EasyTier", panel);
-            MenuParts.Button("Easy", easy, "Easy");
+            var easy = Make.Rect("EasyTier", panel);
+            Make.Button("Easy", easy, "Easy");
             BuildTier("MediumTier", "Medium", panel);
             BuildTier("HardTier", "Hard", panel);
-            MenuParts.Button("Back", panel, "Back", menu.HideTournamentPanel);
+            Make.Button("Back", panel, "Back", menu.HideTournamentPanel);
             return panel;
         }
 
         private static void BuildTier(string tierName, string buttonName, Transform panel)
         {
-            var tier = MenuParts.Rect(tierName, panel);
-            MenuParts.Button(buttonName, tier, buttonName);
+            var tier = Make.Rect(tierName, panel);
+            Make.Button(buttonName, tier, buttonName);
             Make.Image("LockIcon", tier, "Lock");
             Make.Text("RewardText", tier);
             Make.Text("RewardHeader", tier, "Reward:");
@@ -50,9 +50,9 @@ namespace GameHost
             Make.Image("HeroIcon", panel);
             Make.Text("CharacterNameText", panel);
             Make.Text("RankText", panel);
-            MenuParts.Button("ContinueTournamentButton", panel, "Continue").onClick.AddPersistentListener(menu.HideTournamentPopup);
-            MenuParts.Button("NewTournamentButton", panel, "New tournament").onClick.AddPersistentListener(menu.HideTournamentPopup);
-            MenuParts.Button("Close", panel, "Close", menu.HideTournamentPopup);
+            Make.Button("ContinueTournamentButton", panel, "Continue").onClick.AddPersistentListener(menu.HideTournamentPopup);
+            Make.Button("NewTournamentButton", panel, "New tournament").onClick.AddPersistentListener(menu.HideTournamentPopup);
+            Make.Button("Close", panel, "Close", menu.HideTournamentPopup);
             return panel;
         }
 
@@ -62,7 +62,7 @@ namespace GameHost
             var panel = Make.Panel("TournamentVersusPanel", canvas).transform;
             Make.Add<TournamentVersusPanelHelper>(panel,
                 ("_enemyPrefab", EnemyEntry()),
-                ("_enemyList", MenuParts.Rect("EnemyList", panel)),
+                ("_enemyList", Make.Rect("EnemyList", panel)),
                 ("_moveDownTime", 2f),
                 ("_easeMode", Ease.OutCubic),
                 ("_enemyIterator", 0),
@@ -74,9 +74,9 @@ namespace GameHost
         {
             var entry = Make.Prefab("EnemyEntry");
             Make.Add<RectTransform>(entry);
-            Make.Image("CharacterImage", MenuParts.Rect("CharacterIcon", entry.transform));
-            Make.Text("Text", MenuParts.Rect("Ribbon", entry.transform));
-            Make.Add<Image>(MenuParts.Rect("Cross", entry.transform), ("sprite", Make.Sprite("Cross")));
+            Make.Image("CharacterImage", Make.Rect("CharacterIcon", entry.transform));
+            Make.Text("Text", Make.Rect("Ribbon", entry.transform));
+            Make.Add<Image>(Make.Rect("Cross", entry.transform), ("sprite", Make.Sprite("Cross")));
             return entry;
         }
 

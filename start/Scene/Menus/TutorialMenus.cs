@@ -32,7 +32,7 @@ namespace GameHost
             var lessons = new GameObject[s_Lessons.Length];
             for (int i = 0; i < lessons.Length; i++)
             {
-                var lesson = MenuParts.Rect("Lesson" + i, panel);
+                var lesson = Make.Rect("Lesson" + i, panel);
                 Make.Add<Animation>(lesson, ("clip", new AnimationClip("Lesson" + i, 1f)));
                 Make.Text("Text", lesson, s_Lessons[i]);
                 lessons[i] = lesson.gameObject;
@@ -40,15 +40,15 @@ namespace GameHost
             return Make.Add<TutorialHelper>(panel,
                 ("ShowExitButtonDelay", 3f),
                 ("Lessons", lessons),
-                ("OkButton", MenuParts.Button("TutorialOK", panel, "OK")));
+                ("OkButton", Make.Button("TutorialOK", panel, "OK")));
         }
 
         // Always active, outside the panels: a match finds it and slides the hint in.
         private static void BuildSkillHelp(Transform canvas)
         {
-            var skillHelp = MenuParts.Rect("SkillHelp", canvas);
-            var helpPanel = MenuParts.Rect("HelpPanel", skillHelp);
-            var helpButton = MenuParts.Button("HowToUseSkill", helpPanel, "How to use skill?");
+            var skillHelp = Make.Rect("SkillHelp", canvas);
+            var helpPanel = Make.Rect("HelpPanel", skillHelp);
+            var helpButton = Make.Button("HowToUseSkill", helpPanel, "How to use skill?");
             helpPanel.gameObject.SetActive(false);
             Make.Add<HowToUseSkillButton>(skillHelp,
                 ("TutorialLessonIndex", 1),
