@@ -13,6 +13,7 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> s_GameObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
+        private static readonly List<MonoBehaviour> s_AwaitingStart = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, Object> s_Resources = new Dictionary<string, Object>();
@@ -179,6 +180,7 @@ namespace UnityEngine
             }
             s_GameObjects.Clear();
             s_Behaviours.Clear();
+            s_AwaitingStart.Clear();
             s_Coroutines.Clear();
             s_DestroyQueue.Clear();
             s_Resources.Clear();
@@ -288,6 +290,7 @@ namespace UnityEngine
             if (!behaviour.m_Awoken)
             {
                 behaviour.m_Awoken = true;
+                s_AwaitingStart.Add(behaviour);
                 Call(behaviour, "Awake");
             }
             if (behaviour.IsAlive && behaviour.m_Enabled && behaviour.m_GameObject.activeInHierarchy)
@@ -361,12 +364,18 @@ namespace UnityEngine
             }
         }
 
+        // Start comes once, before the first Update of a script that is awake, active and enabled.
         private static void RunStarts()
         {
-            foreach (var behaviour in s_Behaviours.ToArray())
+            foreach (var behaviour in s_AwaitingStart.ToArray())
             {
-                if (!behaviour.m_Started && behaviour.m_Awoken && behaviour.IsAlive && behaviour.isActiveAndEnabled)
+                if (!behaviour.IsAlive)
                 {
+                    s_AwaitingStart.Remove(behaviour);
+                }
+                else if (behaviour.isActiveAndEnabled)
+                {
+                    s_AwaitingStart.Remove(behaviour);
                     behaviour.m_Started = true;
                     Call(behaviour, "Start");
                 }
