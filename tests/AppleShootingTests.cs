@@ -23,17 +23,8 @@ namespace Tests
             game.Execute("tap Play");
             game.Execute("tap AppleShooting");
             game.Execute("tap Select");
-            WaitFor(game, s => s.Contains("to shoot"));
+            Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
             return game;
-        }
-
-        internal static void WaitFor(Game game, Func<string, bool> seen, float seconds = 30f)
-        {
-            for (float t = 0f; !seen(game.Describe()); t += 0.25f)
-            {
-                Assert.True(t < seconds, game.Describe());
-                game.Wait(0.25f);
-            }
         }
 
         // Three weak throws that land short of the target.
@@ -41,7 +32,7 @@ namespace Tests
         {
             for (int i = 0; i < 3; i++)
             {
-                WaitFor(game, s => s.Contains("to shoot") || s.Contains("[DiedPanel]"));
+                Sandbox.Until(game, () => game.Describe().Contains("to shoot") || game.Describe().Contains("[DiedPanel]"), 30f);
                 game.Execute("drag 0 3 -0.5 3");
             }
         }
@@ -58,14 +49,14 @@ namespace Tests
             var coins = CurrencyManager.Instance.CurrentCurrency;
 
             game.Execute("drag -20 3 -20.65 2.35");
-            WaitFor(game, s => s.Contains("[AppleShootingItems]\n  texts: 1"));
+            Sandbox.Until(game, () => game.Describe().Contains("[AppleShootingItems]\n  texts: 1"), 30f);
             Assert.Equal(coins + 5, CurrencyManager.Instance.CurrentCurrency);
 
             MissThrice(game);
-            WaitFor(game, s => s.Contains("[DiedPanel]"));
+            Sandbox.Until(game, () => game.Describe().Contains("[DiedPanel]"), 30f);
             Assert.Equal(3, MissedSigns());
             game.Execute("tap Decline");
-            WaitFor(game, s => s.Contains("[ChestPanel]"));
+            Sandbox.Until(game, () => game.Describe().Contains("[ChestPanel]"), 30f);
             Assert.Contains("New best: 1", game.Describe());
             Assert.Equal(1, PlayerPrefs.GetInt("APPLESHOOTING_BEST"));
         }
@@ -75,12 +66,12 @@ namespace Tests
         {
             var game = StartRound(savedBest: 2);
             MissThrice(game);
-            WaitFor(game, s => s.Contains("[DiedPanel]"));
+            Sandbox.Until(game, () => game.Describe().Contains("[DiedPanel]"), 30f);
             game.Execute("tap Revive");
             Assert.Equal(0, MissedSigns());
 
             MissThrice(game);
-            WaitFor(game, s => s.Contains("[ChestPanel]") || s.Contains("[DiedPanel]"));
+            Sandbox.Until(game, () => game.Describe().Contains("[ChestPanel]") || game.Describe().Contains("[DiedPanel]"), 30f);
             Assert.Contains("Best: 2 Current: 0", game.Describe());
             Assert.Equal(2, PlayerPrefs.GetInt("APPLESHOOTING_BEST"));
         }

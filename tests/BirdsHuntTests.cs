@@ -111,7 +111,7 @@ namespace Tests
             game.Execute("tap Revive");
             game.Wait(3.5f);
             Assert.InRange(Clock(game.Describe()), 28, 30);
-            AppleShootingTests.WaitFor(game, s => s.Contains("[ChestPanel]") || s.Contains("[DiedPanel]"), 35f);
+            Sandbox.Until(game, () => game.Describe().Contains("[ChestPanel]") || game.Describe().Contains("[DiedPanel]"), 35f);
             Assert.Contains($"New best: {hits.Doves}", game.Describe());
             Assert.Equal(hits.Doves, PlayerPrefs.GetInt("BIRDSHUNT_BEST"));
         }
@@ -122,9 +122,9 @@ namespace Tests
             var game = StartHunt();
             var weapons = GameDataBase.Instance.Data.Weapons;
             weapons.RemoveRange(1, weapons.Count - 1);
-            AppleShootingTests.WaitFor(game, s => s.Contains("to shoot"));
+            Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
             game.Execute("drag 0 3 0 2");
-            AppleShootingTests.WaitFor(game, s => s.Contains("to shoot"));
+            Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
         }
     }
 }

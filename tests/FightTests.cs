@@ -8,6 +8,7 @@ using CharacterModule.Enums;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Tests.Sandbox;
 using static Tests.VsComputerTests;
 
 namespace Tests

@@ -49,7 +49,7 @@ namespace Tests
         {
             _game.Wait(4.9f);
             Assert.Null(GameManager.Instance.CurrentGameMode);
-            VsComputerTests.Until(_game, () => GameManager.Instance.CurrentGameMode != null, 11f);
+            Sandbox.Until(_game, () => GameManager.Instance.CurrentGameMode != null, 11f);
 
             var mode = GameManager.Instance.CurrentGameMode;
             Assert.Equal(GameModeType.PseudoPvP, mode.GameModeType);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using GameHost;
 using UnityEngine;
+using Xunit;
 
 namespace Tests
 {
@@ -24,6 +25,16 @@ namespace Tests
         {
             NewPrefsFolder();
             PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+        }
+
+        // Runs the game a quarter second at a time until the condition holds; fails, showing the screen, after the time.
+        public static void Until(Game game, Func<bool> condition, float seconds = 60f)
+        {
+            for (float waited = 0f; !condition(); waited += 0.25f)
+            {
+                Assert.True(waited < seconds, game.Describe());
+                game.Wait(0.25f);
+            }
         }
 
         // The program as a user starts it, on a fresh device, with the random numbers seeded.

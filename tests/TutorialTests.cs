@@ -7,21 +7,13 @@ namespace Tests
 {
     public class TutorialTests
     {
-        private static string WaitFor(Game game, string text)
-        {
-            for (int i = 0; i < 40 && !game.Describe().Contains(text); i++)
-            {
-                game.Wait(0.5f);
-            }
-            return game.Describe();
-        }
-
         [Fact]
         public void TheFirstGameTeachesAimingAndTheSecondGrantsTheHeroWithItsSkillLesson()
         {
             var game = Sandbox.StartGame();
             game.Execute("tap Play");
-            var screen = WaitFor(game, "[TutorialPanel]");
+            Sandbox.Until(game, () => game.Describe().Contains("[TutorialPanel]"), 20f);
+            var screen = game.Describe();
             Assert.Contains("Drag back from your hero", screen);
             Assert.Contains("Catnip(Clone) (Player_1) at (-35.0, 1.6)", screen);
             Assert.True(TutorialManager.Instance.TrajectoryHelper.isActiveAndEnabled);
@@ -36,7 +28,8 @@ namespace Tests
             game = Game.Start();
             game.Execute("tap Play");
             Assert.True(GameDataBase.Instance.GetCharacterById("character_cardshark").IsBuyed);
-            screen = WaitFor(game, "Tap while your weapon flies");
+            Sandbox.Until(game, () => game.Describe().Contains("Tap while your weapon flies"), 20f);
+            screen = game.Describe();
             Assert.Contains("CardShark(Clone) (Player_1)", screen);
             Assert.Equal(2, PlayerPrefs.GetInt("TUTORIAL_LESSON"));
         }

@@ -8,6 +8,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Tests.Sandbox;
+
 namespace Tests
 {
     public class VsComputerTests
@@ -45,15 +47,6 @@ namespace Tests
         {
             var player = Fighter("Player_1");
             Until(game, () => player.CanShoot && player.CurrentCharacterState == CharacterState.Idle || orElse?.Invoke() == true);
-        }
-
-        internal static void Until(Game game, Func<bool> condition, float seconds = 60f)
-        {
-            for (float waited = 0f; !condition(); waited += 0.25f)
-            {
-                Assert.True(waited < seconds, "timed out");
-                game.Wait(0.25f);
-            }
         }
 
         internal static void Throw(Game game, (Vector2 from, Vector2 to) shot)
