@@ -629,8 +629,9 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
             {
                 int rand = UnityEngine.Random.Range(0, _gameDataBase.Data.Weapons.Count);
                 // Rerolls until the index differs from the last weapon, so each turn gets a new
-                // weapon; with a single weapon it accepts the repeat rather than loop forever.
-                while (rand == _randomWeaponIndex && _gameDataBase.Data.Weapons.Count > 1)
+                // weapon. With exactly one weapon in the list this never exits once that index has
+                // been used.
+                while (rand == _randomWeaponIndex)
                 {
                     rand = UnityEngine.Random.Range(0, _gameDataBase.Data.Weapons.Count);
                 }

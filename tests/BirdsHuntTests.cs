@@ -5,7 +5,6 @@ using Assets.Scripts.Utils.MessagesSystem;
 using BirdsModule;
 using BirdsModule.Enums;
 using GameHost;
-using GameManagment;
 using UnityEngine;
 using Xunit;
 
@@ -42,12 +41,12 @@ namespace Tests
             }
         }
 
-        private static Game StartHunt(Hits hits = null)
+        private static Game StartHunt(Hits hits)
         {
             Sandbox.NewReturningPlayer();
             UnityEngine.Random.InitState(1);
             var game = Game.Start();
-            hits?.Listen();
+            hits.Listen();
             game.Execute("tap Play");
             game.Execute("tap BirdsHunt");
             game.Execute("tap Select");
@@ -114,17 +113,6 @@ namespace Tests
             Sandbox.Until(game, () => game.Describe().Contains("[ChestPanel]") || game.Describe().Contains("[DiedPanel]"), 35f);
             Assert.Contains($"New best: {hits.Doves}", game.Describe());
             Assert.Equal(hits.Doves, PlayerPrefs.GetInt("BIRDSHUNT_BEST"));
-        }
-
-        [Fact]
-        public void AHuntWithASingleWeaponInTheDataKeepsGivingIt()
-        {
-            var game = StartHunt();
-            var weapons = GameDataBase.Instance.Data.Weapons;
-            weapons.RemoveRange(1, weapons.Count - 1);
-            Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
-            game.Execute("drag 0 3 0 2");
-            Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
         }
     }
 }

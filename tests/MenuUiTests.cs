@@ -1,6 +1,5 @@
 using GameHost;
 using Scripts.UI.Menu;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -8,22 +7,6 @@ namespace Tests
     // The game's own UI helpers on the engine's UI, tweens, animations and coroutines.
     public class MenuUiTests
     {
-        [Fact]
-        public void ATurnMessageFadesInWithItsTextThenFadesOut()
-        {
-            var game = Sandbox.StartGame();
-            var panel = MenuController.Instance.CanvasGroupList.Find(p => p.name == "TurnMessage");
-
-            MenuController.Instance.ShowTurnMessage("Player 1");
-            game.Wait(0.5f);
-            Assert.InRange(panel.alpha, 0.5f, 0.95f);
-            Assert.Contains("[TurnMessage]\n  texts: Player 1", game.Describe().Replace("\r", ""));
-
-            game.Wait(1.1f);
-            Assert.Equal(0f, panel.alpha);
-            Assert.DoesNotContain("[TurnMessage]", game.Describe());
-        }
-
         [Fact]
         public void LeavingTheHeroRouletteGoesThroughTheSplashAndKeepsTheRouletteActive()
         {

@@ -9,19 +9,6 @@ namespace Tests
     public class OptionsTests
     {
         [Fact]
-        public void OptionsInAMatchStopTimeAndCloseResumesIt()
-        {
-            var game = Sandbox.StartGame();
-            game.Execute("tap Play");
-            game.Execute("tap Pause");
-            Assert.Contains("Ver.: " + Application.version, game.Describe());
-            Assert.Equal(0f, Time.timeScale);
-            game.Execute("tap Close");
-            Assert.DoesNotContain("[OptionsMenu]", game.Describe());
-            Assert.Equal(1f, Time.timeScale);
-        }
-
-        [Fact]
         public void ANewerVersionInTheStoreOffersTheUpdateAndSkipHidesIt()
         {
             var page = Path.Combine(Sandbox.NewPrefsFolder(), "store.html");

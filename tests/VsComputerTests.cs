@@ -122,16 +122,21 @@ namespace Tests
         }
 
         [Fact]
-        public void PausingStopsTheMatchAndLeavingEndsItWithoutRewards()
+        public void PausingStopsTheMatchCloseResumesItAndLeavingEndsItWithoutRewards()
         {
             var game = StartMatch(1);
             Throw(game, HeadShot);
             var arrow = Fighter("Player_1").CurrentWeaponProjectile;
             game.Execute("tap Pause");
+            Assert.Contains("Ver.: " + Application.version, game.Describe());
             var position = arrow.position;
             game.Wait(2f);
             Assert.Equal(position, arrow.position);
+            game.Execute("tap Close");
+            game.Wait(0.1f);
+            Assert.NotEqual(position, arrow.position);
 
+            game.Execute("tap Pause");
             game.Execute("tap LeaveBattle");
             game.Wait(1f);
             var screen = game.Describe();
