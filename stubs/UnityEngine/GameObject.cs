@@ -298,11 +298,6 @@ namespace UnityEngine
             return path;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             var found = FindGameObjectsWithTag(tag);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input (UnityEngine): the pointer (mouse button 0) and key presses that the host program gives through EngineInput.
+// Stand-in for Unity's Input (UnityEngine): the pointer (mouse button 0) that the host program gives through EngineInput; no keys.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,9 +22,10 @@ namespace UnityEngine
             return button == 0 && EngineInput.s_ReleasedThisFrame;
         }
 
+        // The device has no keyboard.
         public static bool GetKeyDown(KeyCode key)
         {
-            return EngineInput.s_KeysDownThisFrame.Contains(key);
+            return false;
         }
     }
 
@@ -40,8 +41,6 @@ namespace UnityEngine
         }
 
         private static readonly Queue<PointerEvent> s_PointerEvents = new Queue<PointerEvent>();
-        private static readonly HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> s_KeysDownThisFrame = new HashSet<KeyCode>();
         internal static Vector3 s_Position;
         internal static bool s_Pressed;
         internal static bool s_PressedThisFrame;
@@ -60,11 +59,6 @@ namespace UnityEngine
         public static void SetPointer(Vector2 screenPosition, bool pressed, bool overUi = false)
         {
             s_PointerEvents.Enqueue(new PointerEvent { m_Position = screenPosition, m_Pressed = pressed, m_OverUi = overUi });
-        }
-
-        public static void PressKey(KeyCode key)
-        {
-            s_PendingKeys.Add(key);
         }
 
         // One press or release per frame, so a press and a release given together come in two frames.
@@ -89,21 +83,17 @@ namespace UnityEngine
                 s_OverUi = pointer.m_OverUi;
                 s_PointerEvents.Dequeue();
             }
-            s_KeysDownThisFrame.UnionWith(s_PendingKeys);
-            s_PendingKeys.Clear();
         }
 
         private static void EndFrame()
         {
             s_PressedThisFrame = false;
             s_ReleasedThisFrame = false;
-            s_KeysDownThisFrame.Clear();
         }
 
         private static void Reset()
         {
             s_PointerEvents.Clear();
-            s_PendingKeys.Clear();
             EndFrame();
             s_Pressed = false;
             s_OverUi = false;

@@ -21,25 +21,5 @@ namespace UnityEngine.UI
         }
 
         public Image image => m_TargetGraphic as Image;
-
-        // Interactable, and no enabled CanvasGroup on this object or above it turns interaction off.
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable)
-            {
-                return false;
-            }
-            for (var t = transform; t != null; t = t.parent)
-            {
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.interactable)
-                    {
-                        return false;
-                    }
-                }
-            }
-            return true;
-        }
     }
 }
