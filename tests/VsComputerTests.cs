@@ -64,6 +64,8 @@ namespace Tests
             Assert.Contains("aim: 45° 60%", game.Drag(LegShot.from, LegShot.to));
             Until(game, () => enemy.HealthComponent.CurrentCharacterHealth < 100f);
             Assert.Equal(0.875f, Bar("PlayerTwo"));
+            // The hit leg's wound shows (CharacterDamageManager).
+            Assert.StartsWith("Leg", enemy.GetComponentsInChildren<Transform>().Single(t => t.name == "Wound").parent.name);
 
             PlayerTurn(game);
             Assert.Contains("[TurnMessage]\n  texts: Player 1", game.Describe().Replace("\r", ""));

@@ -48,18 +48,19 @@ namespace GameHost
             var body = bones["Body"];
             var bodyRigidbody = body.GetComponent<Rigidbody2D>();
 
-            BodyPart(body, BodyPartType.Body, 1f, null);
+            var wounds = new List<CharacterDamageManager.BodyPartDamage>();
+            wounds.Add(BodyPart(body, BodyPartType.Body, 1f, null));
             Box(body, new Vector2(0.8f, 1.3f), new Vector2(0f, 0.65f));
-            BodyPart(bones["HeadBone"], BodyPartType.Head, 2f, bodyRigidbody);
+            wounds.Add(BodyPart(bones["HeadBone"], BodyPartType.Head, 2f, bodyRigidbody));
             Make.Add<CircleCollider2D>(bones["HeadBone"], ("radius", 0.45f), ("offset", new Vector2(0f, 0.45f)), ("isTrigger", false));
             foreach (var hand in new[] { "Hand_L", "Hand_R" })
             {
-                BodyPart(bones[hand], BodyPartType.Hand, 0.5f, bodyRigidbody);
+                wounds.Add(BodyPart(bones[hand], BodyPartType.Hand, 0.5f, bodyRigidbody));
                 Box(bones[hand], new Vector2(0.2f, 0.9f), new Vector2(0f, -0.45f));
             }
             foreach (var leg in new[] { "Leg_L", "Leg_R" })
             {
-                BodyPart(bones[leg], BodyPartType.Leg, 0.5f, bodyRigidbody);
+                wounds.Add(BodyPart(bones[leg], BodyPartType.Leg, 0.5f, bodyRigidbody));
                 Box(bones[leg], new Vector2(0.3f, 1.6f), new Vector2(0f, -0.8f));
             }
 
@@ -74,6 +75,7 @@ namespace GameHost
             Make.Add<CharacterPosesManager>(root, ("_idlePose", IdlePose()), ("_oneHandedPose", OneHandedPose()), ("_twoHandedPose", TwoHandedPose()));
             Make.Add<CharacterRagdoll>(root, ("_spineTransform", body.transform), ("_spineOffset", HipsHeight), ("_groundLayerMask", (LayerMask)GroundMask));
             Make.Add<CharacterHealth>(root, ("_maxCharacterHealth", 100f), ("_currentCharacterHealth", 100f), ("_immortal", false));
+            Make.Add<CharacterDamageManager>(root, ("_bodyPartsDamage", wounds));
             var animator = Make.Add<Animator>(root);
             Make.Add<CharacterAnimation>(root, ("_characterAnimator", animator));
             // The bounds trigger: on while aiming; when the fired projectile leaves it, the body colliders come back.
@@ -93,13 +95,17 @@ namespace GameHost
             return root;
         }
 
-        private static void BodyPart(GameObject bone, BodyPartType type, float damageMultiplier, Rigidbody2D connectedBody)
+        // The part's wound, shown by the CharacterDamageManager when the part is hit, is a blank placeholder.
+        private static CharacterDamageManager.BodyPartDamage BodyPart(GameObject bone, BodyPartType type, float damageMultiplier, Rigidbody2D connectedBody)
         {
-            Make.Add<BodyPartController>(bone, ("_bodyPartType", type), ("_damageMultiplier", damageMultiplier));
+            var bodyPart = Make.Add<BodyPartController>(bone, ("_bodyPartType", type), ("_damageMultiplier", damageMultiplier));
             if (connectedBody != null)
             {
                 Make.Add<HingeJoint2D>(bone, ("connectedBody", connectedBody));
             }
+            var wound = Make.Object("Wound", bone.transform);
+            wound.SetActive(false);
+            return new CharacterDamageManager.BodyPartDamage { BodyPart = bodyPart, Wound = wound };
         }
 
         private static void Box(GameObject bone, Vector2 size, Vector2 offset)
