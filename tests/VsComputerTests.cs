@@ -64,6 +64,8 @@ namespace Tests
             Assert.Contains("aim: 45° 60%", game.Drag(LegShot.from, LegShot.to));
             Until(game, () => enemy.HealthComponent.CurrentCharacterHealth < 100f);
             Assert.Equal(0.875f, Bar("PlayerTwo"));
+            // The hit leg's wound shows (CharacterDamageManager).
+            Assert.StartsWith("Leg", enemy.GetComponentsInChildren<Transform>().Single(t => t.name == "Wound").parent.name);
 
             PlayerTurn(game);
             Assert.Contains("[TurnMessage]\n  texts: Player 1", game.Describe().Replace("\r", ""));
@@ -122,16 +124,21 @@ namespace Tests
         }
 
         [Fact]
-        public void PausingStopsTheMatchAndLeavingEndsItWithoutRewards()
+        public void PausingStopsTheMatchCloseResumesItAndLeavingEndsItWithoutRewards()
         {
             var game = StartMatch(1);
             Throw(game, HeadShot);
             var arrow = Fighter("Player_1").CurrentWeaponProjectile;
             game.Execute("tap Pause");
+            Assert.Contains("Ver.: " + Application.version, game.Describe());
             var position = arrow.position;
             game.Wait(2f);
             Assert.Equal(position, arrow.position);
+            game.Execute("tap Close");
+            game.Wait(0.1f);
+            Assert.NotEqual(position, arrow.position);
 
+            game.Execute("tap Pause");
             game.Execute("tap LeaveBattle");
             game.Wait(1f);
             var screen = game.Describe();
