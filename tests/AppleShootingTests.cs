@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameHost;
 using UnityEngine;
 using UnityEngine.UI;
@@ -59,6 +60,19 @@ namespace Tests
             Sandbox.Until(game, () => game.Describe().Contains("[ChestPanel]"), 30f);
             Assert.Contains("New best: 1", game.Describe());
             Assert.Equal(1, PlayerPrefs.GetInt("APPLESHOOTING_BEST"));
+        }
+
+        // After a throw that hits only the body, the fruit spawned again rests on the head.
+        [Fact]
+        public void AfterABodyHitTheNextFruitStaysOnTheHead()
+        {
+            var game = StartRound();
+            game.Execute("drag -20 3 -20.62 2.38");
+            Sandbox.Until(game, () => game.Describe().Contains("Miss1 on") && game.Describe().Contains("to shoot"), 30f);
+            var fruit = Regex.Match(game.Describe(), @"fruit .+ at \(.+\)").Value;
+            game.Wait(3f);
+            Assert.Contains(fruit, game.Describe());
+            Assert.NotEmpty(fruit);
         }
 
         [Fact]

@@ -43,6 +43,7 @@ namespace FruitsModule
 	    private void OnSpawn()
 	    {
 	        ActivePhysics(false);
+	        _rigidbody2D.velocity = Vector2.zero;
 	        _render.enabled = true;
 	        _rigidbody2D.simulated = true;
             CurrentMoneyBonus = Random.Range(_minMoneyBonus, _maxMoneyBonus);
