@@ -37,10 +37,12 @@ namespace Tests
 
         // Two devices of one player (same GAME_PLAYER_ID and cloud folder, PlayerPrefs of their own).
         [Fact]
-        public void ASecondDeviceGetsTheProgressFromTheCloudAndSavesBackANewerVersion()
+        public void ASecondDeviceGetsTheProgressAndCoinsFromTheCloudAndSavesBackANewerVersion()
         {
             var folder = Sandbox.NewPrefsFolder();
             var game = Game.Start();
+            game.Execute("tap DailyRewardButton");
+            game.Execute("tap Claim");
             GameDataBase.Instance.GetCharacterById("character_robin").BuyCharacter();
             game.Quit();
             var firstVersion = CloudVersion(game);
@@ -48,6 +50,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(folder, "second-device"));
             game = Game.Start();
             Assert.True(GameDataBase.Instance.GetCharacterById("character_robin").IsBuyed);
+            Assert.Contains("coins: 1100", game.Describe());
             game.Execute("tap DailyRewardButton");
             game.Execute("tap Claim");
             game.Quit();
@@ -56,7 +59,7 @@ namespace Tests
             // Back on the first device, the cloud copy is newer than the device's own: it wins, coins too.
             Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(folder, "prefs"));
             game = Game.Start();
-            Assert.Contains("coins: 1100", game.Describe());
+            Assert.Contains("coins: 1200", game.Describe());
         }
     }
 }

@@ -438,6 +438,10 @@ namespace GameManagment
             }
             else
             {
+                int playerCurrency;
+                if (getUserDataRequest.Data.ContainsKey(ServerKeys.CurrencyKey) && int.TryParse(getUserDataRequest.Data[ServerKeys.CurrencyKey].Value, out playerCurrency) && CurrencyManager.Instance != null)
+                    CurrencyManager.Instance.SetCurrencyAmount(playerCurrency);
+
                 #region Achievements
                 bool skipLoadDefaultData = false;
                 if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersAchievementsKey))
