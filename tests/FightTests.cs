@@ -95,5 +95,35 @@ namespace Tests
             PlayerTurn(game);
             Assert.Equal(CharacterModule.AnimationState.Fatality, enemy.GetComponent<CharacterAnimation>().CurrentState);
         }
+
+        // The player's Grenadier lands a grenade just before the computer's fighter: the blast knocks it down, its
+        // joints hold the ragdoll together, so it gets up a little further on and takes its turn.
+        [Fact]
+        public void AGrenadeBlastKnocksTheFighterDownAndItGetsUpNearWhereItStood()
+        {
+            NewReturningPlayer();
+            PlayerPrefs.SetInt("TUTORIAL_LESSON", 2);
+            PlayerPrefs.SetString("DATA_VERSION", "1");
+            PlayerPrefs.SetString("PLAYERS_CHARACTERS_DATA", "{\"PlayerData\":[{\"Id\":\"character_grenadier\",\"State\":1}]}");
+            UnityEngine.Random.InitState(1);
+            var game = Game.Start();
+            game.Execute("tap Play");
+            game.Execute("tap VsComputer");
+            for (int i = 0; i < 6; i++)
+            {
+                game.Execute("tap Next");
+            }
+            game.Execute("tap Select");
+            PlayerTurn(game);
+            var enemy = Fighter("Player_2");
+            float x = enemy.transform.position.x;
+
+            Throw(game, HeadShot);
+            Until(game, () => enemy.HealthComponent.CurrentCharacterHealth < 100f);
+            Assert.Equal(95f, enemy.HealthComponent.CurrentCharacterHealth);
+            Assert.Equal(CharacterState.Standup, enemy.CurrentCharacterState);
+            Until(game, () => enemy.CanShoot);
+            Assert.InRange(enemy.transform.position.x, x + 0.5f, x + 3f);
+        }
     }
 }

@@ -1,6 +1,6 @@
 // Part of the 2D physics stand-in (UnityEngine), not Unity API: the world behind Physics2D. After each FixedUpdate it
-// moves the bodies, finds the contacts between box and circle colliders, pushes dynamic bodies out of solid
-// colliders and sends OnTriggerEnter2D, OnTriggerExit2D and OnCollisionEnter2D.
+// moves the bodies, holds jointed bodies together, finds the contacts between box and circle colliders, pushes dynamic
+// bodies out of solid colliders and sends OnTriggerEnter2D, OnTriggerExit2D and OnCollisionEnter2D.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +13,8 @@ namespace UnityEngine
         private const int MaxSubSteps = 64;
         // Unity's friction for colliders without a physics material (materials are not read).
         private const float Friction = 0.4f;
+        // Rounds over all joints, for the velocities and then for the positions, in each sub-step.
+        private const int JointRounds = 10;
 
         // Every body, collider and joint ever created; destroyed ones are dropped at the next step.
         private static readonly List<Rigidbody2D> s_Bodies = new List<Rigidbody2D>();
@@ -190,16 +192,30 @@ namespace UnityEngine
                 }
             }
             var jointed = new HashSet<(int, int)>();
+            var links = new List<Link>();
             foreach (var joint in s_Joints)
             {
+                bool holding = false;
                 if (InScene(joint) && joint.enabled && joint.connectedBody != null)
                 {
                     var own = joint.GetComponent<Rigidbody2D>();
                     if (own != null)
                     {
                         jointed.Add(Key(own, joint.connectedBody));
+                        int a = bodies.IndexOf(own);
+                        int b = bodies.IndexOf(joint.connectedBody);
+                        if (a >= 0 && b >= 0 && own.bodyType == RigidbodyType2D.Dynamic && joint.connectedBody.bodyType == RigidbodyType2D.Dynamic)
+                        {
+                            if (!joint.m_Holding)
+                            {
+                                joint.m_ConnectedAnchor = joint.connectedBody.transform.InverseTransformPoint(own.transform.position);
+                            }
+                            links.Add(new Link { Joint = joint, Own = a, Connected = b });
+                            holding = true;
+                        }
                     }
                 }
+                joint.m_Holding = holding;
             }
 
             // Sub-steps: no body moves more than half the thinnest collider in one, so nothing passes through a
@@ -229,6 +245,7 @@ namespace UnityEngine
             for (int i = 0; i < steps; i++)
             {
                 Integrate(bodies, h);
+                Hold(bodies, links);
                 foreach (var entry in entries)
                 {
                     entry.Shape = entry.Collider.WorldShape();
@@ -332,6 +349,69 @@ namespace UnityEngine
                 if (turns[i] != 0f || transform.m_Parent != null)
                 {
                     transform.rotation = turns[i] != 0f ? Quaternion.AngleAxis(turns[i], Vector3.forward) * rotations[i] : rotations[i];
+                }
+            }
+        }
+
+        // A holding joint: the indices of its body and of the connected body in the step's list.
+        private sealed class Link
+        {
+            internal Joint2D Joint;
+            internal int Own;
+            internal int Connected;
+        }
+
+        // Each joint makes the velocities at its two anchors equal, then the positions, each change shared by the
+        // bodies' masses (so the momentum is kept), in rounds over all joints; the bodies are written parents first.
+        private static void Hold(List<Rigidbody2D> bodies, List<Link> links)
+        {
+            if (links.Count == 0)
+            {
+                return;
+            }
+            var positions = new Vector2[bodies.Count];
+            var offsets = new Vector2[links.Count];
+            var held = new bool[bodies.Count];
+            for (int i = 0; i < links.Count; i++)
+            {
+                var link = links[i];
+                var connected = bodies[link.Connected].transform;
+                offsets[i] = (Vector2)connected.TransformPoint(link.Joint.m_ConnectedAnchor) - (Vector2)connected.position;
+                foreach (int k in new[] { link.Own, link.Connected })
+                {
+                    positions[k] = bodies[k].transform.position;
+                    held[k] = true;
+                }
+            }
+            for (int round = 0; round < JointRounds; round++)
+            {
+                foreach (var link in links)
+                {
+                    var own = bodies[link.Own];
+                    var connected = bodies[link.Connected];
+                    float share = connected.mass / (own.mass + connected.mass);
+                    var gap = connected.m_Velocity - own.m_Velocity;
+                    own.m_Velocity += gap * share;
+                    connected.m_Velocity -= gap * (1f - share);
+                }
+            }
+            for (int round = 0; round < JointRounds; round++)
+            {
+                for (int i = 0; i < links.Count; i++)
+                {
+                    var link = links[i];
+                    float share = bodies[link.Connected].mass / (bodies[link.Own].mass + bodies[link.Connected].mass);
+                    var gap = positions[link.Connected] + offsets[i] - positions[link.Own];
+                    positions[link.Own] += gap * share;
+                    positions[link.Connected] -= gap * (1f - share);
+                }
+            }
+            for (int i = 0; i < bodies.Count; i++)
+            {
+                if (held[i])
+                {
+                    var transform = bodies[i].transform;
+                    transform.position = new Vector3(positions[i].x, positions[i].y, transform.position.z);
                 }
             }
         }
