@@ -25,11 +25,13 @@ namespace Tests
         private static bool LockShown(string id) =>
             Object.FindObjectOfType<HeroSelector>().transform.Find($"Roulette/Content/{id}/LockIcon")?.gameObject.activeSelf == true;
 
+        private static Vector2 RoulettePosition() => ((RectTransform)Object.FindObjectOfType<HeroSelector>().transform.Find("Roulette/Content")).anchoredPosition;
+
         [Fact]
         public void ADragAndTheArrowsBringEachHeroWithItsLockAndItsWayToBuy()
         {
             var game = AtRoulette();
-            game.Drag(new Vector2(1f, 0f), new Vector2(-1f, 0f));
+            game.Drag(new Vector2(1f, 5f), new Vector2(-1f, 5f));
             game.Wait(2f);
             var screen = game.Describe();
             Assert.Contains("Select \"buy for 800\", Buy \"$0.99\"", screen);
@@ -40,6 +42,32 @@ namespace Tests
             game.Wait(0.5f);
             Assert.Contains("Select \"buy for 300\", Prev", game.Describe());
             Assert.Contains("texts: Robin", game.Describe());
+        }
+
+        // The roulette lies across the middle of the screen (world y 3.75 to 6.25 at the menus' camera) and turns only by
+        // a drag that starts on it while it is shown: not by a drag below it, nor by a throw in a saved tournament's fight
+        // pressed in the middle of the screen, where the roulette, not shown since the start, lies hidden.
+        [Fact]
+        public void OnlyADragThatStartsOnTheShownRouletteTurnsIt()
+        {
+            var game = AtRoulette();
+            var picked = RoulettePosition();
+            game.Drag(new Vector2(1f, 3f), new Vector2(-1f, 3f));
+            game.Wait(1f);
+            Assert.Equal(picked, RoulettePosition());
+
+            Sandbox.NewReturningPlayer();
+            PlayerPrefs.SetString("PLAYERS_TOURNAMENT_DATA", "{\"Type\":0,\"EnemiesId\":[\"character_robin\",\"character_chef\",\"character_ninja\",\"character_amazon\",\"character_farmer\"],\"SelectedCharacterID\":\"character_catnip\",\"CurrentState\":1}");
+            game = Game.Start();
+            foreach (var command in new[] { "tap Play", "tap Tournament", "tap Continue" })
+            {
+                game.Execute(command);
+            }
+            Sandbox.Until(game, () => game.Describe().Contains("to shoot"));
+            Vector2 middle = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+            game.Drag(middle, middle - new Vector2(3f, 3f));
+            game.Wait(1f);
+            Assert.Equal(picked, RoulettePosition());
         }
 
         [Fact]

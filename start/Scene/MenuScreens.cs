@@ -16,7 +16,9 @@ namespace GameHost
         public static MenuController Build(GameAssets assets)
         {
             var canvas = Make.Object("MenuCanvas");
-            Make.Add<RectTransform>(canvas);
+            // A screen space overlay canvas, as Unity lays it out: the screen's size, centred on the screen, one world
+            // unit a pixel.
+            Make.Add<RectTransform>(canvas, ("sizeDelta", new Vector2(Screen.width, Screen.height)), ("position", new Vector3(Screen.width / 2f, Screen.height / 2f, 0f)));
             var menu = Make.Add<MenuController>(canvas);
             var orientation = Make.Add<OrientationController>(canvas);
             var root = canvas.transform;

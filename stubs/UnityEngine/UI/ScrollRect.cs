@@ -45,8 +45,8 @@ namespace UnityEngine.UI
         // Canvas units per second.
         public Vector2 velocity => m_Velocity;
 
-        // As Unity's, after the frame's Updates and in real time: a press starts a drag that follows the pointer
-        // (screen pixels are canvas units here) until release; then the content glides on.
+        // As Unity's, after the frame's Updates and in real time: a press on the scroll view starts a drag that follows
+        // the pointer (screen pixels are canvas units here) until release; then the content glides on.
         private void LateUpdate()
         {
             if (m_Content == null)
@@ -55,7 +55,7 @@ namespace UnityEngine.UI
             }
             var deltaTime = Time.unscaledDeltaTime;
             Vector2 pointer = Input.mousePosition;
-            if (Input.GetMouseButtonDown(0))
+            if (Input.GetMouseButtonDown(0) && TakesPress(pointer))
             {
                 m_Dragging = true;
                 m_Velocity = Vector2.zero;
@@ -98,6 +98,28 @@ namespace UnityEngine.UI
             var decay = (float)Math.Pow(DecelerationRate, deltaTime);
             m_Velocity = new Vector2(Decelerate(m_Velocity.x, decay), Decelerate(m_Velocity.y, decay));
             m_Content.anchoredPosition += m_Velocity * deltaTime;
+        }
+
+        // As Unity's event system sends it the drag: the press is on its rectangle (an overlay canvas, whose world
+        // units are screen pixels) and no canvas group on it or above it stops raycasts.
+        private bool TakesPress(Vector2 pointer)
+        {
+            var rectTransform = (RectTransform)transform;
+            var rect = rectTransform.rect;
+            Vector2 local = rectTransform.InverseTransformPoint(pointer);
+            if (local.x < rect.x || local.x > rect.x + rect.width || local.y < rect.y || local.y > rect.y + rect.height)
+            {
+                return false;
+            }
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && !group.blocksRaycasts)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         private static float Decelerate(float speed, float decay)
