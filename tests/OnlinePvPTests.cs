@@ -11,7 +11,7 @@ namespace Tests
     public class OnlinePvPTests
     {
         [Fact]
-        public void AThrowInOnlinePvPIsSeenInTheOtherGameAndTheTurnCrossesOver()
+        public void AThrowInOnlinePvPStartsFromTheSameSpotInTheOtherGameAndTheTurnCrossesOver()
         {
             var folder = Sandbox.NewPrefsFolder();
             var port = Device.FreePort();
@@ -42,13 +42,22 @@ namespace Tests
             var pull = 2 * Math.Sqrt((right - left + 4) / 96);
             alice.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} 3 {1:0.00} {2:0.00}", left, left - pull * 0.83, 3 - pull * 0.56));
 
-            // Bob sees the throw, then the turn passes to his fighter in both games, with the same health on both (the
-            // master counts the hits and tells the other game).
-            Assert.True(Until(alice, bob, () => bob.Do("screen").Contains("projectile Arrow"), 3), bob.Log);
+            // Bob's game replays the throw from where it started in Alice's: her messages reach it spaced as she sent
+            // them, so his copy of her fighter has followed her aim. Then the turn passes to his fighter in both games,
+            // with the same health on both (the master counts the hits and tells the other game).
+            var thrown = Regex.Match(alice.Do("screen"), "projectile Arrow.*").Value;
+            Assert.NotEqual("", thrown);
+            var seen = "";
+            for (var i = 0; i < 120 && seen == ""; i++)
+            {
+                bob.Do("wait 0.01");
+                seen = Regex.Match(bob.Do("screen"), "projectile .*").Value;
+            }
+            Assert.Equal(thrown, seen);
             Assert.True(Until(alice, bob, () => !Fighter(alice.Do("screen"), "Player_1").Groups[4].Success
                 && Fighter(alice.Do("screen"), "Player_2").Groups[4].Success && Fighter(bob.Do("screen"), "Player_2").Groups[4].Success, 20));
             screen = alice.Do("screen");
-            var seen = bob.Do("screen");
+            seen = bob.Do("screen");
             Assert.Equal(Fighter(screen, "Player_2").Groups[3].Value, Fighter(seen, "Player_2").Groups[3].Value);
             Assert.Equal(Fighter(screen, "Player_1").Groups[3].Value, Fighter(seen, "Player_1").Groups[3].Value);
             Assert.DoesNotContain("[Exception]", alice.Log + bob.Log);

@@ -2,9 +2,10 @@
 // Photon's cloud (stubs/PhotonServer), at GAME_PHOTON_HOST (default 127.0.0.1) and GAME_PHOTON_PORT (default 5055).
 // Reading and writing run on background threads; what arrives reaches PhotonNetwork on the main thread, in the
 // order it came, when the frame loop calls Service: what a player sent in one frame arrives in one frame, and what it
-// sent in a later frame arrives in a later frame, as over a real network (the games' clocks run faster than the
-// wall clock, so many frames' messages may wait at once). Messages are JSON objects, each after its length (4 bytes,
-// big endian); RPC arguments and properties carry their type, so floats and enums arrive as what was sent.
+// sent some time after its previous message arrives about that much later in this game's time, as over a real network
+// (each game's clock runs only while it is driven, so many frames' messages may wait at once). Messages are JSON
+// objects, each after its length (4 bytes, big endian); RPC arguments and properties carry their type, so floats and
+// enums arrive as what was sent.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
@@ -27,6 +28,10 @@ internal sealed class RelayTransport : IPunTransport
     private readonly int _port = int.Parse(Setting("GAME_PHOTON_PORT", "5055"));
     private bool _connected;
     private bool _closed;
+    // Who sent what was last taken, the sender's time of sending it and this game's time of taking it.
+    private int _lastSender;
+    private float _lastSentTime;
+    private float _lastTakenTime;
 
     // Starts connecting; the outcome reaches PhotonNetwork (ServerConnected or ServerUnreachable) in a later frame.
     public RelayTransport(string gameVersion)
@@ -64,6 +69,7 @@ internal sealed class RelayTransport : IPunTransport
         {
             ["op"] = "instantiate",
             ["frame"] = Time.frameCount,
+            ["time"] = Time.realtimeSinceStartup,
             ["prefab"] = prefabName,
             ["position"] = new JsonArray(position.x, position.y, position.z),
             ["rotation"] = new JsonArray(rotation.x, rotation.y, rotation.z, rotation.w),
@@ -73,7 +79,7 @@ internal sealed class RelayTransport : IPunTransport
 
     public void SendOwnership(int viewId, int ownerId)
     {
-        Send(new JsonObject { ["op"] = "ownership", ["frame"] = Time.frameCount, ["view"] = viewId, ["owner"] = ownerId });
+        Send(new JsonObject { ["op"] = "ownership", ["frame"] = Time.frameCount, ["time"] = Time.realtimeSinceStartup, ["view"] = viewId, ["owner"] = ownerId });
     }
 
     public void SendRpc(int viewId, string methodName, object[] parameters)
@@ -82,6 +88,7 @@ internal sealed class RelayTransport : IPunTransport
         {
             ["op"] = "rpc",
             ["frame"] = Time.frameCount,
+            ["time"] = Time.realtimeSinceStartup,
             ["view"] = viewId,
             ["method"] = methodName,
             ["args"] = new JsonArray(parameters.Select(Encode).ToArray())
@@ -102,11 +109,14 @@ internal sealed class RelayTransport : IPunTransport
             if (message != null && message["frame"] != null)
             {
                 var sent = ((int)message["sender"], (int)message["frame"]);
-                if (sentIn != null && sentIn != sent)
+                var time = (float)message["time"];
+                if (sentIn != null && sentIn != sent
+                    || sentIn == null && sent.Item1 == _lastSender && Time.realtimeSinceStartup - _lastTakenTime + Time.unscaledDeltaTime / 2 < time - _lastSentTime)
                 {
                     return;
                 }
                 sentIn = sent;
+                (_lastSender, _lastSentTime, _lastTakenTime) = (sent.Item1, time, Time.realtimeSinceStartup);
             }
             _incoming.TryDequeue(out _);
             if (message == null)
@@ -157,6 +167,7 @@ internal sealed class RelayTransport : IPunTransport
                 PhotonNetwork.JoinFailed(false);
                 return;
             case "joined":
+                _lastSender = 0;
                 var others = message["players"].AsArray().Select(ToPlayer).ToArray();
                 PhotonNetwork.JoinedRoom((int)message["actor"], (int)message["master"], others);
                 return;
