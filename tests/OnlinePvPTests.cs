@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Achievements;
 using Xunit;
 
 namespace Tests
@@ -61,6 +62,47 @@ namespace Tests
             Assert.Equal(Fighter(screen, "Player_2").Groups[3].Value, Fighter(seen, "Player_2").Groups[3].Value);
             Assert.Equal(Fighter(screen, "Player_1").Groups[3].Value, Fighter(seen, "Player_1").Groups[3].Value);
             Assert.DoesNotContain("[Exception]", alice.Log + bob.Log);
+        }
+
+        [Fact]
+        public void AFatalityCountsOnceWhenTheOtherGameFinishesFirstAndLeaves()
+        {
+            var folder = Sandbox.NewPrefsFolder();
+            var port = Device.FreePort();
+            using var server = new Device("PhotonServer.dll", port, Path.Combine(folder, "server"));
+            var game = Sandbox.SearchOnline(port);
+            Sandbox.Until(game, () => PhotonNetwork.inRoom, 5f);
+            using var bob = new Device("Start.dll", port, Path.Combine(folder, "bob"));
+            foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2", "tap Select" })
+            {
+                bob.Do(command);
+            }
+
+            // This game opened the room, so its fighter is the left one: two head hits put Bob's down and the third is
+            // the fatality. Bob throws away, to his right.
+            int Fatalities() => AchievementManager.Instance.GetAchievement("achievement_fatality").Count;
+            for (var i = 0; i < 500 && Fatalities() == 0; i++)
+            {
+                var shooter = Throws.Shooter("Player_1");
+                if (shooter != null)
+                {
+                    Throws.AtHead(game, shooter);
+                }
+                var his = Fighter(bob.Do("screen"), "Player_2");
+                if (his.Value.EndsWith("Idle, to shoot"))
+                {
+                    var x = float.Parse(his.Groups[1].Value, CultureInfo.InvariantCulture);
+                    bob.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} 2 {1} 1", x, x - 1));
+                }
+                game.Wait(0.2f);
+                bob.Do("wait 0.2");
+            }
+            Assert.Equal(1, Fatalities());
+
+            // Bob's game ends the match and leaves the room while this one still shows the fatality.
+            bob.Do("wait 15");
+            game.Wait(2f);
+            Assert.Equal(1, Fatalities());
         }
 
         // A fighter's line of `screen`: x, y, health, and whether it is to shoot.

@@ -1,11 +1,8 @@
 using System;
 using System.IO;
-using System.Threading;
-using Assets.Scripts;
 using GameHost;
 using GameManagment;
 using GameManagment.GameModeModule.Enums;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -22,20 +19,7 @@ namespace Tests
             var folder = Sandbox.NewPrefsFolder();
             var port = Device.FreePort();
             _server = new Device("PhotonServer.dll", port, Path.Combine(folder, "server"));
-            Environment.SetEnvironmentVariable("GAME_PHOTON_PORT", port);
-            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
-            UnityEngine.Random.InitState(1);
-            _game = Game.Start();
-            for (var i = 0; i < 500 && !PhotonNetworkManager.Instance.LoggedIn; i++)
-            {
-                Thread.Sleep(10);
-                _game.Wait(0.02f);
-            }
-            foreach (var command in new[] { "tap Play", "tap OnlinePvP", "tap Select" })
-            {
-                _game.Execute(command);
-            }
-            Assert.Contains("Estimated waiting time", _game.Describe());
+            _game = Sandbox.SearchOnline(port);
         }
 
         public void Dispose()

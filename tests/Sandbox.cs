@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading;
+using Assets.Scripts;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -35,6 +37,26 @@ namespace Tests
                 Assert.True(waited < seconds, game.Describe());
                 game.Wait(0.25f);
             }
+        }
+
+        // A returning player signed in to the relay server at that port taps Online PvP and selects a hero: the search.
+        public static Game SearchOnline(string port)
+        {
+            Environment.SetEnvironmentVariable("GAME_PHOTON_PORT", port);
+            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
+            UnityEngine.Random.InitState(1);
+            var game = Game.Start();
+            for (var i = 0; i < 500 && !PhotonNetworkManager.Instance.LoggedIn; i++)
+            {
+                Thread.Sleep(10);
+                game.Wait(0.02f);
+            }
+            foreach (var command in new[] { "tap Play", "tap OnlinePvP", "tap Select" })
+            {
+                game.Execute(command);
+            }
+            Assert.Contains("Estimated waiting time", game.Describe());
+            return game;
         }
 
         // The program as a user starts it, on a fresh device, with the random numbers seeded.

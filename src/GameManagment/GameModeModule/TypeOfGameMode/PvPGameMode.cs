@@ -685,8 +685,8 @@ namespace GameManagment.GameModeModule.TypeOfGameMode
             _hitCharacter = false;
 
             // Only the shooter's client moves to change side, which sends the side message to both
-            // clients.
-            if (_currentCharacter == GetMyCharacter())
+            // clients; a finished game stays finished.
+            if (_currentCharacter == GetMyCharacter() && _gameModeStateMashine.CurrentState != _finishGameModeState)
             {
                 _gameModeStateMashine.ChangeState(_changeSide);
             }
