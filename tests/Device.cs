@@ -46,6 +46,12 @@ namespace Tests
             return port;
         }
 
+        // Holds the program still, as a server slow to answer, or lets it go on.
+        public void Hold(bool held)
+        {
+            Process.Start("kill", (held ? "-STOP " : "-CONT ") + _process.Id).WaitForExit();
+        }
+
         public string Log
         {
             get { lock (_log) return _log.ToString(); }

@@ -4,6 +4,8 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Achievements;
+using GameManagment;
+using GameManagment.GameModeModule.Enums;
 using Xunit;
 
 namespace Tests
@@ -103,6 +105,52 @@ namespace Tests
             bob.Do("wait 15");
             game.Wait(2f);
             Assert.Equal(1, Fatalities());
+        }
+
+        [Fact]
+        public void AQuickCancelLeavesTheRoomTheServerOpensLateAndANewSearchStillMeetsASecondPlayer()
+        {
+            var folder = Sandbox.NewPrefsFolder();
+            var port = Device.FreePort();
+            using var server = new Device("PhotonServer.dll", port, Path.Combine(folder, "server"));
+            var game = Sandbox.SearchOnline(port);
+            using var erin = new Device("Start.dll", port, Path.Combine(folder, "erin"));
+
+            // No room is found, so the game asks for its own; the server answers that only after the cancel.
+            void QuickCancel()
+            {
+                Thread.Sleep(300);
+                server.Hold(true);
+                game.Execute("tap Cancel");
+            }
+            QuickCancel();
+            server.Hold(false);
+            Thread.Sleep(300);
+            game.Wait(0.1f);
+            Assert.Contains("[MainMenu]", game.Describe());
+            Assert.False(PhotonNetwork.inRoom);
+
+            // Cancelled again, and a new search starts before the answer: the server does not match the player with
+            // the room it has just opened for them, so Erin's search finds the new one.
+            game.Execute("tap OnlinePvP");
+            game.Execute("tap Select");
+            QuickCancel();
+            game.Execute("tap OnlinePvP");
+            game.Execute("tap Select");
+            server.Hold(false);
+            Thread.Sleep(300);
+            game.Wait(0.1f);
+            foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2", "tap Select" })
+            {
+                erin.Do(command);
+            }
+            for (var i = 0; i < 100 && GameManager.Instance.CurrentGameMode == null; i++)
+            {
+                Thread.Sleep(20);
+                game.Wait(0.1f);
+                erin.Do("wait 0.1");
+            }
+            Assert.Equal(GameModeType.PvP, GameManager.Instance.CurrentGameMode?.GameModeType);
         }
 
         // A fighter's line of `screen`: x, y, health, and whether it is to shoot.

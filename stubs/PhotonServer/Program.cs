@@ -113,7 +113,7 @@ namespace PhotonServer
                         Send(new JsonObject { ["op"] = "connected" });
                         break;
                     case "joinRandom":
-                        var room = s_Rooms.FirstOrDefault(r => r.Version == _version && !r.IsFull);
+                        var room = s_Rooms.FirstOrDefault(r => r.Version == _version && !r.IsFull && r != _room);
                         if (room == null)
                         {
                             Send(new JsonObject { ["op"] = "joinRandomFailed" });

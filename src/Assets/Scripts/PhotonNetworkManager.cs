@@ -87,6 +87,15 @@ namespace Assets.Scripts
             PhotonNetwork.JoinRandomRoom();
         }
 
+        // A room joined after the search was stopped is left at once.
+        private void OnJoinedRoom()
+        {
+            if (!_isWaitingForPlayers)
+            {
+                PhotonNetwork.LeaveRoom();
+            }
+        }
+
         private void OnPhotonRandomJoinFailed(object[] codeAndMessage)
         {
             if (_isWaitingForPlayers)
