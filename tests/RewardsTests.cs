@@ -28,8 +28,10 @@ namespace Tests
         [Fact]
         public void ADailyClaimPaysItsDayAndTheNextDayIsOfferedOnALaterDate()
         {
-            Sandbox.NewPrefsFolder();
+            Sandbox.NewReturningPlayer();
             var game = Game.Start();
+            Assert.DoesNotContain("DailyRewardButton", game.Describe());
+            game.Execute("tap Play");
             game.Execute("tap DailyRewardButton");
             Assert.Contains("Claim \"Day 1\"", game.Describe());
 
@@ -45,6 +47,7 @@ namespace Tests
             game.Quit();
             SaveDailyDay(1, DateTime.Today);
             game = Game.Start();
+            game.Execute("tap Play");
             game.Execute("tap DailyRewardButton");
             Assert.Contains("Claim \"Day 2\"", game.Describe());
         }

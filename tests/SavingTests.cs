@@ -3,6 +3,7 @@ using System.IO;
 using Achievements;
 using GameHost;
 using GameManagment;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -20,7 +21,9 @@ namespace Tests
         [Fact]
         public void ProgressSurvivesQuittingAndStartingAgain()
         {
-            var game = Sandbox.StartGame();
+            Sandbox.NewReturningPlayer();
+            var game = Game.Start();
+            game.Execute("tap Play");
             game.Execute("tap DailyRewardButton");
             game.Execute("tap Claim");
             GameDataBase.Instance.GetCharacterById("character_robin").BuyCharacter();
@@ -28,6 +31,7 @@ namespace Tests
             game.Quit();
 
             game = Game.Start();
+            game.Execute("tap Play");
             var screen = game.Describe();
             Assert.Contains("coins: 1100", screen);
             Assert.DoesNotContain("DailyRewardButton", screen);
@@ -40,6 +44,7 @@ namespace Tests
         public void ASecondDeviceGetsTheProgressFromTheCloudAndSavesBackANewerVersion()
         {
             var folder = Sandbox.NewPrefsFolder();
+            PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
             var game = Game.Start();
             GameDataBase.Instance.GetCharacterById("character_robin").BuyCharacter();
             game.Quit();
@@ -48,6 +53,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(folder, "second-device"));
             game = Game.Start();
             Assert.True(GameDataBase.Instance.GetCharacterById("character_robin").IsBuyed);
+            game.Execute("tap Play");
             game.Execute("tap DailyRewardButton");
             game.Execute("tap Claim");
             game.Quit();

@@ -136,6 +136,7 @@ namespace Tests
             game.Wait(1f);
             var screen = game.Describe();
             Assert.Contains("[MainMenu]", screen);
+            Assert.DoesNotContain("[PauseButton]", screen);
             Assert.DoesNotContain("fighter", screen);
             Assert.Contains("coins: 1000", screen);
             Assert.Equal(2, PlayerPrefs.GetInt("PVE_BATTLES_COUNT"));

@@ -187,6 +187,7 @@ namespace GameManagment
                 {
                     Vector3 camPosition = EnvironmentController.Instance.CurrentMap.MenuCameraPosition.position;
                     GameCamera.Instance.SetCameraPosition(camPosition);
+                    _menuController.HideMenu("PauseButton");
                     _menuController.ShowMenu("MainMenu");
                     AudioController.Instance.MusicManager.StopCurrentClip();
                     AudioController.Instance.MusicManager.PlayClipInLoop("MainMenu");

@@ -29,6 +29,7 @@ namespace GameHost
         public const string TutorialSecondCharacterId = "character_cardshark";
 
         // (Id, Name, IsMale, DefaultWeaponId, prefab name, in chest roulette, for coins, for real money, coin price)
+        // The hero roulette's buttons offer coins or real money alone, or any two ways; the chest alone has no button.
         private static readonly (string id, string name, bool isMale, string weapon, string prefab, bool chest, bool coins, bool real, int price)[] s_Characters =
         {
             ("character_catnip", "Catnip", true, "weapon_bow", "Catnip", false, false, false, 0),
@@ -38,7 +39,7 @@ namespace GameHost
             ("character_valkyrie", "Valkyrie", false, "weapon_spear", "Valkyrie", true, false, true, 0),
             ("character_pacboy", "Pac Boy", true, "weapon_pacman", "PacBoy", true, true, false, 1200),
             ("character_grenadier", "Grenadier", true, "weapon_grenade", "Grenadier", false, false, true, 0),
-            ("character_gardener", "Gardener", false, "weapon_watermelon", "Gardener", true, false, false, 0),
+            ("character_gardener", "Gardener", false, "weapon_watermelon", "Gardener", true, false, true, 0),
             ("character_sailor", "Sailor", true, "weapon_squid", "Sailor", false, true, false, 1500),
             ("character_ninja", "Ninja", false, "weapon_knife", "Ninja", true, true, false, 900),
             ("character_hunter", "Hunter", true, "weapon_bow", "Hunter", false, true, true, 2000),

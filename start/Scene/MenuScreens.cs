@@ -9,8 +9,8 @@ using UnityEngine.UI;
 namespace GameHost
 {
     // The menu canvas with MenuController, and the menus: start, main menu, hero roulette, purchase, options,
-    // popups, tournament, tutorial. Every listed panel is a direct child of the canvas, active and hidden
-    // (alpha 0), so its helpers wake at load; only GameMenu (the start screen) is shown.
+    // popups, tournament, tutorial. Every listed panel is active and hidden (alpha 0), so its helpers wake at
+    // load; only GameMenu (the start screen) and Coins (nothing hides the balance) are shown.
     public static class MenuScreens
     {
         public static MenuController Build(GameAssets assets)
@@ -86,7 +86,8 @@ namespace GameHost
                 ("Loader", loader.gameObject));
         }
 
-        // The mode choice. The free chest button (ChestHelper) is added here by the reward screens.
+        // The mode choice. The daily reward button and the free chest button (ChestHelper) are added here by the
+        // reward screens.
         private static Transform BuildMainMenu(Transform canvas, MenuController menu)
         {
             var panel = Make.Panel("MainMenu", canvas).transform;
@@ -109,9 +110,9 @@ namespace GameHost
         // The balance; MenuController writes each new amount into the text.
         private static TextMeshProUGUI BuildCoins(Transform canvas)
         {
-            var panel = Make.Panel("Coins", canvas);
+            var panel = Make.Panel("Coins", canvas, true);
             Make.Add<CoinsHelper>(panel);
-            return Make.Text("CoinText", panel.transform, "0");
+            return Make.Text("CoinText", panel.transform);
         }
 
         private static void BuildPauseButton(Transform canvas, MenuController menu)

@@ -7,10 +7,11 @@ namespace GameHost
     // Builds what the game's Unity scene and its assets held, then lets the scene wake up.
     public static class SceneBuilder
     {
-        // The panels MenuController finds by name (its CanvasGroupList), all children of the menu canvas.
+        // The panels MenuController finds by name (its CanvasGroupList), children of the menu canvas (the daily
+        // reward button sits in the main menu).
         public static readonly string[] ListedPanels =
         {
-            "SplashScreen", "LoadingScreen", "GameMenu", "MainMenu", "Coins", "RewardButton", "PauseButton",
+            "SplashScreen", "LoadingScreen", "GameMenu", "MainMenu", "Coins", "MainMenu/RewardButton", "PauseButton",
             "\u0421haracterRoulette", "RoulettePanel", "VersusPanel", "PlayerOne", "PlayerTwo", "Pointer", "OptionsMenu",
             "UpdateVersionPopup", "LeaveBattlePopup", "PurchaseMenu", "AchievementsMenu", "DailyReward", "CharacterReward",
             "TurnMessage", "ActionMessages", "ChestPanel", "TournamentEndPanel", "DiedPanel", "Countdown", "Tournament",

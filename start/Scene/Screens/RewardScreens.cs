@@ -23,7 +23,7 @@ namespace GameHost
             // Built by the menus before these screens; a hero reward unlocks its plate there.
             var heroSelector = GameScreens.Required(menu, "\u0421haracterRoulette").GetComponent<HeroSelector>();
 
-            BuildRewardButton(canvas, menu);
+            BuildRewardButton(GameScreens.Required(menu, "MainMenu"), menu);
             var characterReward = BuildCharacterReward(canvas, heroSelector);
             BuildDailyReward(canvas, menu, characterReward);
             var chest = BuildChestPanel(canvas, menu);
@@ -37,10 +37,10 @@ namespace GameHost
             Make.Set(menu, "_chestGO", chest.gameObject);
         }
 
-        // Shown on the main menu while a daily reward waits.
-        private static void BuildRewardButton(Transform canvas, MenuController menu)
+        // On the main menu, shown while a daily reward waits.
+        private static void BuildRewardButton(Transform mainMenu, MenuController menu)
         {
-            var panel = Make.Panel("RewardButton", canvas).transform;
+            var panel = Make.Panel("RewardButton", mainMenu).transform;
             Make.Button("DailyRewardButton", panel, "Daily reward", menu.ShowDailyReward);
         }
 
