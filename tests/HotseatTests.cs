@@ -18,6 +18,8 @@ namespace Tests
             {
                 game.Execute(command);
             }
+            // The main menu leaves through the splash.
+            game.Wait(1f);
 
             // Each head hit takes half the health: 1 hits, 2 hits, 1 drains 2, then 1 has the fatality turn.
             var shooters = new List<string>();

@@ -116,5 +116,24 @@ namespace Tests
             Assert.Contains("texts: 1/22 |", game.Describe());
             Assert.Contains("Comeback I | Open the chest roulette 1 times | 1 | Comeback II", game.Describe());
         }
+
+        // A closed list stays active and keeps its rows up to date, so the next achievement still shows and pays.
+        [Fact]
+        public void AnAchievementPaysAfterTheListWasOpenedAndClosed()
+        {
+            Sandbox.NewReturningPlayer();
+            var game = Game.Start();
+            game.Execute("tap Play");
+            game.Execute("tap Achievements");
+            game.Execute("tap Close");
+            game.Wait(1f);
+
+            game.Execute("tap FreeChestButton");
+            game.Wait(0.5f);
+            var screen = game.Describe();
+            Assert.Contains("[AchievementMessage]\n  texts: Comeback I +50", screen.Replace("\r", ""));
+            Assert.Contains("coins: 1050", screen);
+            Assert.Matches(@"FreeChestButton ""3:59:\d\d"" \(disabled\)", screen);
+        }
     }
 }

@@ -41,6 +41,8 @@ namespace Tests
                 if (match != 1)
                 {
                     game.Execute("tap Next battle");
+                    // The panel leaves through the splash.
+                    game.Wait(1f);
                     continue;
                 }
                 game.Execute("tap Save & exit");

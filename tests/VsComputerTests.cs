@@ -66,7 +66,7 @@ namespace Tests
             Assert.Equal(0.875f, Bar("PlayerTwo"));
 
             PlayerTurn(game);
-            Assert.Contains("[TurnMessage]\n  texts: Player 1", game.Describe().Replace("\r", ""));
+            Until(game, () => game.Describe().Replace("\r", "").Contains("[TurnMessage]\n  texts: Player 1"), 2f);
             Throw(game, HeadShot);
             Until(game, () => enemy.HealthComponent.CurrentCharacterHealth < 87.5f);
             Assert.Equal(0.375f, Bar("PlayerTwo"));

@@ -81,6 +81,7 @@ namespace GameHost
         // Presses a visible, interactable button, found by its object name or its label.
         public string Tap(string name)
         {
+            WaitForTheSplash();
             var visible = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => IsShown(b.gameObject)).ToList();
             var matches = visible.Where(b => Matches(b, name, true)).ToList();
             if (matches.Count == 0)
@@ -114,6 +115,18 @@ namespace GameHost
             EngineHost.BeforeUpdate += Click;
             EngineHost.Frame();
             return $"tapped {Path(button.transform)}";
+        }
+
+        // The splash between two menus covers the screen and takes every tap while it is up: a tap waits for it to
+        // lift (a few seconds at most).
+        private static void WaitForTheSplash()
+        {
+            var menu = MenuController.Instance;
+            var splash = menu == null ? null : menu.transform.Find("SplashScreen")?.GetComponent<CanvasGroup>();
+            for (int i = 0; splash != null && splash.blocksRaycasts && i < 300; i++)
+            {
+                EngineHost.Frame();
+            }
         }
 
         private static bool Matches(Button button, string name, bool byObjectName)

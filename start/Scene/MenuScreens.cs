@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Scripts.UI.Coins;
 using Scripts.UI.Menu;
 using Scripts.UI.Orientation;
@@ -39,7 +38,6 @@ namespace GameHost
             Make.Set(menu, "_splashAnimation", splash);
             Make.Set(menu, "_splashScreenTime", 1f);
             Make.Set(menu, "_coinText", coinText);
-            Make.Set(menu, "CanvasIgnoreList", new List<CanvasGroup>());
             Make.Set(menu, "_characterRoulette", roulette.GetComponent<CanvasGroup>());
             Make.Set(menu, "_facebookPresenter", popups.Facebook);
             Make.Set(menu, "_updateVersionPopup", popups.UpdateVersion);

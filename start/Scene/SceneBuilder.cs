@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Scripts.UI.Menu;
 using UnityEngine;
@@ -19,6 +20,16 @@ namespace GameHost
             "FindingPlayersPanel", "AppleShootingItems", "BirdsHuntItems", "P1Timer", "P2Timer", "PopupMenu",
         };
 
+        // The panels a hide switches off at once (CanvasIgnoreList): the hero roulette as a match starts, the
+        // panels of a match and the popups. The menus (main menu, achievements, rewards, ...) leave through the splash.
+        public static readonly string[] PanelsOffAtOnce =
+        {
+            "\u0421haracterRoulette", "MainMenu/RewardButton", "PauseButton", "VersusPanel", "TournamentVersusPanel",
+            "PlayerOne", "PlayerTwo", "P1Timer", "P2Timer", "AppleShootingItems", "BirdsHuntItems", "Countdown", "DiedPanel",
+            "TutorialPanel", "OptionsMenu", "LeaveBattlePopup", "PopupMenu", "UpdateVersionPopup", "FacebookPopup",
+            "TournamentPopup", "PurchaseMenu", "PurchaseLoader", "FindingPlayersPanel", "CharacterReward",
+        };
+
         public static void Build()
         {
             EngineHost.BeginSceneLoad();
@@ -28,12 +39,18 @@ namespace GameHost
                 World.Build(assets);
                 var menu = MenuScreens.Build(assets);
                 GameScreens.Build(assets, menu);
-                menu.CanvasGroupList = ListedPanels.Select(name => menu.transform.Find(name)?.GetComponent<CanvasGroup>()).Where(panel => panel != null).ToList();
+                menu.CanvasGroupList = Panels(menu, ListedPanels);
+                menu.CanvasIgnoreList = Panels(menu, PanelsOffAtOnce);
             }
             finally
             {
                 EngineHost.EndSceneLoad();
             }
+        }
+
+        private static List<CanvasGroup> Panels(MenuController menu, string[] paths)
+        {
+            return paths.Select(path => menu.transform.Find(path)?.GetComponent<CanvasGroup>()).Where(panel => panel != null).ToList();
         }
     }
 }

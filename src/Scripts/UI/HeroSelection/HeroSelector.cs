@@ -900,6 +900,8 @@ namespace Scripts.UI.HeroSelection
 
             icon.color = temp;
 
+            // A hero can be won while the roulette is switched off (a match was started from it),
+            // so the label is searched among inactive children too.
             _firstButton.GetComponentInChildren<TextMeshProUGUI>(true).text = "select";
             _firstButton.GetComponent<Button>().onClick.RemoveAllListeners();
 

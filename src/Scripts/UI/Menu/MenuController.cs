@@ -238,16 +238,16 @@ namespace Scripts.UI.Menu
         }
 
         /// <summary>
-        /// Returns the first CanvasGroup in CanvasGroupList whose GameObject name equals
+        /// Returns the first CanvasGroup in canvasGroupList whose GameObject name equals
         /// canvasName, or null when none matches. Names must therefore be unique within the list.
         /// </summary>
         private CanvasGroup FindCanvas(List<CanvasGroup> canvasGroupList, string canvasName)
         {
-            for (int i = 0; i < CanvasGroupList.Count; i++)
+            for (int i = 0; i < canvasGroupList.Count; i++)
             {
-                if (CanvasGroupList[i].name == canvasName)
+                if (canvasGroupList[i].name == canvasName)
                 {
-                    return CanvasGroupList[i];
+                    return canvasGroupList[i];
                 }
             }
             return null;
@@ -1221,9 +1221,6 @@ namespace Scripts.UI.Menu
             CanvasGroup tournamentReward = FindCanvas(CanvasGroupList, "TournamentEndPanel");
             if (tournamentReward != null)
             {
-                // Shown first: a hide switched the panel off, and the button labels are found only
-                // while it is active.
-                ShowMenu(tournamentReward);
                 tournamentReward.GetComponent<ChestPanelHelper>().SetRibbonText(message);
                 tournamentReward.GetComponent<ChestPanelHelper>().SetTotalScore(score);
                 tournamentReward.GetComponent<ChestPanelHelper>().RefreshButtons();
@@ -1246,6 +1243,7 @@ namespace Scripts.UI.Menu
                 }
 
                 HideMenu("PauseButton");
+                ShowMenu(tournamentReward);
             }
             else
             {
