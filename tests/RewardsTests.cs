@@ -28,8 +28,10 @@ namespace Tests
         [Fact]
         public void ADailyClaimPaysItsDayAndTheNextDayIsOfferedOnALaterDate()
         {
-            Sandbox.NewPrefsFolder();
+            Sandbox.NewReturningPlayer();
             var game = Game.Start();
+            Assert.DoesNotContain("DailyRewardButton", game.Describe());
+            game.Execute("tap Play");
             game.Execute("tap DailyRewardButton");
             Assert.Contains("Claim \"Day 1\"", game.Describe());
 
@@ -45,6 +47,7 @@ namespace Tests
             game.Quit();
             SaveDailyDay(1, DateTime.Today);
             game = Game.Start();
+            game.Execute("tap Play");
             game.Execute("tap DailyRewardButton");
             Assert.Contains("Claim \"Day 2\"", game.Describe());
         }
@@ -112,6 +115,25 @@ namespace Tests
             game.Execute("tap Achievements");
             Assert.Contains("texts: 1/22 |", game.Describe());
             Assert.Contains("Comeback I | Open the chest roulette 1 times | 1 | Comeback II", game.Describe());
+        }
+
+        // A closed list stays active and keeps its rows up to date, so the next achievement still shows and pays.
+        [Fact]
+        public void AnAchievementPaysAfterTheListWasOpenedAndClosed()
+        {
+            Sandbox.NewReturningPlayer();
+            var game = Game.Start();
+            game.Execute("tap Play");
+            game.Execute("tap Achievements");
+            game.Execute("tap Close");
+            game.Wait(1f);
+
+            game.Execute("tap FreeChestButton");
+            game.Wait(0.5f);
+            var screen = game.Describe();
+            Assert.Contains("[AchievementMessage]\n  texts: Comeback I +50", screen.Replace("\r", ""));
+            Assert.Contains("coins: 1050", screen);
+            Assert.Matches(@"FreeChestButton ""3:59:\d\d"" \(disabled\)", screen);
         }
     }
 }

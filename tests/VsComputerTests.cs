@@ -68,7 +68,7 @@ namespace Tests
             Assert.StartsWith("Leg", enemy.GetComponentsInChildren<Transform>().Single(t => t.name == "Wound").parent.name);
 
             PlayerTurn(game);
-            Assert.Contains("[TurnMessage]\n  texts: Player 1", game.Describe().Replace("\r", ""));
+            Until(game, () => game.Describe().Replace("\r", "").Contains("[TurnMessage]\n  texts: Player 1"), 2f);
             Throw(game, HeadShot);
             Until(game, () => enemy.HealthComponent.CurrentCharacterHealth < 87.5f);
             Assert.Equal(0.375f, Bar("PlayerTwo"));
@@ -143,6 +143,7 @@ namespace Tests
             game.Wait(1f);
             var screen = game.Describe();
             Assert.Contains("[MainMenu]", screen);
+            Assert.DoesNotContain("[PauseButton]", screen);
             Assert.DoesNotContain("fighter", screen);
             Assert.Contains("coins: 1000", screen);
             Assert.Equal(2, PlayerPrefs.GetInt("PVE_BATTLES_COUNT"));
