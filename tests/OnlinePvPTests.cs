@@ -23,13 +23,8 @@ namespace Tests
             using var bob = new Device("Start.dll", port, Path.Combine(folder, "bob"));
 
             // Both open online PvP and pick their hero; alice is alone, so she opens a room and bob joins it.
-            foreach (var player in new[] { alice, bob })
-            {
-                foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2" })
-                {
-                    player.Do(command);
-                }
-            }
+            OpenOnlinePvP(alice);
+            OpenOnlinePvP(bob);
             alice.Do("tap Select");
             Thread.Sleep(300);
             alice.Do("wait 0.1");
@@ -75,10 +70,8 @@ namespace Tests
             var game = Sandbox.SearchOnline(port);
             Sandbox.Until(game, () => PhotonNetwork.inRoom, 5f);
             using var bob = new Device("Start.dll", port, Path.Combine(folder, "bob"));
-            foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2", "tap Select" })
-            {
-                bob.Do(command);
-            }
+            OpenOnlinePvP(bob);
+            bob.Do("tap Select");
 
             // This game opened the room, so its fighter is the left one: two head hits put Bob's down and the third is
             // the fatality. Bob throws away, to his right.
@@ -140,10 +133,8 @@ namespace Tests
             server.Hold(false);
             Thread.Sleep(300);
             game.Wait(0.1f);
-            foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2", "tap Select" })
-            {
-                erin.Do(command);
-            }
+            OpenOnlinePvP(erin);
+            erin.Do("tap Select");
             for (var i = 0; i < 100 && GameManager.Instance.CurrentGameMode == null; i++)
             {
                 Thread.Sleep(20);
@@ -151,6 +142,15 @@ namespace Tests
                 erin.Do("wait 0.1");
             }
             Assert.Equal(GameModeType.PvP, GameManager.Instance.CurrentGameMode?.GameModeType);
+        }
+
+        // A returning player's program opens online PvP, at the hero roulette.
+        private static void OpenOnlinePvP(Device player)
+        {
+            foreach (var command in new[] { "wait 1", "tap Play", "tap OnlinePvP", "wait 2" })
+            {
+                player.Do(command);
+            }
         }
 
         // A fighter's line of `screen`: x, y, health, and whether it is to shoot.
