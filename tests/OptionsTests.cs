@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,47 @@ namespace Tests
             {
                 Environment.SetEnvironmentVariable("GAME_WWW_MAP", null);
             }
+        }
+
+        [Fact]
+        public void TheFacebookButtonConnectsAndDisconnects()
+        {
+            var game = Sandbox.StartGame();
+            game.Execute("tap Options");
+
+            game.Execute("tap Connect to Facebook");
+            var screen = game.Describe();
+            Assert.Contains("texts: Connected to Facebook", screen);
+            Assert.Contains("Facebook \"Disconnect from Facebook\"", screen);
+
+            game.Execute("tap OK");
+            Assert.DoesNotContain("[FacebookPopup]", game.Describe());
+            game.Execute("tap Disconnect from Facebook");
+            screen = game.Describe();
+            Assert.Contains("texts: Disconnected from Facebook", screen);
+            Assert.Contains("Facebook \"Connect to Facebook\"", screen);
+        }
+
+        [Fact]
+        public void SixteenCornerTapsInOrderOpenTheLogWindowAndAWrongTapStartsOver()
+        {
+            var game = Sandbox.StartGame();
+            game.Execute("tap Options");
+            var sequence = new[] { "LeftBottom", "RightUpper", "LeftUpper", "RightBottom" }
+                .SelectMany(corner => Enumerable.Repeat("tap Corner" + corner, 4)).ToList();
+
+            // A wrong fifth tap, the rest of the sequence, then all of it but the last tap: still closed.
+            var taps = sequence.Take(4).Append("tap CornerLeftUpper").Concat(sequence.Skip(4)).Concat(sequence.Take(15));
+            foreach (var tap in taps)
+            {
+                Assert.StartsWith("tapped", game.Execute(tap));
+            }
+            Assert.DoesNotContain("[LogWindow]", game.Describe());
+
+            game.Execute(sequence[15]);
+            var screen = game.Describe();
+            Assert.Contains("[LogWindow]", screen);
+            Assert.Contains("PlayFab: signed in as", screen);
         }
     }
 }
