@@ -39,7 +39,7 @@ public class VersionCheckManager : MonoBehaviour
 
         _inProgress = true;
 
-        var wwwGoogle = new WWW(string.Format("https://play.google.com/store/apps/details?id={0}&hl=en", Application.identifier));
+        using var wwwGoogle = new WWW(string.Format("https://play.google.com/store/apps/details?id={0}&hl=en", Application.identifier));
         yield return wwwGoogle;
         if (wwwGoogle.isDone)
             try
@@ -117,7 +117,7 @@ public class VersionCheckManager : MonoBehaviour
     /// </summary>
     private IEnumerator TestGoogleWebVersionRoutine()
     {
-        var wwwGoogle = new WWW(string.Format("https://play.google.com/store/apps/details?id={0}&hl=en", Application.identifier));
+        using var wwwGoogle = new WWW(string.Format("https://play.google.com/store/apps/details?id={0}&hl=en", Application.identifier));
         yield return wwwGoogle;
         if (wwwGoogle.isDone)
             try

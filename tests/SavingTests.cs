@@ -28,6 +28,7 @@ namespace Tests
             game.Execute("tap Claim");
             GameDataBase.Instance.GetCharacterById("character_robin").BuyCharacter();
             AchievementManager.Instance.UpdateAchievemennt("achievement_headshot");
+            GameDataBase.Instance.Data.Weapons[0].TutorialCompleted = true;
             game.Quit();
 
             game = Game.Start();
@@ -37,6 +38,7 @@ namespace Tests
             Assert.DoesNotContain("DailyRewardButton", screen);
             Assert.True(GameDataBase.Instance.GetCharacterById("character_robin").IsBuyed);
             Assert.Equal(1, AchievementManager.Instance.GetAchievement("achievement_headshot").Count);
+            Assert.True(GameDataBase.Instance.Data.Weapons[0].TutorialCompleted);
         }
 
         // Two devices of one player (same GAME_PLAYER_ID and cloud folder, PlayerPrefs of their own).
@@ -50,12 +52,14 @@ namespace Tests
             game.Execute("tap DailyRewardButton");
             game.Execute("tap Claim");
             GameDataBase.Instance.GetCharacterById("character_robin").BuyCharacter();
+            GameDataBase.Instance.Data.Weapons[0].TutorialCompleted = true;
             game.Quit();
             var firstVersion = CloudVersion(game);
 
             Environment.SetEnvironmentVariable("GAME_PREFS_DIR", Path.Combine(folder, "second-device"));
             game = Game.Start();
             Assert.True(GameDataBase.Instance.GetCharacterById("character_robin").IsBuyed);
+            Assert.True(GameDataBase.Instance.Data.Weapons[0].TutorialCompleted);
             Assert.Contains("coins: 1100", game.Describe());
             game.Execute("tap Play");
             game.Execute("tap DailyRewardButton");

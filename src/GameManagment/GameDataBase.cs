@@ -816,6 +816,7 @@ namespace GameManagment
             //Принудительно сохраняем данные если игра укрыта
             SaveAchievements();
             SaveCharacters();
+            SaveWeapons();
             // Every save raises the local version by one, for example from 7 to 8, so the next
             // load can tell this device's copy is newer than a cloud copy that still reports 7.
             uint version = 0;
@@ -834,6 +835,7 @@ namespace GameManagment
                 var serverData = new Dictionary<string, string>();//One entry in the Data collection is equal to 10 SU (Statistic Units)
                 serverData.Add(ServerKeys.PlayersAchievementsKey, GetAchievementsDataJson());
                 serverData.Add(ServerKeys.PlayersCharactersKey, GetCharactersDataJson());
+                serverData.Add(ServerKeys.PlayersWeaponsKey, GetWeaponsDataJson());
                 AddGameStatsToServerData(serverData);
                 if (CurrencyManager.Instance != null)
                 {

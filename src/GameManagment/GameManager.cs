@@ -113,9 +113,9 @@ namespace GameManagment
                 // ends the match without a fast finish.
                 if (_gameStateMashine != null && _gameStateMashine.CurrentState == _inGameState && _currentGameMode != null && _currentGameMode.GameModeType == GameModeType.PseudoPvP)
                 {
-                    // A listener is added each time this runs and is never removed in the code
-                    // shown, so repeated focus returns can stack several OnFinishButtonClick calls
-                    // on the same button.
+                    // One listener at most, even after repeated focus returns; OnFinishButtonClick
+                    // removes it again, so later popups on the same button do not finish a match.
+                    MenuController.Instance.PopupMenu.OkButton.onClick.RemoveListener(OnFinishButtonClick);
                     MenuController.Instance.PopupMenu.OkButton.onClick.AddListener(OnFinishButtonClick);
                     MenuController.Instance.PopupMenu.Show("Oops! You has been dissconnected.");
                     PauseGame();
@@ -130,6 +130,7 @@ namespace GameManagment
         private void OnFinishButtonClick()
         {
             // All Actions when OK button pressed come here
+            MenuController.Instance.PopupMenu.OkButton.onClick.RemoveListener(OnFinishButtonClick);
             UnPauseGame();
             FinishGameMode(false);
         }

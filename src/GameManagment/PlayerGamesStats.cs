@@ -289,6 +289,7 @@ namespace GameManagment
                 birdHuntModeGames = _birdHuntModeGames,
                 
                 tutorialLesson = _tutorialLesson,
+                ratePopupsDisplayedCount = _ratePopupDisplayedCount,
                 
                 logsWindowSwitcherEnabled = LogsWindowSwitcherEnabled,
             };
@@ -325,6 +326,7 @@ namespace GameManagment
             BirdHuntModeGamesCount = Max(data.birdHuntModeGames, _birdHuntModeGames);
 
             TutorialLessson = Max(data.tutorialLesson, _tutorialLesson);
+            RatePopupDisplayedCount = Max(data.ratePopupsDisplayedCount, _ratePopupDisplayedCount);
             
             // This is not a max merge. The cloud value replaces the local one, so a copy holding
             // false turns the switcher off here too.

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false });
 
@@ -36,6 +36,11 @@ namespace UnityEngine
         public string error => m_IsDone ? m_Error : null;
 
         public override bool keepWaiting => !m_IsDone;
+
+        // Nothing native to release here: a running fetch ends on its own.
+        public void Dispose()
+        {
+        }
 
         private async Task Fetch(string local)
         {

@@ -183,9 +183,8 @@ namespace Scripts.Audio
         }
 
         /// <summary>
-        /// Each source returns to the volume it had when the call was made. Overlapping calls
-        /// restore in the order they expire, so the later restore can put back an already scaled
-        /// value.
+        /// Each source returns to the volume SetVolume last set once the duration ends, so a volume
+        /// changed meanwhile is kept. Overlapping calls restore when the first of them expires.
         /// </summary>
         public void ChangeVolumeByFactorForDuration(float factor, float duration)
         {
@@ -203,7 +202,7 @@ namespace Scripts.Audio
                         source.volume = originalVolume * factor;
                         StartCoroutine(DoAfter(duration, () =>
                         {
-                            source.volume = originalVolume;
+                            source.volume = _sourcesVolume;
                         }));
                     }
                 }

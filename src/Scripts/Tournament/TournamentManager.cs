@@ -8,6 +8,7 @@ using Scripts.UI.Menu;
 using Scripts.UI.Tournament;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -93,14 +94,17 @@ namespace Scripts.Tournament
                 }
                 else
                 {
-                    // AddListener stacks, so each click with no ad ready adds another handler to
-                    // the shared OK button.
-                    MenuController.Instance.PopupMenu.OkButton.onClick.AddListener(() =>
+                    // The handler removes itself, so the shared OK button keeps no handler of this
+                    // click for later popups.
+                    UnityAction onOk = null;
+                    onOk = () =>
                     {
+                        MenuController.Instance.PopupMenu.OkButton.onClick.RemoveListener(onOk);
                         MenuController.Instance.HideTournamentEndPanel();
                         MenuController.Instance.ShowMainMenu(true);
                         SaveTournament();
-                    });
+                    };
+                    MenuController.Instance.PopupMenu.OkButton.onClick.AddListener(onOk);
                     MenuController.Instance.PopupMenu
                         .Show("Oops! We don't have any AD for you. Progress has been saved.");
                 }
