@@ -89,6 +89,17 @@ namespace Tests
         }
 
         [Fact]
+        public void CardPiecesSplitInAFruitCountOnlyOnceTheyLand()
+        {
+            Throw("weapon_cards", 0.4f, 10f);
+            _game.Wait(1.7f);
+            Object.Instantiate(Targets.Fruit(), Projectiles("Card")[0].transform.position, Quaternion.identity);
+            _shooter.BeginDrag(Vector2.zero);
+            Assert.True(Completes(5f));
+            Assert.All(Projectiles("CardPiece"), p => Assert.False(p.GetComponent<Rigidbody2D>().simulated));
+        }
+
+        [Fact]
         public void AGrenadeLandingBlastsOneFighterInItsRadius()
         {
             Throw("weapon_grenade", 0.4f, 11f, 11.5f);
@@ -109,7 +120,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AnActivatedSquidFiresAFasterSecondShotWithInkAndCompletesWhenTheShotLands()
+        public void AnActivatedSquidFiresOneFasterSecondShotWithInkAndCompletesWhenTheShotLands()
         {
             Throw("weapon_squid", 0.3f, 30f);
             _game.Wait(0.25f);
@@ -118,6 +129,8 @@ namespace Tests
             var shot = Projectiles("SquidShot")[0].GetComponent<Rigidbody2D>();
             Assert.Equal(velocity * 1.5f, shot.velocity);
             Assert.Equal(3, Projectiles("InkDrop").Length);
+            Activate(0.1f);
+            Assert.Single(Projectiles("SquidShot"));
             Assert.True(Completes(5f));
             Assert.False(shot.simulated);
         }

@@ -348,14 +348,9 @@ namespace Assets.Scripts.WeaponModule
             }
 
             // Fruit hits leave _canHit unchanged, so one throw can collect several fruits and
-            // still hit a character afterwards.
+            // still hit a character afterwards; a piece flies on, so it reports no piece hit here.
             if (triggeredCollider.CompareTag("Fruit"))
             {
-                if (IsSecondaryProjectile)
-                {
-                    MessagesManager.SendMessage(new PieceHitMessage(this));
-                }
-
                 FruitController fruitController = triggeredCollider.GetComponent<FruitController>();
                 MessagesManager.SendMessage(new AddMoneyMessage(fruitController.CurrentMoneyBonus));
                 MessagesManager.SendMessage(new FruitHitMessage(fruitController, this));

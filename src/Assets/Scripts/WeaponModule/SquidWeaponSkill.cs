@@ -88,7 +88,8 @@ namespace Assets.Scripts.WeaponModule
         
         public override void Active()
         {
-            if (ActiveProjectile == null || !CanActive || IsActive) return;
+            // Fires once a flight: while the skill follows its own second shot a press does nothing.
+            if (ActiveProjectile == null || !CanActive || IsActive || ActiveProjectile.transform == _pieceTransform) return;
 
             var projectilePosition = ActiveProjectile.transform.position;
             // The second shot comes from the pool, so its sprite and physics are switched back on
