@@ -80,7 +80,7 @@ namespace Assets.Scripts.WeaponModule
         public override Vector2 CalculateTrajectoryVelocity(Vector2 origin, Vector2 target, float timeToReachTarget)
         {
             float vx = (target.x - origin.x) / timeToReachTarget;
-            float vy = (target.y - origin.y - 0.5f * Physics.gravity.y * timeToReachTarget * timeToReachTarget) / timeToReachTarget;
+            float vy = (target.y - origin.y - 0.5f * Physics2D.gravity.y * timeToReachTarget * timeToReachTarget) / timeToReachTarget;
             return new Vector2(vx, vy);
             
         }

@@ -43,10 +43,9 @@ namespace Assets.Scripts.WeaponModule
         {
             // timeToReachTarget must be non-zero, or both components divide by zero.
             float velocityX = (target.x - origin.x) / timeToReachTarget;
-            // Solves target.y = origin.y + vy*t + g*t²/2 for vy using the 3D Physics gravity,
-            // while GetPositionInPath uses Physics2D gravity; the two only agree while both
-            // gravity settings match.
-            float velocityY = ((target.y - origin.y) - 0.5f * Physics.gravity.y * timeToReachTarget * timeToReachTarget) / timeToReachTarget;
+            // Solves target.y = origin.y + vy*t + g*t²/2 for vy using the same Physics2D gravity
+            // as GetPositionInPath.
+            float velocityY = ((target.y - origin.y) - 0.5f * Physics2D.gravity.y * timeToReachTarget * timeToReachTarget) / timeToReachTarget;
             return new Vector2(velocityX, velocityY);
         }
     }

@@ -29,6 +29,7 @@ namespace Assets.Scripts.WeaponModule
             // throw spins as if thrown right.
             _projectileRigidbody2D.AddTorque(-_rotationForce * Mathf.Sign(direction.x) * _moveSpeedMultiplier, ForceMode2D.Force);
             _projectileRigidbody2D.velocity = GetVelocity(force, direction);
+            _isActive = true;
         }
 
         public override Vector2 GetVelocity(float force, Vector2 direction)
@@ -49,8 +50,8 @@ namespace Assets.Scripts.WeaponModule
         public override Vector2 CalculateTrajectoryVelocity(Vector2 origin, Vector2 target, float timeToReachTarget)
         {
             float velocityX = (target.x - origin.x) / timeToReachTarget;
-            // Uses 3D Physics gravity, unlike the Physics2D gravity used for prediction above.
-            float velocityY = ((target.y - origin.y) - 0.5f * Physics.gravity.y * timeToReachTarget * timeToReachTarget) / timeToReachTarget;
+            // Uses the same Physics2D gravity as the prediction above.
+            float velocityY = ((target.y - origin.y) - 0.5f * Physics2D.gravity.y * timeToReachTarget * timeToReachTarget) / timeToReachTarget;
 
             return new Vector2(velocityX, velocityY);
         }
