@@ -297,7 +297,7 @@ namespace Assets.Scripts.WeaponModule
             }
 
             // Any previous unfired projectile goes back to the pool before a new one is spawned.
-            _currentProjectile = PoolsManager.Spawn(ProjectilePrefab, Vector3.zero, Quaternion.Euler(transform.rotation.x, 0f, 0f));
+            _currentProjectile = PoolsManager.Spawn(ProjectilePrefab, Vector3.zero, Quaternion.Euler(transform.eulerAngles.x, 0f, 0f));
             _currentProjectile.transform.SetParent(GetProjectileParent());
             FindObjectOfType<GameItemsManager>().RegisterItem(_currentProjectile);
             _currentProjectile.transform.localPosition = Vector3.zero;

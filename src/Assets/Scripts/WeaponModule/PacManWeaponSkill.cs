@@ -78,7 +78,7 @@ namespace Assets.Scripts.WeaponModule
             // right.
             rigidBody.velocity = new Vector2(Speed * Mathf.Sign(rigidBody.velocity.x), 0);
             rigidBody.angularVelocity = 0;
-            rigidBody.transform.rotation = Quaternion.Euler(rigidBody.velocity);
+            rigidBody.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(rigidBody.velocity.y, rigidBody.velocity.x) * Mathf.Rad2Deg);
             // With gravity off the straight flight holds until Dectivate turns gravity back on.
             rigidBody.gravityScale = 0;
 

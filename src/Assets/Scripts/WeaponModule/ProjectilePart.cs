@@ -18,8 +18,9 @@ namespace Assets.Scripts.WeaponModule
 
         private void OnTriggerEnter2D(Collider2D collision)
         {
-            // Parts without an assigned controller ignore contacts.
-            _projectileController?.TriggerEnter(collision, this);
+            // Parts without an assigned controller, or whose controller was destroyed, ignore contacts.
+            if (_projectileController != null)
+                _projectileController.TriggerEnter(collision, this);
         }
     }
 }
