@@ -97,9 +97,10 @@ namespace Scripts.UI.Tournament
             // Init runs again.
             _enemyList.DOLocalMoveY(50, 0);
             // Each entry is taken to be 436 units tall and 50 is the top offset; with 5 opponents
-            // the list ends at 4 * 436 + 50 = 1794, which brings the bottom child (the first
-            // opponent) into view.
-            _enemyList.DOLocalMoveY((_oponents.Count - 1) * 436 + 50, _moveDownTime);
+            // and none beaten the list ends at 4 * 436 + 50 = 1794, which brings the bottom child
+            // (the first opponent) into view; each beaten one ends it an entry higher, on the
+            // current rival.
+            _enemyList.DOLocalMoveY((_oponents.Count - 1 - _enemyIterator) * 436 + 50, _moveDownTime);
         }
 
         [ContextMenu("Move To Next")]
