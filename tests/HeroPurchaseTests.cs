@@ -70,6 +70,31 @@ namespace Tests
             Assert.Equal(picked, RoulettePosition());
         }
 
+        // Offline, the hero after Chef, sold only for money, shows its price disabled; back on Chef, bought with coins,
+        // Select works again.
+        [Fact]
+        public void OfflineAHeroBoughtIsSelectableAfterAHeroSoldForMoney()
+        {
+            System.Environment.SetEnvironmentVariable("GAME_INTERNET", "none");
+            try
+            {
+                var game = AtRoulette();
+                foreach (var command in new[] { "tap Next", "tap Next", "tap Next", "wait 0.5", "tap Select", "tap Confirm", "tap Next", "wait 0.5" })
+                {
+                    game.Execute(command);
+                }
+                Assert.Contains("Select \"$0.99\" (disabled)", game.Describe());
+                game.Execute("tap Prev");
+                game.Wait(0.5f);
+                Assert.Contains("Select \"select\", Prev", game.Describe());
+                Assert.Contains("texts: Chef", game.Describe());
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("GAME_INTERNET", null);
+            }
+        }
+
         [Fact]
         public void AHeroBoughtWithCoinsCostsItsPriceAndIsStillOwnedAfterARestart()
         {

@@ -415,7 +415,7 @@ namespace Scripts.UI.HeroSelection
                     ChangeCharacterBackground((int)_lastCharacterPointer, BackgroundInactive);                                  // Set default background
                     Scale((int)_lastCharacterPointer, 0);                                                                       // Scale character
 
-                    _lastCharacterPointer = (int)PositionToIterator(CharacterPointer);                                          // Update pointer
+                    _lastCharacterPointer = curChar;                                                                            // Update pointer
 
                     ChangeCharacterBackground((int)_lastCharacterPointer, _backgroundActive);                                   // Change character background
                 }
@@ -618,9 +618,10 @@ namespace Scripts.UI.HeroSelection
                 _firstButton.Find("TextMeshPro Text").GetComponent<RectTransform>().offsetMax = Vector3.zero;
                 HideSecondButton();
 
-                // Owned characters get a single Select button. Its interactable state is not
-                // changed here.
+                // Owned characters get a single Select button, interactable again after a price
+                // that could not be paid disabled it.
                 _firstButton.GetComponentInChildren<TextMeshProUGUI>().text = $"{"select"}";                    // Select the character
+                _firstButton.gameObject.GetComponent<Button>().interactable = true;
                 _firstButton.gameObject.GetComponent<Button>().onClick.RemoveAllListeners();
 
                 _firstButton.gameObject.GetComponent<Button>().onClick.AddListener(delegate ()
@@ -834,6 +835,7 @@ namespace Scripts.UI.HeroSelection
 			endPos.x = _content.GetComponent<RectTransform> ().anchoredPosition.x - CharacterIconSize.SummaryWidth * 0.99f;
 			_content.GetComponent<RectTransform> ().anchoredPosition = endPos;
 
+			_isDragged = true;
 			CharacterPointer--;
 		} // MoveToNextCharacter()
 
