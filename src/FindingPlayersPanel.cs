@@ -10,14 +10,14 @@ public class FindingPlayersPanel : MonoBehaviour
     [SerializeField] private TextMeshProUGUI _timerTextComponent;
 
     /// <summary>
-    /// Shows only the seconds part of the remaining time: 10 of 70 gives 60 seconds, shown as 0; a
-    /// negative gap shows negative seconds.
+    /// Shows the remaining time in whole seconds: 10 of 70 gives 60; a negative gap shows negative
+    /// seconds.
     /// </summary>
     public void UpdateTimer(float currentTime, float targetTime)
     {
         TimeSpan startTimeSpan = TimeSpan.FromSeconds(currentTime);
         TimeSpan targetTimeSpan = TimeSpan.FromSeconds(targetTime);
         TimeSpan timeSpan = targetTimeSpan - startTimeSpan;
-        _timerTextComponent.text = string.Format(_formattedText, timeSpan.Seconds);
+        _timerTextComponent.text = string.Format(_formattedText, (int)timeSpan.TotalSeconds);
     }
 }

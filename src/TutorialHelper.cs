@@ -14,7 +14,7 @@ public class TutorialHelper : MonoBehaviour
 
     private Action _onOkClicked;
 
-    private void Start()
+    private void Awake()
     {
         for (int i = 0; i < Lessons.Length; i++)
         {
@@ -32,7 +32,9 @@ public class TutorialHelper : MonoBehaviour
         _onOkClicked = onOkClick;
         Lessons[lesson].SetActive(true);
         Lessons[lesson].GetComponent<Animation>().Play();
-        // Realtime wait, so the button still appears while timeScale is 0.
+        // Realtime wait, so the button still appears while timeScale is 0. A wait left from an
+        // earlier lesson is stopped, so it cannot show the button early.
+        StopAllCoroutines();
         StartCoroutine(DoAfter(ShowExitButtonDelay, ShowOkButton));
         // The button is hidden again in case a previous lesson left it visible.
         OkButton.gameObject.SetActive(false);

@@ -20,8 +20,11 @@ public class UpdateVersionPopup : MonoBehaviour
 
     private void OpenStore()
     {
-        // The Android path is opened on every platform.
+#if UNITY_IOS
+        Application.OpenURL(_iosStorePath);
+#else
         Application.OpenURL(_androidStorePath);
+#endif
     }
 
     private void SkipVersion()

@@ -25,7 +25,7 @@ namespace GameHost
                 ("AimHelperAngleDeltaToleranceDegrees", 1f));
         }
 
-        // The helper hides every lesson and its OK button in Start, and shows one lesson at a time.
+        // The helper hides every lesson and its OK button in Awake, and shows one lesson at a time.
         private static TutorialHelper BuildTutorialPanel(Transform canvas)
         {
             var panel = Make.Panel("TutorialPanel", canvas).transform;

@@ -452,9 +452,9 @@ namespace Scripts.UI.Menu
         {
             for (int i = 0; i < CanvasGroupList.Count; i++)
             {
-                CanvasGroupList[i].alpha = 1;
-                CanvasGroupList[i].blocksRaycasts = true;
-                CanvasGroupList[i].interactable = true;
+                CanvasGroupList[i].alpha = 0;
+                CanvasGroupList[i].blocksRaycasts = false;
+                CanvasGroupList[i].interactable = false;
             }
         }
 

@@ -46,13 +46,14 @@ namespace Scripts.UI.Roulette
         private void Start()
         {
             // Only characters not yet bought can be drawn; SetCharacterReward removes each one
-            // drawn, so one spin never shows the same character twice.
+            // drawn, so one spin never shows the same character twice; StartRoll refills the list
+            // for each spin.
             characterDatabase = GameDataBase.Instance.Data.Characters.FindAll(x => !x.IsBuyed);
 
-            if (Rewards == null)
+            if (Rewards == null || Rewards.Count == 0)
             {
-                // With no list assigned, the strip gets 50 placeholder slots, all overwritten on
-                // each spin by SetRevards.
+                // With no list assigned (the inspector leaves it empty), the strip gets 50
+                // placeholder slots, all overwritten on each spin by SetRevards.
                 Rewards = new List<Reward>(new Reward[50]);
                 for (int i = 0; i < Rewards.Count; i++)
                 {
@@ -71,10 +72,10 @@ namespace Scripts.UI.Roulette
         {
             for (int i = 0; i < Rewards.Count; i++)
             {
-                // Random.Range(0, 100) gives 0 to 99 and the test is <=, so a rate of 10 passes on
-                // 11 of 100 values; any rate of 99 or more always picks a character while some
+                // Random.Range(0, 100) gives 0 to 99 and the test is <, so a rate of 10 passes on
+                // 10 of 100 values; any rate of 100 or more always picks a character while some
                 // remain.
-                if (Random.Range(0, 100) <= _characterDropRatePercent && characterDatabase.Count > 0)
+                if (Random.Range(0, 100) < _characterDropRatePercent && characterDatabase.Count > 0)
                 {
                     Rewards[i] = SetCharacterReward();
                 }
@@ -169,6 +170,7 @@ namespace Scripts.UI.Roulette
                 RemoveAllRewards();
             }
 
+            characterDatabase = GameDataBase.Instance.Data.Characters.FindAll(x => !x.IsBuyed);
             SetRevards();
 
             // The strip starts with its first element centred; with a summary width of 200 and 50
