@@ -108,11 +108,11 @@ public class RouletteRoller : MonoBehaviour
             {
                 // One roll in 0..99 picks both the category and, if it is not a character, the
                 // coin tier. For example, with a character rate of 5, a roll of 5 already falls
-                // through to coins because the character test is inclusive.
+                // through to coins because the character test is exclusive.
                 var randomNumber = UnityEngine.Random.Range(0, 100);
                 // The character is skipped once every unowned hero has been drawn, so a hero never
                 // appears twice.
-                if (randomNumber <= _characterDropRatePercent && characterDatabase.Count > 0)
+                if (randomNumber < _characterDropRatePercent && characterDatabase.Count > 0)
                 {
                     _rewards[i] = SetCharacterReward();
                 }

@@ -106,7 +106,7 @@ public class TapTriggerCustomConditioner
 			}
 			// After the first trigger, only 3 taps are needed for later triggers.
 			phases = phasesAfterFirstSuccess;
-			// Taps during the 3-second cooldown still count, since OnTap does not check the timer.
+			// Taps during the 3-second cooldown do not count: OnTap ignores them.
 			_cooldownTimer = _cooldownTimeDuration;
 			Reset();
 		}
@@ -128,6 +128,10 @@ public class TapTriggerCustomConditioner
 
 	public void OnTap(Vector3 v)
 	{
+		if (_cooldownTimer > 0f)
+		{
+			return;
+		}
 		// Reaching the target count only advances on the following tap, so with one phase that tap
 		// is the 7th (first time) or 4th (later).
 		if (currentTaps == phases[currentPhase].targetCount)

@@ -98,7 +98,7 @@ namespace Scripts.UI.Orientation
         /// </summary>
         private void SetPlayerSelection(float contentSize)
         {
-            _characterRoulette.parent.GetComponent<HeroSelector>().CharacterIconSize.ContentElementWidth = 100;
+            _characterRoulette.parent.GetComponent<HeroSelector>().CharacterIconSize.ContentElementWidth = contentSize;
         }
     }
 }

@@ -69,9 +69,8 @@ namespace Scripts.UI.Rewards
             TimeSpan countDown = _targetDate - timeNow;
             if (countDown.TotalSeconds > 0)
             {
-                // Hours covers only the part under a full day, so a wait of 25 hours reads as
-                // 1:00:00.
-                _buttonText.text = $"{countDown.Hours}:{countDown.Minutes:00}:{countDown.Seconds:00}";
+                // Whole hours, days included, so a wait of 25 hours reads as 25:00:00.
+                _buttonText.text = $"{(int)countDown.TotalHours}:{countDown.Minutes:00}:{countDown.Seconds:00}";
             }
             else
             {

@@ -292,8 +292,8 @@ namespace Scripts.UI.Rewards
         [ContextMenu("ResetDayCount")]
         private void ResetdaysPlayerPrefs()
         {
-            PlayerPrefs.DeleteKey("ChestOpenDate");
-            PlayerPrefs.DeleteKey("ChestCurrentDay");
+            SetChestDataToDefault();
+            SetDailyRewardPlayerPrefs(false);
         }
 
         /// <summary>
@@ -372,8 +372,13 @@ namespace Scripts.UI.Rewards
             rewardDay.Find("Title").GetComponentInChildren<TextMeshProUGUI>().text = "Claimed";
             rewardDay.Find("Title").GetComponentInChildren<Image>().sprite = _descriptionBackground.GetSprite(false);
             
-            Transform description = _calendar.GetChild(_chestData.TimesOpenedCount / count).GetChild(_chestData.TimesOpenedCount % count).Find("Title");
-            SetSelectedDay(description, _chestData.TimesOpenedCount);
+            // The following day, if any, is highlighted as the next claim.
+            int nextDay = _chestData.TimesOpenedCount + 1;
+            if (nextDay < count * 3)
+            {
+                Transform description = _calendar.GetChild(nextDay / count).GetChild(nextDay % count).Find("Title");
+                SetSelectedDay(description, nextDay);
+            }
             SetClaimButtonElements();
         }
 
