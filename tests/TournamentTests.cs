@@ -48,6 +48,12 @@ namespace Tests
                 game.Execute("tap Save & exit");
                 Assert.Contains("[MainMenu]", game.Describe());
                 game = Game.Start();
+                game.Wait(3f);
+                // The versus list loaded with the run stands on the current rival; its children run from the last
+                // opponent down to the first, 436 units apart.
+                var list = MenuController.Instance.CanvasGroupList.Find(p => p.name == "TournamentVersusPanel").transform.Find("EnemyList");
+                Assert.Equal(opponents[2], list.GetChild(2).name);
+                Assert.Equal(2 * 436 + 50, list.localPosition.y, 1f);
                 game.Execute("tap Play");
                 game.Execute("tap Tournament");
                 Assert.Contains("Heroes passed: 2", game.Describe());
@@ -66,26 +72,6 @@ namespace Tests
             Assert.Null(TournamentManager.Instance.CurrentTournament);
             Assert.Equal("", PlayerPrefs.GetString("PLAYERS_TOURNAMENT_DATA"));
             Assert.Contains("[MainMenu]", game.Describe());
-        }
-
-        [Fact]
-        public void TheVersusListOfARunLoadedAfterAWinStandsOnTheCurrentRival()
-        {
-            Sandbox.NewReturningPlayer();
-            Random.InitState(1);
-            var game = Game.Start();
-            foreach (var command in new[] { "tap Play", "tap Tournament", "tap Easy", "tap Select" })
-            {
-                game.Execute(command);
-            }
-            Win(game);
-            game.Execute("tap Save & exit");
-            game = Game.Start();
-            game.Wait(3f);
-            // Children run from the last opponent down to the first, 436 units apart: the second opponent is child 3.
-            var list = MenuController.Instance.CanvasGroupList.Find(p => p.name == "TournamentVersusPanel").transform.Find("EnemyList");
-            Assert.Equal(TournamentManager.Instance.GetAllOponents()[1].Name, list.GetChild(3).name);
-            Assert.Equal(3 * 436 + 50, list.localPosition.y, 1f);
         }
 
         // Throws at the opponent's head on each of the player's turns until the panel after the match shows.
