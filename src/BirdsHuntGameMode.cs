@@ -159,9 +159,9 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
         // battlefield preview.
         yield return new WaitForSeconds(3f);
 
-        OnInitialized?.Invoke();
-
         _isInitialized = true;
+
+        OnInitialized?.Invoke();
 
         // Ends the init state, so the machine moves on to _lookForBattlefieldState, which was
         // chained in Init.
@@ -355,6 +355,9 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
     private IEnumerator WaitForSkill()
     {
         yield return new WaitForSeconds(_timeSecondsBetweenShoots);
+        // While the timer is stopped (the extra-time offer), input waits until RestoreTime starts
+        // it again.
+        while (!_updateTimer) yield return null;
         // Returns to input only if nothing else has changed state during the wait, for example a
         // finish.
         if (_gameModeStateMashine.CurrentState == _waitForResualtState && _gameModeStateMashine.CurrentState != _waitForInputState)
@@ -629,9 +632,8 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
             {
                 int rand = UnityEngine.Random.Range(0, _gameDataBase.Data.Weapons.Count);
                 // Rerolls until the index differs from the last weapon, so each turn gets a new
-                // weapon. With exactly one weapon in the list this never exits once that index has
-                // been used.
-                while (rand == _randomWeaponIndex)
+                // weapon; with a single weapon it accepts the repeat rather than loop forever.
+                while (rand == _randomWeaponIndex && _gameDataBase.Data.Weapons.Count > 1)
                 {
                     rand = UnityEngine.Random.Range(0, _gameDataBase.Data.Weapons.Count);
                 }

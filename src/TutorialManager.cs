@@ -29,6 +29,7 @@ public class TutorialManager : MonoBehaviour
     public int BlockExitButtonForFirstBattles = 2;
     public int FTUEFreeChestAfterBattles = 3;
     public float AimHelperAngleDeltaToleranceDegrees = 1;
+    private Action _aimHelperShootHandler;
     private void Awake()
     {
         // The last instance to wake becomes the singleton.
@@ -63,9 +64,10 @@ public class TutorialManager : MonoBehaviour
                 BaseWeapon weapon = (gameModeCharacters.LeftCharacter.GetWeapon() as BaseWeapon);
                 if (weapon != null)
                 {
-                    // A handler is added on every call, so repeated activation stacks handlers on
-                    // the same weapon.
-                    weapon.OnShootEvent += () =>
+                    // The handler of the previous call is removed first, so repeated activation
+                    // keeps one handler on the weapon.
+                    weapon.OnShootEvent -= _aimHelperShootHandler;
+                    _aimHelperShootHandler = () =>
                     {
                         // If we are currently in the fatality stage disable it
                         if (currentGameMode.IsFatalityTime &&
@@ -76,6 +78,7 @@ public class TutorialManager : MonoBehaviour
                             _trajectoryHelper.Disable();
                         }
                     };
+                    weapon.OnShootEvent += _aimHelperShootHandler;
                 }
             }
         }

@@ -1,12 +1,16 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Assets.Scripts.Events;
 using Assets.Scripts.Utils.MessagesSystem;
 using BirdsModule;
 using BirdsModule.Enums;
 using GameHost;
+using GameManagment;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -113,6 +117,24 @@ namespace Tests
             Sandbox.Until(game, () => game.Describe().Contains("[ChestPanel]") || game.Describe().Contains("[DiedPanel]"), 35f);
             Assert.Contains($"New best: {hits.Doves}", game.Describe());
             Assert.Equal(hits.Doves, PlayerPrefs.GetInt("BIRDSHUNT_BEST"));
+        }
+
+        // With one weapon in the data, the second turn gets it again (the reroll for another weapon would never end).
+        [Fact]
+        public void AHuntWithASingleWeaponInTheDataKeepsGivingIt()
+        {
+            var hits = new Hits();
+            var game = hits.Game = StartHunt(hits);
+            var weapons = GameDataBase.Instance.Data.Weapons;
+            weapons.RemoveRange(1, weapons.Count - 1);
+            var turns = Task.Run(() =>
+            {
+                Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
+                game.Execute("drag 0 3 0 2");
+                Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
+            });
+            Assert.True(turns.Wait(TimeSpan.FromSeconds(90)));
+            hits.StopListening();
         }
     }
 }

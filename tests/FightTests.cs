@@ -12,7 +12,8 @@ namespace Tests
     public class FightTests
     {
         // The player's Grenadier lands a grenade just before the computer's fighter: the blast knocks it down, its
-        // joints hold the ragdoll together, so it gets up a little further on and takes its turn.
+        // joints hold the ragdoll together, so it gets up a little further on and takes its turn; a grenade at its head
+        // then knocks it down by the blast and the hit.
         [Fact]
         public void AGrenadeBlastKnocksTheFighterDownAndItGetsUpNearWhereItStood()
         {
@@ -39,6 +40,15 @@ namespace Tests
             Assert.Equal(CharacterState.Standup, enemy.CurrentCharacterState);
             Until(game, () => enemy.CanShoot);
             Assert.InRange(enemy.transform.position.x, x + 0.5f, x + 3f);
+
+            // A grenade at the head knocks it down twice in one frame, by the blast and by the hit: it stands up from the
+            // later one, as from any hit.
+            PlayerTurn(game);
+            Throws.AtHead(game, Fighter("Player_1"));
+            Until(game, () => enemy.HealthComponent.CurrentCharacterHealth < 90f);
+            Assert.Equal(40f, enemy.HealthComponent.CurrentCharacterHealth);
+            Assert.Equal(CharacterState.Standup, enemy.CurrentCharacterState);
+            Until(game, () => enemy.CanShoot);
         }
     }
 }

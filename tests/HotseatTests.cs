@@ -24,6 +24,9 @@ namespace Tests
             // Each head hit takes half the health: 1 hits, 2 hits, 1 drains 2, then 1 has the fatality turn.
             var shooters = new List<string>();
             var banners = new List<string>();
+            // Player 2 dies on the hit that leaves it exactly 0, the third throw.
+            var deaths = new List<int>();
+            VsComputerTests.Fighter("Player_2").HealthComponent.OnCharacterDead += () => deaths.Add(shooters.Count);
             for (int i = 0; i < 400 && !game.Describe().Contains("[MainMenu]"); i++)
             {
                 var screen = game.Describe();
@@ -45,6 +48,7 @@ namespace Tests
 
             Assert.Equal(new[] { "Player_1", "Player_2", "Player_1", "Player_1" }, shooters);
             Assert.Equal(new[] { "texts: Player 2", "texts: Player 1" }, banners);
+            Assert.Equal(new[] { 3 }, deaths);
             var menu = game.Describe();
             Assert.Contains("[MainMenu]", menu);
             Assert.DoesNotContain("fighter", menu);

@@ -88,7 +88,7 @@ namespace CharacterModule
             // Passed in as the previous speed, so the first trial speed is never rejected.
             float maxTime = 32767;
             // Search starts at 1.2 s and grows by 0.1 s until the speed is under the weapon
-            // maximum; a failed search returns -1, plus the offset.
+            // maximum; a failed search returns the time of the slowest shot, plus the offset.
             float time = FindTime(character, (BaseMover)mover, currentPos, targetPos, _startTime, maxTime, _timeStep) + timeOffset;
 
             Vector2 vel = mover.CalculateTrajectoryVelocity(currentPos, targetPos, time);
@@ -155,7 +155,7 @@ namespace CharacterModule
 
         /// <summary>
         /// Recursive: longer flight times need less speed, and a speed that rises again means no
-        /// time gets under the maximum, so -1 is returned.
+        /// time gets under the maximum, so the time before it, the slowest shot found, is returned.
         /// </summary>
         public static float FindTime(Interfaces.ICharacter character, BaseMover mover, Vector2 currentPos, Vector2 targetPos, float baseTime, float previousVel, float timeStep)
         {
@@ -165,7 +165,7 @@ namespace CharacterModule
             if (vel.magnitude > previousVel)
             {
                 Debug.Log("Fail to find time!");
-                return -1;
+                return time - timeStep;
             }
             if (vel.magnitude < character.GetWeapon().MaxShootingForce)
             {

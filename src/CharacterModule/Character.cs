@@ -67,6 +67,7 @@ namespace CharacterModule
         bool _canShoot = false;
 
         bool _isStendup = false;
+        Coroutine _standupCoroutine;
 
         CharacterState _currentCharacterState = CharacterState.Idle;
         IWeapon _currentWeapon;
@@ -457,10 +458,13 @@ namespace CharacterModule
                 }
             }
 
-            if (!_isStendup)
+            // A hit while standing up starts the stand-up again, from this hit.
+            if (_isStendup)
             {
-                StartCoroutine(Standup(_healthManager.CurrentCharacterHealthPercent > 0, standupTime));
+                StopCoroutine(_standupCoroutine);
             }
+
+            _standupCoroutine = StartCoroutine(Standup(_healthManager.CurrentCharacterHealthPercent > 0, standupTime));
         }
 
         private void OnSetActiveRagdoll(SetActiveRagdollMessage message)
@@ -488,10 +492,12 @@ namespace CharacterModule
                     _animationManager.SetActiveAnimator(false);
                     _ragdollManager.SetRagdollOn(true);
                     ChangeCharacterState(CharacterState.Fall);
-                    if (!_isStendup)
+                    if (_isStendup)
                     {
-                        StartCoroutine(Standup(_healthManager.CurrentCharacterHealthPercent > 0));
+                        StopCoroutine(_standupCoroutine);
                     }
+
+                    _standupCoroutine = StartCoroutine(Standup(_healthManager.CurrentCharacterHealthPercent > 0));
 
                     OnRagdollActivatedEvent?.Invoke();
                 }

@@ -222,11 +222,12 @@ namespace CharacterModule
 
         IEnumerator WaitForEndOfCurrentAnimation(AnimationState nextState)
         {
-            // Waits one frame so the Animator reports the state set this frame. Length is taken
-            // from layer 0 only. For example, a 1.2 s clip queues the next state about 1.2 s
-            // later.
+            // Waits one frame so the Animator reports the state set this frame; while it is still
+            // in the transition, the state being entered is the next state, not the current one.
+            // Length is taken from layer 0 only. For example, a 1.2 s clip queues the next state
+            // about 1.2 s later.
             yield return new WaitForEndOfFrame();
-            AnimatorStateInfo animationState = _characterAnimator.GetCurrentAnimatorStateInfo(0);
+            AnimatorStateInfo animationState = _characterAnimator.IsInTransition(0) ? _characterAnimator.GetNextAnimatorStateInfo(0) : _characterAnimator.GetCurrentAnimatorStateInfo(0);
             float animationLength = animationState.length;
             yield return new WaitForSeconds(animationLength);
             PlayAnimation(nextState);

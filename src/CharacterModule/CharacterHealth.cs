@@ -42,16 +42,18 @@ namespace CharacterModule
                 _currentCharacterHealth = _maxCharacterHealth;
             }
 
-            // Death fires only when the raw result is below zero. Landing exactly on 0 clamps
-            // nothing and does not raise OnCharacterDead. It fires again on every later call that
-            // goes below zero.
-            if(_currentCharacterHealth < 0)
+            // Death fires once, when health reaches 0 (exactly or below) from above it; later
+            // calls at 0 only clamp.
+            if(_currentCharacterHealth <= 0)
             {
                 _currentCharacterHealth = 0;
 
                 // OnCharacterDead is raised before the change events, so handlers see health
                 // already at 0.
-                OnCharacterDead?.Invoke();
+                if (prevHealth > 0)
+                {
+                    OnCharacterDead?.Invoke();
+                }
             }
 
             OnCharacterHealthChanged?.Invoke(prevHealth, _currentCharacterHealth);
@@ -75,11 +77,14 @@ namespace CharacterModule
                     _currentCharacterHealth = _maxCharacterHealth;
                 }
 
-                if (_currentCharacterHealth < 0)
+                if (_currentCharacterHealth <= 0)
                 {
                     _currentCharacterHealth = 0;
 
-                    OnCharacterDead?.Invoke();
+                    if (prevHealth > 0)
+                    {
+                        OnCharacterDead?.Invoke();
+                    }
                 }
 
                 OnCharacterHealthChanged?.Invoke(prevHealth, _currentCharacterHealth);

@@ -116,9 +116,7 @@ namespace CharacterModule
 
                     if (rb != null)
                     {
-                        // A local position is passed where Unity expects a world point, so the
-                        // push is offset from the bone.
-                        rb.AddForceAtPosition(rb.transform.up * 5, bone.transform.localPosition);
+                        rb.AddForceAtPosition(rb.transform.up * 5, bone.transform.position);
                     }
 
                     // Without configured blood points, every bone gets its own particle effect,

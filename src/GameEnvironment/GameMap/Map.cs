@@ -98,7 +98,8 @@ namespace GameEnvironment.GameMap
 
         /// <summary>
         /// Needs more than two spawn points, else returns null. The left point comes from the left
-        /// half after sorting by x, and the right point from 30 to 50 units to its right.
+        /// half after sorting by x, and the right point from 30 to 50 units to its right (the
+        /// rightmost point when none lies there).
         /// </summary>
         public PointsPair GetRandomSpawnPointsPair()
         {
@@ -117,11 +118,10 @@ namespace GameEnvironment.GameMap
                 var freePoints = GetFreePoints(pointsPair.LeftPoint, true);
                 if(freePoints != null)
                 {
-                    // If no point lies in the distance band, freePoints is empty and
-                    // Random.Range(0, 0) returns 0, so indexing it throws.
+                    // If no point lies in the distance band, the rightmost point is taken.
                     var randomIndex = Random.Range(0, freePoints.Count);
 
-                    pointsPair.RightPoint = freePoints[randomIndex];
+                    pointsPair.RightPoint = freePoints.Count > 0 ? freePoints[randomIndex] : _spawnPoints[_spawnPoints.Count - 1];
                 }
 
                 return pointsPair;

@@ -136,8 +136,8 @@ namespace GameManagment.GameModeModule
             // see the mode as ready only after the health bars have been on screen.
             yield return new WaitForSeconds(3);
 
-            OnInitialized?.Invoke();
             _isInitialized = true;
+            OnInitialized?.Invoke();
 
             _gameModeStateMashine.FinishCurrentState();
         }

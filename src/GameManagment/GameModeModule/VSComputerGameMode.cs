@@ -184,12 +184,12 @@ namespace GameManagment.GameModeModule
 
             yield return new WaitForSeconds(3);
 
-            OnInitialized?.Invoke();
-
             // The buyback counter is reset here, not in Init, so each initialised match allows
             // _buybacksMaxCount revives.
             _currentBuybacksCount = 0;
             _isInitialized = true;
+
+            OnInitialized?.Invoke();
 
             _gameModeStateMashine.FinishCurrentState();
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator and AnimatorStateInfo (UnityEngine): parameters are kept, nothing is animated; every state lasts 1 s.
+// Stand-in for Unity's Animator and AnimatorStateInfo (UnityEngine): parameters are kept, nothing is animated; every state lasts 1 s and is entered with no transition.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,6 +23,17 @@ namespace UnityEngine
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo(StateLength);
+        }
+
+        // No controller, so no transition: a state set is entered at once.
+        public bool IsInTransition(int layerIndex)
+        {
+            return false;
+        }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
         {
             return new AnimatorStateInfo(StateLength);
         }

@@ -371,8 +371,8 @@ namespace GameManagment.GameModeModule.TypeOfGameMode
             // The fixed 3 second pause gives the health bars and scene time to appear before the
             // intro camera moves.
             yield return new WaitForSeconds(3.0f);
-            OnInitialized?.Invoke();
             _isInitialized = true;
+            OnInitialized?.Invoke();
             _gameModeStateMashine.FinishCurrentState();
         }
 
@@ -573,6 +573,7 @@ namespace GameManagment.GameModeModule.TypeOfGameMode
             
             Debug.Log($"Switch side: {side}");
             _currentCharacter = side == GameModeSide.Right ? _rightCharacter : _leftCharacter;
+            _currentSide = side;
 
             // Stops projectile tracking until the next LookForProjectile entry resets the flag.
             _isWaitingForChangeSide = true;
@@ -604,8 +605,6 @@ namespace GameManagment.GameModeModule.TypeOfGameMode
                 yield return new WaitForSeconds(5f);
             }
 
-            // _currentSide is never updated in the code shown, so this picks from its default
-            // value rather than from the fighter who shot.
             var otherCharacter = _currentSide == GameModeSide.Left ? _rightCharacter : _leftCharacter;
             
             otherCharacter.PlayAnimation(AnimationState.Idle1);
