@@ -180,12 +180,12 @@ namespace GameManagment.GameModeModule
       _currentGameCamera.ChangeCameraSize( 1f );
       yield return new WaitForSeconds( 3f );
       
-      OnInitialized?.Invoke();
-      
       // Built after the intro so the move points are taken around the shooter's original spawn
       // position.
       _movePoints = new MovePoints( _leftCharacter.CharacterTransform.root.position );
       _isInitialized = true;
+      
+      OnInitialized?.Invoke();
 
       // Moves to the next state, which shows the battlefield.
       _gameModeStateMashine.FinishCurrentState();

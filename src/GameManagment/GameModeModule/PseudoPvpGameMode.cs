@@ -187,15 +187,15 @@ namespace GameManagment.GameModeModule
 
             yield return new WaitForSeconds(3f);
 
-            if (OnInitialized != null)
-            {
-                OnInitialized();
-            }
-
             // The buyback count is reset here rather than in Init, so a re-initialised mode starts
             // with all revives available again.
             _currentBuybacksCount = 0;
             _isInitialized = true;
+
+            if (OnInitialized != null)
+            {
+                OnInitialized();
+            }
             // Finishing the init state moves to the battlefield tour, which InitStateMashine set
             // as its next state.
             _gameModeStateMashine.FinishCurrentState();

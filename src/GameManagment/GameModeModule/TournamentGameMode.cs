@@ -142,11 +142,11 @@ namespace GameManagment.GameModeModule
                 _rightCharacterData.Name);
 
             yield return new WaitForSeconds(3f);
-            if (OnInitialized != null) OnInitialized();
             // Revives are reset here, so every match starts with the full allowance of
             // _buybacksMaxCount.
             _currentBuybacksCount = 0;
             _isInitialized = true;
+            if (OnInitialized != null) OnInitialized();
             // Finishing the init state hands over to its next state, the battlefield look.
             _gameModeStateMashine.FinishCurrentState();
         }
