@@ -121,7 +121,7 @@ namespace Tests
 
         // With one weapon in the data, the second turn gets it again (the reroll for another weapon would never end).
         [Fact]
-        public void AHuntWithASingleWeaponInTheDataKeepsGivingIt()
+        public async Task AHuntWithASingleWeaponInTheDataKeepsGivingIt()
         {
             var hits = new Hits();
             var game = hits.Game = StartHunt(hits);
@@ -133,7 +133,7 @@ namespace Tests
                 game.Execute("drag 0 3 0 2");
                 Sandbox.Until(game, () => game.Describe().Contains("to shoot"), 30f);
             });
-            Assert.True(turns.Wait(TimeSpan.FromSeconds(90)));
+            await turns.WaitAsync(TimeSpan.FromSeconds(90));
             hits.StopListening();
         }
     }
