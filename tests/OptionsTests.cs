@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -20,11 +19,7 @@ namespace Tests
             {
                 var game = Game.Start();
                 // The page is read in the background; the popup shows once it is in.
-                for (var i = 0; i < 500 && !game.Describe().Contains("[UpdateVersionPopup]"); i++)
-                {
-                    Thread.Sleep(10);
-                    game.Wait(0.02f);
-                }
+                Sandbox.UntilAnswered(game, () => game.Describe().Contains("[UpdateVersionPopup]"));
                 Assert.Contains($"New version 9.1.0 is available (yours: {Application.version})", game.Describe());
                 game.Execute("tap Skip");
                 Assert.DoesNotContain("[UpdateVersionPopup]", game.Describe());

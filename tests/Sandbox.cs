@@ -39,6 +39,17 @@ namespace Tests
             }
         }
 
+        // Runs the game a little at a time while real time passes, for answers from another thread or process (the relay
+        // server, a page read in the background), until the condition holds or about five seconds have gone.
+        public static void UntilAnswered(Game game, Func<bool> condition)
+        {
+            for (var i = 0; i < 500 && !condition(); i++)
+            {
+                Thread.Sleep(10);
+                game.Wait(0.02f);
+            }
+        }
+
         // A returning player signed in to the relay server at that port taps Online PvP and selects a hero: the search.
         public static Game SearchOnline(string port)
         {
@@ -46,11 +57,7 @@ namespace Tests
             PlayerPrefs.SetInt("PVE_BATTLES_COUNT", 2);
             UnityEngine.Random.InitState(1);
             var game = Game.Start();
-            for (var i = 0; i < 500 && !PhotonNetworkManager.Instance.LoggedIn; i++)
-            {
-                Thread.Sleep(10);
-                game.Wait(0.02f);
-            }
+            UntilAnswered(game, () => PhotonNetworkManager.Instance.LoggedIn);
             foreach (var command in new[] { "tap Play", "tap OnlinePvP", "tap Select" })
             {
                 game.Execute(command);
