@@ -50,8 +50,8 @@ namespace Assets.Scripts.WeaponModule
 
             for (int i = 0; i < _maxTrajectoryPointsCount; i++)
             {
-                var tmp = Instantiate(_trajectoryPointPrefab,  Vector3.zero, Quaternion.identity, transform);
-                _points.Add(new TrajectoryPoint(tmp.transform, tmp.GetComponent<SpriteRenderer>(), 0.0f, _timeBetweenPoints * i));
+                var pointObject = Instantiate(_trajectoryPointPrefab,  Vector3.zero, Quaternion.identity, transform);
+                _points.Add(new TrajectoryPoint(pointObject.transform, pointObject.GetComponent<SpriteRenderer>(), 0.0f, _timeBetweenPoints * i));
             }
         }
 
