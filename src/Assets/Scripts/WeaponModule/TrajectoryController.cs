@@ -61,7 +61,7 @@ namespace Assets.Scripts.WeaponModule
             // health left.
             if (IsAutoAimHelper)
             {
-                float gravityForceMult = 0.1f;
+                float startTime = 0.1f;
                 float step = 0.05f;
                 var currGameMode = GameManager.Instance.CurrentGameMode as VSComputerGameMode;
                 if(currGameMode == null || currGameMode.LeftCharacter == null || currGameMode.RightCharacter == null || currGameMode.IsFinished || currGameMode.IsWin || currGameMode.LeftCharacter.HealthComponent.CurrentCharacterHealthPercent <= 0)
@@ -101,7 +101,7 @@ namespace Assets.Scripts.WeaponModule
                 
 
                 var forceForTarget = AIManager.FindTime(character, 
-                    (BaseMover)mover, (Vector2)characterMuzzlePosition, enemyTargetPosition, gravityForceMult, int.MaxValue, step);
+                    (BaseMover)mover, (Vector2)characterMuzzlePosition, enemyTargetPosition, startTime, int.MaxValue, step);
 
                 var baseDirection = (Vector3)mover.CalculateTrajectoryVelocity((Vector2)characterMuzzlePosition, enemyTargetPosition, forceForTarget);
 
