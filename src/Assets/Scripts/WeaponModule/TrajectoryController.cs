@@ -100,10 +100,10 @@ namespace Assets.Scripts.WeaponModule
                 var enemyTargetPosition = AIManager.GetTargetPosition(character, Constants.Character.HeadTransformName);
                 
 
-                var forceForTarget = AIManager.FindTime(character, 
+                var timeToReachTarget = AIManager.FindTime(character, 
                     (BaseMover)mover, (Vector2)characterMuzzlePosition, enemyTargetPosition, startTime, int.MaxValue, step);
 
-                var baseDirection = (Vector3)mover.CalculateTrajectoryVelocity((Vector2)characterMuzzlePosition, enemyTargetPosition, forceForTarget);
+                var baseDirection = (Vector3)mover.CalculateTrajectoryVelocity((Vector2)characterMuzzlePosition, enemyTargetPosition, timeToReachTarget);
 
                 // The guide starts 2.5 units along the shot direction so the first points do not
                 // sit on the character.
