@@ -101,22 +101,22 @@ namespace Assets.Scripts.WeaponModule
                 
 
                 var timeToReachTarget = AIManager.FindTime(character, 
-                    (BaseMover)mover, (Vector2)characterMuzzlePosition, enemyTargetPosition, startTime, int.MaxValue, step);
+                    (BaseMover)mover, characterMuzzlePosition, enemyTargetPosition, startTime, int.MaxValue, step);
 
-                var baseDirection = (Vector3)mover.CalculateTrajectoryVelocity((Vector2)characterMuzzlePosition, enemyTargetPosition, timeToReachTarget);
+                var baseDirection = (Vector3)mover.CalculateTrajectoryVelocity(characterMuzzlePosition, enemyTargetPosition, timeToReachTarget);
 
                 // The guide starts 2.5 units along the shot direction so the first points do not
                 // sit on the character.
-                characterMuzzlePosition += (Vector3) baseDirection.normalized * 2.5f;
+                characterMuzzlePosition += baseDirection.normalized * 2.5f;
 
-                var shootingDirection = (Vector3) baseDirection.normalized;
+                var shootingDirection = baseDirection.normalized;
                 var currentForce = baseDirection.magnitude;
 
                 float maxForce = weapon.MaxShootingForce;
                 
                 // forcePercent is the solved force divided by MaxShootingForce; a MaxShootingForce
                 // of zero would divide by zero.
-                UpdatePoints(currentForce / maxForce, currentForce, (Vector2)shootingDirection, characterMuzzlePosition, (BaseMover)mover);
+                UpdatePoints(currentForce / maxForce, currentForce, shootingDirection, characterMuzzlePosition, (BaseMover)mover);
 
                 LastForce = currentForce;
                 LastDirection = shootingDirection;
