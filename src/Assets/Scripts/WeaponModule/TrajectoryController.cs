@@ -158,7 +158,6 @@ namespace Assets.Scripts.WeaponModule
 
         public void UpdatePoints(float forcePercent, float actualForce, Vector2 direction, Vector3 startingPos, BaseMover mover)
         {
-            int i = 0;
             // Uses the fixed time step even though this is called from Update, so the points move
             // by the same amount each frame whatever the frame rate.
             currentTime += Time.fixedDeltaTime;
@@ -230,7 +229,6 @@ namespace Assets.Scripts.WeaponModule
 
               
                 
-                i++;
             }
         }
     }
