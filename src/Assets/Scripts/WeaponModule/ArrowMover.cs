@@ -69,8 +69,7 @@ namespace Assets.Scripts.WeaponModule
             float t = targetTime;   
            
             Vector3 velocity = GetVelocity(force, direction);
-            Vector3 pos = startingPos + velocity * t + (Vector3)(0.5f * Physics2D.gravity * t * t);
-            return pos;
+            return startingPos + velocity * t + (Vector3)(0.5f * Physics2D.gravity * t * t);
         }
 
         /// <summary>
