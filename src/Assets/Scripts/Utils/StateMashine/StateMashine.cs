@@ -56,8 +56,7 @@ namespace Assets.Scripts.Utils.StateMashine
         {
             if (_currentState != null && _currentState.NextState != null)
             {
-                var nextState = _currentState.NextState;
-                ChangeState(nextState);
+                ChangeState(_currentState.NextState);
             }
         }
 
