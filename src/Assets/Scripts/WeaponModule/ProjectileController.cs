@@ -97,9 +97,7 @@ namespace Assets.Scripts.WeaponModule
         {
             if (_visualRoot != null)
             {
-                Vector3 rotationEuler = new Vector3(rotation, 0.0f, 0.0f);
-
-                _visualRoot.transform.localEulerAngles = rotationEuler;
+                _visualRoot.transform.localEulerAngles = new Vector3(rotation, 0.0f, 0.0f);
             }
         }
 
