@@ -50,8 +50,8 @@ namespace Assets.Scripts.WeaponModule
 
             for (int i = 0; i < _maxTrajectoryPointsCount; i++)
             {
-                var tmp = Instantiate(_trajectoryPointPrefab,  Vector3.zero, Quaternion.identity, transform);
-                _points.Add(new TrajectoryPoint(tmp.transform, tmp.GetComponent<SpriteRenderer>(), 0.0f, _timeBetweenPoints * i));
+                var pointObject = Instantiate(_trajectoryPointPrefab,  Vector3.zero, Quaternion.identity, transform);
+                _points.Add(new TrajectoryPoint(pointObject.transform, pointObject.GetComponent<SpriteRenderer>(), 0.0f, _timeBetweenPoints * i));
             }
         }
 
@@ -61,7 +61,7 @@ namespace Assets.Scripts.WeaponModule
             // health left.
             if (IsAutoAimHelper)
             {
-                float gravityForceMult = 0.1f;
+                float startTime = 0.1f;
                 float step = 0.05f;
                 var currGameMode = GameManager.Instance.CurrentGameMode as VSComputerGameMode;
                 if(currGameMode == null || currGameMode.LeftCharacter == null || currGameMode.RightCharacter == null || currGameMode.IsFinished || currGameMode.IsWin || currGameMode.LeftCharacter.HealthComponent.CurrentCharacterHealthPercent <= 0)
@@ -100,23 +100,23 @@ namespace Assets.Scripts.WeaponModule
                 var enemyTargetPosition = AIManager.GetTargetPosition(character, Constants.Character.HeadTransformName);
                 
 
-                var forceForTarget = AIManager.FindTime(character, 
-                    (BaseMover)mover, (Vector2)characterMuzzlePosition, enemyTargetPosition, gravityForceMult, int.MaxValue, step);
+                var timeToReachTarget = AIManager.FindTime(character, 
+                    (BaseMover)mover, characterMuzzlePosition, enemyTargetPosition, startTime, int.MaxValue, step);
 
-                var baseDirection = (Vector3)mover.CalculateTrajectoryVelocity((Vector2)characterMuzzlePosition, enemyTargetPosition, forceForTarget);
+                var baseDirection = (Vector3)mover.CalculateTrajectoryVelocity(characterMuzzlePosition, enemyTargetPosition, timeToReachTarget);
 
                 // The guide starts 2.5 units along the shot direction so the first points do not
                 // sit on the character.
-                characterMuzzlePosition += (Vector3) baseDirection.normalized * 2.5f;
+                characterMuzzlePosition += baseDirection.normalized * 2.5f;
 
-                var shootingDirection = (Vector3) baseDirection.normalized;
+                var shootingDirection = baseDirection.normalized;
                 var currentForce = baseDirection.magnitude;
 
                 float maxForce = weapon.MaxShootingForce;
                 
                 // forcePercent is the solved force divided by MaxShootingForce; a MaxShootingForce
                 // of zero would divide by zero.
-                UpdatePoints(currentForce / maxForce, currentForce, (Vector2)shootingDirection, characterMuzzlePosition, (BaseMover)mover);
+                UpdatePoints(currentForce / maxForce, currentForce, shootingDirection, characterMuzzlePosition, (BaseMover)mover);
 
                 LastForce = currentForce;
                 LastDirection = shootingDirection;
@@ -158,7 +158,6 @@ namespace Assets.Scripts.WeaponModule
 
         public void UpdatePoints(float forcePercent, float actualForce, Vector2 direction, Vector3 startingPos, BaseMover mover)
         {
-            int i = 0;
             // Uses the fixed time step even though this is called from Update, so the points move
             // by the same amount each frame whatever the frame rate.
             currentTime += Time.fixedDeltaTime;
@@ -230,7 +229,6 @@ namespace Assets.Scripts.WeaponModule
 
               
                 
-                i++;
             }
         }
     }
