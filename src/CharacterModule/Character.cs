@@ -272,7 +272,7 @@ namespace CharacterModule
             }
         }
 
-        private void OnHitBorder(BorderHitMessage obj)
+        private void OnHitBorder(BorderHitMessage borderHitMessage)
         {
             if (_currentCharacterState == CharacterState.Aiming)
             {
