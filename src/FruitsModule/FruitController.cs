@@ -57,7 +57,7 @@ namespace FruitsModule
 		/// Any body-part hit message drops every listening fruit, not only one; physics is enabled
 		/// so it falls, then it despawns after the delay.
 		/// </summary>
-		public void OnBodyPartHit(BodyPartHitMessage obj)
+		public void OnBodyPartHit(BodyPartHitMessage bodyPartHitMessage)
 		{
 		    ActivePhysics(true);
             // StartCoroutine on an inactive object throws, so a pooled, inactive fruit skips the
