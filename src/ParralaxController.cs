@@ -20,10 +20,10 @@ public class ParralaxController : MonoBehaviour
 
 	private void Update()
 	{
-		float num = _cameraTransform.position.x - _lastCameraX;
+		float cameraDeltaX = _cameraTransform.position.x - _lastCameraX;
 		// Moves only on x by a fraction of the camera delta: at 0.1, a 10-unit camera move shifts
 		// this layer 1 unit.
-		base.transform.position += Vector3.right * (num * _parralaxSpeed);
+		base.transform.position += Vector3.right * (cameraDeltaX * _parralaxSpeed);
 		_lastCameraX = _cameraTransform.position.x;
 	}
 }
