@@ -19,8 +19,7 @@ public class ArrowRotator : MonoBehaviour
 
     private void Start()
     {
-        var TempTransform = transform.Find("RouletteParts").Find("RouletteRoot");
-        _rouletteRootRectTransform = TempTransform.GetComponent<RectTransform>();
+        _rouletteRootRectTransform = transform.Find("RouletteParts").Find("RouletteRoot").GetComponent<RectTransform>();
     }
 
     private void Update()
