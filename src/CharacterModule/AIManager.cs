@@ -99,10 +99,10 @@ namespace CharacterModule
 
             Vector2 dir = vel.normalized;
             float maxForce = character.GetWeapon().MaxShootingForce;
-            float maxForceRadius = ((Character)character).MinShootingForceRatio;
+            float minShootingForceRatio = ((Character)character).MinShootingForceRatio;
             // Maps the speed to a drag length: a speed at or below the minimum ratio of the max
             // force gives that ratio of MaxForceRadius, and max force gives the full radius.
-            Vector2 velocityOffset = dir * (Mathf.Max(vel.magnitude, maxForceRadius * maxForce) / maxForce) * character.MaxForceRadius;
+            Vector2 velocityOffset = dir * (Mathf.Max(vel.magnitude, minShootingForceRatio * maxForce) / maxForce) * character.MaxForceRadius;
 
             // The pointer is pulled opposite the launch direction, like a slingshot.
             targetPointerPos = targetPointerPos - velocityOffset;
