@@ -86,10 +86,10 @@ namespace CharacterModule
             Vector2 targetPos = GetTargetPosition(character, bodyPartName) + offsetToTargetPos;
 
             // Passed in as the previous speed, so the first trial speed is never rejected.
-            float maxTime = 32767;
+            float maxSpeed = 32767;
             // Search starts at 1.2 s and grows by 0.1 s until the speed is under the weapon
             // maximum; a failed search returns the time of the slowest shot, plus the offset.
-            float time = FindTime(character, (BaseMover)mover, currentPos, targetPos, _startTime, maxTime, _timeStep) + timeOffset;
+            float time = FindTime(character, (BaseMover)mover, currentPos, targetPos, _startTime, maxSpeed, _timeStep) + timeOffset;
 
             Vector2 vel = mover.CalculateTrajectoryVelocity(currentPos, targetPos, time);
             // The start is offset along the weapon's last aim, which a weapon's first aim lacks: aim, then solve again.
