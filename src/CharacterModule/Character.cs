@@ -437,19 +437,19 @@ namespace CharacterModule
             
             if (_healthManager != null && message.BodyPartController != null)
             {
-                float newHealthPercent = message.OverrideDamageValue > 0 ? message.OverrideDamageValue : message.ProjectileController.Damage * message.BodyPartController.GetMultiplier();
+                float damage = message.OverrideDamageValue > 0 ? message.OverrideDamageValue : message.ProjectileController.Damage * message.BodyPartController.GetMultiplier();
 
                 if (_isNetworkPlayer)
                 {
                     if (PhotonNetwork.isMasterClient)
                     {
-                        _healthManager.RemoveHealth(newHealthPercent);
+                        _healthManager.RemoveHealth(damage);
                         _photonView.RPC("SyncHealth", PhotonTargets.Others, _healthManager.CurrentCharacterHealthPercent);
                     }
                 }
                 else
                 {
-                    _healthManager.RemoveHealth(newHealthPercent);
+                    _healthManager.RemoveHealth(damage);
                 }
 
                 if (_damageManager != null && !message.IsDisabledBodyPartsDamage)
