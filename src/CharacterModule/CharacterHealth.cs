@@ -120,8 +120,7 @@ namespace CharacterModule
             var prevHealth = _currentCharacterHealth;
             float prevHealthPercent = CurrentCharacterHealthPercent;
 
-            var currentHealth = (healthPercent / 100) * _maxCharacterHealth;
-            _currentCharacterHealth = currentHealth;
+            _currentCharacterHealth = (healthPercent / 100) * _maxCharacterHealth;
 
             OnCharacterHealthChanged?.Invoke(prevHealth, _currentCharacterHealth);
             OnCharacterHealthChangedPercent?.Invoke(prevHealthPercent, CurrentCharacterHealthPercent);
