@@ -53,8 +53,8 @@ public class CurrencyManager : MonoBehaviour
         }
 
         // Subscribed after that first broadcast so the initial call does not rewrite the saved
-        // value; every later change saves (int)f1, e.g. 12.7 is stored as 12.
-        OnMoneyChange += (f, f1) => { PlayerPrefs.SetInt(PlayerPrefsKeys.CurrencyPlayerPrefsKey, (int) f1); };
+        // value; every later change saves (int)current, e.g. 12.7 is stored as 12.
+        OnMoneyChange += (previous, current) => { PlayerPrefs.SetInt(PlayerPrefsKeys.CurrencyPlayerPrefsKey, (int) current); };
         StartCoroutine(LateInit());
     }
 
