@@ -78,13 +78,13 @@ public class CurrencyManager : MonoBehaviour
 
     public void SetCurrencyAmount(int amount)
     {
-        // Despite its name this holds the previous balance, passed as the first event argument.
-        var diff = CurrentCurrency;
+        // The previous balance, passed as the first event argument.
+        var prevCurrency = CurrentCurrency;
         CurrentCurrency = amount;
 
         if (OnMoneyChange != null)
         {
-            OnMoneyChange.Invoke(diff, CurrentCurrency);
+            OnMoneyChange.Invoke(prevCurrency, CurrentCurrency);
         }
     }
 
