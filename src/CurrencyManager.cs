@@ -108,13 +108,12 @@ public class CurrencyManager : MonoBehaviour
 
             var prevCurrency = CurrentCurrency;
             CurrentCurrency += amount;
-            var currentCurrency = CurrentCurrency;
 
             if (OnMoneyChange != null)
             {
                 // The sound plays only when someone listens to OnMoneyChange.
                 AudioController.Instance.SoundsManager.PlayOnce( "AddCoinScore" );
-                OnMoneyChange.Invoke(prevCurrency, currentCurrency);
+                OnMoneyChange.Invoke(prevCurrency, CurrentCurrency);
             }
         }
     }
@@ -139,11 +138,9 @@ public class CurrencyManager : MonoBehaviour
                 CurrentCurrency = 0;
             }
 
-            var currentCurrency = CurrentCurrency;
-
             if (OnMoneyChange != null)
             {
-                OnMoneyChange.Invoke(prevCurrency, currentCurrency);
+                OnMoneyChange.Invoke(prevCurrency, CurrentCurrency);
             }
         }
     }
