@@ -216,10 +216,10 @@ namespace GameManagment
             LoadFromLocal();
         }
 
-        private void OnPlayfabDataLoadSuccess(GetUserDataResult getUserDataRequest)
+        private void OnPlayfabDataLoadSuccess(GetUserDataResult getUserDataResult)
         {
             // With no user data returned, progress comes from the device alone.
-            if (getUserDataRequest.Data == null)
+            if (getUserDataResult.Data == null)
             {
                 LoadFromLocal();
                 return;
@@ -232,14 +232,14 @@ namespace GameManagment
             {
                 //если есть локальный ключ обращения к последней версии, то сравниваем с данными запроса
                 var currentVersion = uint.Parse(PlayerPrefs.GetString(PlayerPrefsKeys.ServerVersionKey));
-                if (getUserDataRequest.DataVersion > currentVersion)
+                if (getUserDataResult.DataVersion > currentVersion)
                 {
                     //если версия на сервере больше, загружаем данные с сервера и заменяем локальные на них
                     int playerCurrency;
                     // Currency is applied only when the key exists, its value parses as an int,
                     // and the currency manager exists. In any other case the current amount is
                     // kept.
-                    if (getUserDataRequest.Data.ContainsKey(ServerKeys.CurrencyKey) && int.TryParse(getUserDataRequest.Data[ServerKeys.CurrencyKey].Value, out playerCurrency) && CurrencyManager.Instance != null)
+                    if (getUserDataResult.Data.ContainsKey(ServerKeys.CurrencyKey) && int.TryParse(getUserDataResult.Data[ServerKeys.CurrencyKey].Value, out playerCurrency) && CurrencyManager.Instance != null)
                     {
                         CurrencyManager.Instance.SetCurrencyAmount(playerCurrency);
                     }
@@ -250,9 +250,9 @@ namespace GameManagment
                     // parsing throws. If parsing throws partway through the loop, entries already
                     // applied stay in place until the defaults overwrite them.
                     bool skipLoadDefaultData = false;
-                    if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersAchievementsKey))
+                    if (getUserDataResult.Data.ContainsKey(ServerKeys.PlayersAchievementsKey))
                     {
-                        var jsonAchievements = getUserDataRequest.Data[ServerKeys.PlayersAchievementsKey].Value;
+                        var jsonAchievements = getUserDataResult.Data[ServerKeys.PlayersAchievementsKey].Value;
                         if (!string.IsNullOrEmpty(jsonAchievements))
                         {
                             try
@@ -292,9 +292,9 @@ namespace GameManagment
 
                     skipLoadDefaultData = false;
 
-                    if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersCharactersKey))
+                    if (getUserDataResult.Data.ContainsKey(ServerKeys.PlayersCharactersKey))
                     {
-                        var jsonCharacters = getUserDataRequest.Data[ServerKeys.PlayersCharactersKey].Value;
+                        var jsonCharacters = getUserDataResult.Data[ServerKeys.PlayersCharactersKey].Value;
                         if (!string.IsNullOrEmpty(jsonCharacters))
                         {
                             try
@@ -332,9 +332,9 @@ namespace GameManagment
 
                     skipLoadDefaultData = false;
 
-                    if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersWeaponsKey))
+                    if (getUserDataResult.Data.ContainsKey(ServerKeys.PlayersWeaponsKey))
                     {
-                        var jsonWeapons = getUserDataRequest.Data[ServerKeys.PlayersWeaponsKey].Value;
+                        var jsonWeapons = getUserDataResult.Data[ServerKeys.PlayersWeaponsKey].Value;
                         if (!string.IsNullOrEmpty(jsonWeapons))
                         {
                             try
@@ -370,9 +370,9 @@ namespace GameManagment
 
                     #region Tournament
 
-                    if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersTournamentKey))
+                    if (getUserDataResult.Data.ContainsKey(ServerKeys.PlayersTournamentKey))
                     {
-                        var tournamentJson = getUserDataRequest.Data[ServerKeys.PlayersTournamentKey].Value;
+                        var tournamentJson = getUserDataResult.Data[ServerKeys.PlayersTournamentKey].Value;
                         TournamentManager.Instance.LoadTournamentData(tournamentJson);
                     }
 
@@ -380,16 +380,16 @@ namespace GameManagment
 
                     #region FreeChestOpenings
 
-                    if (getUserDataRequest.Data.ContainsKey(ServerKeys.LastFreeChestOpeningTime))
+                    if (getUserDataResult.Data.ContainsKey(ServerKeys.LastFreeChestOpeningTime))
                     {
-                        var chestOpeningTimeDateJson = getUserDataRequest.Data[ServerKeys.LastFreeChestOpeningTime].Value;
+                        var chestOpeningTimeDateJson = getUserDataResult.Data[ServerKeys.LastFreeChestOpeningTime].Value;
                         ChestHelper.Instance.SetTimer(chestOpeningTimeDateJson);
                     }
 
                     #endregion
 
                     #region GameStats
-                    LoadGamesStatsFromServerData(getUserDataRequest.Data);
+                    LoadGamesStatsFromServerData(getUserDataResult.Data);
                     #endregion
 
                     #region RatePopup
@@ -399,9 +399,9 @@ namespace GameManagment
                     if (!RateManager.IsRatePopupDisplayed)
                     {
                         bool isRatePopupDisplayed = false;
-                        if (getUserDataRequest.Data.ContainsKey(ServerKeys.IsRatePopupAccepted))
+                        if (getUserDataResult.Data.ContainsKey(ServerKeys.IsRatePopupAccepted))
                         {
-                            var value = getUserDataRequest.Data[ServerKeys.IsRatePopupAccepted].Value;
+                            var value = getUserDataResult.Data[ServerKeys.IsRatePopupAccepted].Value;
                             // Any value other than empty or "0" counts as accepted. This matches
                             // the "1"/"0" written on save.
                             if (!string.IsNullOrEmpty(value) && value != "0")
@@ -414,13 +414,13 @@ namespace GameManagment
 
                     #endregion
                 }
-                else if (getUserDataRequest.DataVersion == currentVersion)
+                else if (getUserDataResult.DataVersion == currentVersion)
                 {
                     //если версия на сервере та же, то загружаем локально
                     //загружаем из прявил
                     LoadFromLocal();
                 }
-                else if (getUserDataRequest.DataVersion < currentVersion)
+                else if (getUserDataResult.DataVersion < currentVersion)
                 {
                     //если версия на сервере меньше, то загружаем локально, и заменяем данные на сервере
                     //загружаем из прявил
@@ -439,14 +439,14 @@ namespace GameManagment
             else
             {
                 int playerCurrency;
-                if (getUserDataRequest.Data.ContainsKey(ServerKeys.CurrencyKey) && int.TryParse(getUserDataRequest.Data[ServerKeys.CurrencyKey].Value, out playerCurrency) && CurrencyManager.Instance != null)
+                if (getUserDataResult.Data.ContainsKey(ServerKeys.CurrencyKey) && int.TryParse(getUserDataResult.Data[ServerKeys.CurrencyKey].Value, out playerCurrency) && CurrencyManager.Instance != null)
                     CurrencyManager.Instance.SetCurrencyAmount(playerCurrency);
 
                 #region Achievements
                 bool skipLoadDefaultData = false;
-                if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersAchievementsKey))
+                if (getUserDataResult.Data.ContainsKey(ServerKeys.PlayersAchievementsKey))
                 {
-                    var jsonAchievements = getUserDataRequest.Data[ServerKeys.PlayersAchievementsKey].Value;
+                    var jsonAchievements = getUserDataResult.Data[ServerKeys.PlayersAchievementsKey].Value;
                     if (!string.IsNullOrEmpty(jsonAchievements))
                     {
                         try
@@ -483,9 +483,9 @@ namespace GameManagment
                 #region Characters
 
                 skipLoadDefaultData = false;
-                if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersCharactersKey))
+                if (getUserDataResult.Data.ContainsKey(ServerKeys.PlayersCharactersKey))
                 {
-                    var jsonCharacters = getUserDataRequest.Data[ServerKeys.PlayersCharactersKey].Value;
+                    var jsonCharacters = getUserDataResult.Data[ServerKeys.PlayersCharactersKey].Value;
                     if (!string.IsNullOrEmpty(jsonCharacters))
                     {
                         try
@@ -524,9 +524,9 @@ namespace GameManagment
                 #region Weapons
                 skipLoadDefaultData = false;
 
-                if (getUserDataRequest.Data.ContainsKey(ServerKeys.PlayersWeaponsKey))
+                if (getUserDataResult.Data.ContainsKey(ServerKeys.PlayersWeaponsKey))
                 {
-                    var jsonWeapons = getUserDataRequest.Data[ServerKeys.PlayersWeaponsKey].Value;
+                    var jsonWeapons = getUserDataResult.Data[ServerKeys.PlayersWeaponsKey].Value;
                     if (!string.IsNullOrEmpty(jsonWeapons))
                     {
                         try
@@ -561,7 +561,7 @@ namespace GameManagment
                 #endregion
 
                 #region GameStats
-                LoadGamesStatsFromServerData(getUserDataRequest.Data);
+                LoadGamesStatsFromServerData(getUserDataResult.Data);
                 #endregion
 
                 #region RatePopup
@@ -569,9 +569,9 @@ namespace GameManagment
                 if (!RateManager.IsRatePopupDisplayed)
                 {
                     bool isRatePopupDisplayed = false;
-                    if (getUserDataRequest.Data.ContainsKey(ServerKeys.IsRatePopupAccepted))
+                    if (getUserDataResult.Data.ContainsKey(ServerKeys.IsRatePopupAccepted))
                     {
-                        var value = getUserDataRequest.Data[ServerKeys.IsRatePopupAccepted].Value;
+                        var value = getUserDataResult.Data[ServerKeys.IsRatePopupAccepted].Value;
                         if (!string.IsNullOrEmpty(value) && value != "0")
                         {
                             isRatePopupDisplayed = true;
