@@ -73,9 +73,9 @@ namespace GameManagment
 
         }
 
-        private void OnPlayfabAuthResult(bool b)
+        private void OnPlayfabAuthResult(bool success)
         {
-            if (b)
+            if (success)
             {
                 PlayFabManager.Instance.TryLoadFromCloud(OnPlayfabDataLoadSuccess, OnPlayfabDataLoadFailed);
             }

@@ -135,14 +135,14 @@ namespace GameManagment
             FinishGameMode(false);
         }
 
-        private void OnPhotonAuthResult(bool b)
+        private void OnPhotonAuthResult(bool success)
         {
-            _enableNetworking = b;
+            _enableNetworking = success;
         }
 
-        private void OnPlayfabAuthResult(bool b)
+        private void OnPlayfabAuthResult(bool success)
         {
-            _enableNetworking = b;
+            _enableNetworking = success;
         }
         
         private void InitGameStates()
