@@ -322,9 +322,9 @@ namespace GameManagment
             FinishGameMode();
         }
 
-        private void OnPauseButtonPress(bool b)
+        private void OnPauseButtonPress(bool isPaused)
         {
-            if(b)
+            if(isPaused)
             {
                 PauseGame();
             }
