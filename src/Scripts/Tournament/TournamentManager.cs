@@ -85,7 +85,7 @@ namespace Scripts.Tournament
                 {
                     // The save and menu change run only in the ad callback, so progress is saved
                     // after the ad has been shown.
-                    ADSManager.Instance.ShowRewardedADS((f) =>
+                    ADSManager.Instance.ShowRewardedADS((finished) =>
                     {
                         MenuController.Instance.HideTournamentEndPanel();
                         MenuController.Instance.ShowMainMenu(true);
