@@ -53,8 +53,8 @@ public class CurrencyManager : MonoBehaviour
         }
 
         // Subscribed after that first broadcast so the initial call does not rewrite the saved
-        // value; every later change saves (int)f1, e.g. 12.7 is stored as 12.
-        OnMoneyChange += (f, f1) => { PlayerPrefs.SetInt(PlayerPrefsKeys.CurrencyPlayerPrefsKey, (int) f1); };
+        // value; every later change saves (int)current, e.g. 12.7 is stored as 12.
+        OnMoneyChange += (previous, current) => { PlayerPrefs.SetInt(PlayerPrefsKeys.CurrencyPlayerPrefsKey, (int) current); };
         StartCoroutine(LateInit());
     }
 
@@ -78,13 +78,13 @@ public class CurrencyManager : MonoBehaviour
 
     public void SetCurrencyAmount(int amount)
     {
-        // Despite its name this holds the previous balance, passed as the first event argument.
-        var diff = CurrentCurrency;
+        // The previous balance, passed as the first event argument.
+        var prevCurrency = CurrentCurrency;
         CurrentCurrency = amount;
 
         if (OnMoneyChange != null)
         {
-            OnMoneyChange.Invoke(diff, CurrentCurrency);
+            OnMoneyChange.Invoke(prevCurrency, CurrentCurrency);
         }
     }
 
@@ -108,13 +108,12 @@ public class CurrencyManager : MonoBehaviour
 
             var prevCurrency = CurrentCurrency;
             CurrentCurrency += amount;
-            var currentCurrency = CurrentCurrency;
 
             if (OnMoneyChange != null)
             {
                 // The sound plays only when someone listens to OnMoneyChange.
                 AudioController.Instance.SoundsManager.PlayOnce( "AddCoinScore" );
-                OnMoneyChange.Invoke(prevCurrency, currentCurrency);
+                OnMoneyChange.Invoke(prevCurrency, CurrentCurrency);
             }
         }
     }
@@ -139,11 +138,9 @@ public class CurrencyManager : MonoBehaviour
                 CurrentCurrency = 0;
             }
 
-            var currentCurrency = CurrentCurrency;
-
             if (OnMoneyChange != null)
             {
-                OnMoneyChange.Invoke(prevCurrency, currentCurrency);
+                OnMoneyChange.Invoke(prevCurrency, CurrentCurrency);
             }
         }
     }
