@@ -204,7 +204,7 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
         }
     }
 
-    private void OnHitBorder(BorderHitMessage obj)
+    private void OnHitBorder(BorderHitMessage borderHitMessage)
     {
 
     }
@@ -295,11 +295,11 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
         return moneyBonus;
     }
 
-    private void OnHit(BirdHitMessage obj)
+    private void OnHit(BirdHitMessage birdHitMessage)
     {
         _itemsHitCount++;
 
-        if (obj.BirdController.BirdType == BirdsModule.Enums.BirdType.Dove)
+        if (birdHitMessage.BirdController.BirdType == BirdsModule.Enums.BirdType.Dove)
         {
             _totalScores = (_totalScores ?? 0) + 1;
 
@@ -308,24 +308,24 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
 
         Scripts.UI.Menu.MenuController.Instance.UpdateBirdsCounter(_totalScores ?? 0);
 
-        if (obj.BirdController.CurrentTimeBonus > 0)
+        if (birdHitMessage.BirdController.CurrentTimeBonus > 0)
         {
             Scripts.UI.Menu.MenuController.Instance.BlinkTimer();
         }
 
         // Bonus time and coins come from the hit item itself, so birds and bonus items all go
         // through the same path. Only doves add to the score.
-        _currentTimerValue += obj.BirdController.CurrentTimeBonus;
-        _totalCoinsReward += obj.BirdController.CurrentMoneyBonus;
+        _currentTimerValue += birdHitMessage.BirdController.CurrentTimeBonus;
+        _totalCoinsReward += birdHitMessage.BirdController.CurrentMoneyBonus;
 
         if (_currencyManager != null)
         {
-            _currencyManager.AddCurrency(obj.BirdController.CurrentMoneyBonus, "Bird");
+            _currencyManager.AddCurrency(birdHitMessage.BirdController.CurrentMoneyBonus, "Bird");
         }
 
         // Only the projectile of the very first shot counts for the bullseye reward. It is cleared
         // on a hit, and again whenever input is re-enabled, so a later turn cannot award it.
-        if (_firstProjectile != null && obj.ProjectileController == _firstProjectile)
+        if (_firstProjectile != null && birdHitMessage.ProjectileController == _firstProjectile)
         {
             AudioController.Instance.SoundsManager.PlayOnce("Bullseye", false);
 
