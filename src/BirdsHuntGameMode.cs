@@ -511,20 +511,20 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
 
         // The panel reports whether the player bought extra time: true restores the timer, false
         // ends the round.
-        diedPanel.OnDiedFinished = (b) =>
+        diedPanel.OnDiedFinished = (buybackSuccess) =>
         {
             // Removing the OnDiedFinished method has no effect here, because the handler was
             // assigned as a lambda. Assignment with = replaces any earlier handler instead.
             diedPanel.OnDiedFinished -= OnDiedFinished;
-            OnDiedFinished(b);
+            OnDiedFinished(buybackSuccess);
         };
 
         yield return new WaitForSeconds(5f);
     }
 
-    private void OnDiedFinished(bool b)
+    private void OnDiedFinished(bool buybackSuccess)
     {
-        if (b)
+        if (buybackSuccess)
         {
             _currentBuybacksCount++;
 

@@ -458,10 +458,10 @@ namespace GameManagment.GameModeModule
     {
       DiedPanelHelper diedPanel = MenuController.Instance.ShowDiedPanel( false );
       
-      diedPanel.OnDiedFinished = b =>
+      diedPanel.OnDiedFinished = buybackSuccess =>
                                  {
                                    diedPanel.OnDiedFinished = null;
-                                   OnDiedFinished( b, withCreateFruit );
+                                   OnDiedFinished( buybackSuccess, withCreateFruit );
                                  };
       yield return new WaitForSeconds( 5f);
     }

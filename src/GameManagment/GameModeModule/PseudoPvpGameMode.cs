@@ -450,17 +450,17 @@ namespace GameManagment.GameModeModule
         private IEnumerator WaitForRestoreHealth()
         {
             DiedPanelHelper diedPanel = MenuController.Instance.ShowDiedPanel();
-            diedPanel.OnDiedFinished = (b) =>
+            diedPanel.OnDiedFinished = (buybackSuccess) =>
             {
                 diedPanel.OnDiedFinished -= OnDiedFinished;
-                OnDiedFinished(b);
+                OnDiedFinished(buybackSuccess);
             };
             yield return new WaitForSeconds(1f);
         }
 
-        private void OnDiedFinished(bool b)
+        private void OnDiedFinished(bool buybackSuccess)
         {
-            if (b)
+            if (buybackSuccess)
             {
                 _currentBuybacksCount++;
                 // A revive restores half the health and forces the character back to Idle.

@@ -383,10 +383,10 @@ namespace GameManagment.GameModeModule
             DiedPanelHelper diedPanel = MenuController.Instance.ShowDiedPanel(true);
             // The handler is replaced, not added, so an earlier revive panel callback does not
             // fire twice.
-            diedPanel.OnDiedFinished = (b) =>
+            diedPanel.OnDiedFinished = (buybackSuccess) =>
             {
                 diedPanel.OnDiedFinished -= OnDiedFinished;
-                OnDiedFinished(b);
+                OnDiedFinished(buybackSuccess);
             };
             yield return new WaitForSeconds(1f);
         }
@@ -396,9 +396,9 @@ namespace GameManagment.GameModeModule
         /// turn passes to the other side. false starts the finishing move for the fighter held in
         /// _fatalityCharacter.
         /// </summary>
-        private void OnDiedFinished(bool b)
+        private void OnDiedFinished(bool buybackSuccess)
         {
-            if (b)
+            if (buybackSuccess)
             {
                 _currentBuybacksCount++;
                 _leftCharacter.HealthComponent.AddHealthPercent(50);

@@ -512,24 +512,24 @@ namespace GameManagment.GameModeModule
         {
             var diedPanel = MenuController.Instance.ShowDiedPanel();
 
-            diedPanel.OnDiedFinished = b =>
+            diedPanel.OnDiedFinished = buybackSuccess =>
             {
                 diedPanel.OnDiedFinished -= OnDiedFinished;
-                OnDiedFinished(b);
+                OnDiedFinished(buybackSuccess);
             };
 
             yield return new WaitForSeconds(1);
         }
 
         /// <summary>
-        /// With b true, the left character gets 50 percent health back and becomes idle, any
-        /// projectile still in flight is destroyed, and the turn passes to the other side. With b
-        /// false, the fatality announcement is shown, using the victim's data, and the
-        /// wait-for-fatality state is entered.
+        /// With buybackSuccess true, the left character gets 50 percent health back and becomes
+        /// idle, any projectile still in flight is destroyed, and the turn passes to the other
+        /// side. With buybackSuccess false, the fatality announcement is shown, using the victim's
+        /// data, and the wait-for-fatality state is entered.
         /// </summary>
-        private void OnDiedFinished(bool b)
+        private void OnDiedFinished(bool buybackSuccess)
         {
-            if (b)
+            if (buybackSuccess)
             {
                 _currentBuybacksCount++;
                 _leftCharacter.HealthComponent.AddHealthPercent(50f);
