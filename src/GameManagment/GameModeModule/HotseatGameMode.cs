@@ -338,13 +338,13 @@ namespace GameManagment.GameModeModule
 
                     // This picks the data of the drained character, so the "HIM"/"HER" line refers
                     // to the one about to be finished.
-                    var winner = _fatalityCharacter == _leftCharacter ? _leftCharacterData : _rightCharacterData;
+                    var targetData = _fatalityCharacter == _leftCharacter ? _leftCharacterData : _rightCharacterData;
 
-                    if (winner != null)
+                    if (targetData != null)
                     {
                         string message;
 
-                        if (winner.IsMale)
+                        if (targetData.IsMale)
                         {
                             message = "FINISH HIM!";
                             AudioController.Instance.SoundsManager.PlayOnce("FinishHim");
