@@ -563,20 +563,20 @@ namespace GameManagment.GameModeModule
 
             if (targetCharacter != null)
             {
-                string achiv;
+                string message;
 
                 if (targetCharacter.IsMale)
                 {
-                    achiv = $"FINISH HIM!";
+                    message = $"FINISH HIM!";
                     AudioController.Instance.SoundsManager.PlayOnce("FinishHim");
                 }
                 else
                 {
-                    achiv = $"FINISH HER!";
+                    message = $"FINISH HER!";
                     AudioController.Instance.SoundsManager.PlayOnce("Voice_finishHer");
                 }
 
-                MenuController.Instance.AddMessageToActionMessages(achiv);
+                MenuController.Instance.AddMessageToActionMessages(message);
             }
             else
             {
