@@ -331,10 +331,10 @@ namespace GameManagment.GameModeModule
                 // Nobody is down, so the turn passes to the other side.
                 if (_fatalityCharacter == null)
                 {
-                    GameModeSide nextState = _currentSide == GameModeSide.Right
+                    GameModeSide nextSide = _currentSide == GameModeSide.Right
                         ? GameModeSide.Left
                         : GameModeSide.Right;
-                    StartCoroutine(SwitchSide(nextState, true));
+                    StartCoroutine(SwitchSide(nextSide, true));
                 }
                 else if (_fatalityCharacter == _leftCharacter && _currentBuybacksCount < _buybacksMaxCount)
                 {
@@ -406,8 +406,8 @@ namespace GameManagment.GameModeModule
                 _leftCharacter.PlayAnimation(AnimationState.Idle);
                 _leftCharacter.SetCharacterFace(FaceStateType.Idle);
                 _isFatalityTime = false;
-                var nextState = _currentSide == GameModeSide.Right ? GameModeSide.Left : GameModeSide.Right;
-                StartCoroutine(SwitchSide(nextState, true));
+                var nextSide = _currentSide == GameModeSide.Right ? GameModeSide.Left : GameModeSide.Right;
+                StartCoroutine(SwitchSide(nextSide, true));
             }
             else
             {
@@ -552,9 +552,9 @@ namespace GameManagment.GameModeModule
             _waitForFatalityState.OnEnter += () =>
             {
                 _fatalityCharacter.PlayAnimation(AnimationState.Fatality);
-                var nextState = _fatalityCharacter == _leftCharacter ? GameModeSide.Right : GameModeSide.Left;
+                var nextSide = _fatalityCharacter == _leftCharacter ? GameModeSide.Right : GameModeSide.Left;
                 _isFatalityTime = true;
-                StartCoroutine(SwitchSide(nextState, true, true, 2));
+                StartCoroutine(SwitchSide(nextSide, true, true, 2));
             };
 
             _checkResultState = new CheckResultState();
