@@ -350,9 +350,9 @@ namespace GameManagment.GameModeModule
 
             // Points the pointer panel at the opponent's head, found among the opponent's
             // BodyPartController children. No panel is shown if the opponent has no head part.
-            var damagedBodyPartController = ((ICharacter)(_currentCharacter == _leftCharacter
+            var damagedBodyPartController = (_currentCharacter == _leftCharacter
                     ? _rightCharacter
-                    : _leftCharacter)).CharacterTransform.gameObject.GetComponentsInChildren<BodyPartController>()
+                    : _leftCharacter).CharacterTransform.gameObject.GetComponentsInChildren<BodyPartController>()
                 .FirstOrDefault(t => t.HandlerBodyType == BodyPartType.Head);
 
             if (damagedBodyPartController != null)
