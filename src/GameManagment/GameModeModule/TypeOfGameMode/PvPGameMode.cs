@@ -940,14 +940,14 @@ namespace GameManagment.GameModeModule.TypeOfGameMode
         {
             if (_currentCharacter.CurrentWeaponProjectile != null)
             {
-                var currentProjectilePosition = _currentCharacter.CurrentWeaponProjectile;
+                var currentProjectile = _currentCharacter.CurrentWeaponProjectile;
                 var otherCharacter = _currentCharacter == _leftCharacter ? _rightCharacter : _leftCharacter;
 
                 if (!_isFatalityTime)
                 {
                     // Within 10 units of the opponent the projectile makes them show fear; outside
                     // that they go back to idle.
-                    if (Vector2.Distance(currentProjectilePosition.position,
+                    if (Vector2.Distance(currentProjectile.position,
                             otherCharacter.CharacterTransform.position) < 10f)
                     {
                         otherCharacter.PlayAnimation(AnimationState.Fear);
@@ -960,7 +960,7 @@ namespace GameManagment.GameModeModule.TypeOfGameMode
                 
                 // A projectile leaving the flying area ends the shot the same way as a hit or
                 // weapon completion.
-                if (GameManager.IsOutOfFlyingArea(currentProjectilePosition.position.x,
+                if (GameManager.IsOutOfFlyingArea(currentProjectile.position.x,
                     _currentCharacter.CharacterTransform.position.x, otherCharacter.CharacterTransform.position.x))
                 {
                     _gameModeStateMashine.ChangeState(_checkResultState);
