@@ -191,9 +191,9 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
 
             // Borders sit half the camera's maximum width plus five collider widths from the
             // character, so items enter and leave off screen.
-            float ScreenWidth = _leftBorder.GetComponent<BoxCollider2D>().size.x * 5;
+            float offScreenMargin = _leftBorder.GetComponent<BoxCollider2D>().size.x * 5;
 
-            float distance = _currentGameCamera.GetMaxCameraWidthInUnits() / 2f + ScreenWidth;
+            float distance = _currentGameCamera.GetMaxCameraWidthInUnits() / 2f + offScreenMargin;
             _leftBorder.localPosition = new Vector3(-distance, 0f, 0f);
             _rightBorder.localPosition = new Vector3(distance, 0f, 0f);
 
