@@ -68,8 +68,7 @@ namespace GameManagment.GameModeModule.TypeOfGameMode
             {
                 // The master always plays the left character and the other client the right one,
                 // which matches GetMyCharacter.
-                var rewardedCharacter = _isMaster ? FirstSelectedCharacterData : SecondSelectedCharacterData;
-                return rewardedCharacter;
+                return _isMaster ? FirstSelectedCharacterData : SecondSelectedCharacterData;
             }
         }
 
