@@ -22,7 +22,7 @@ namespace GameManagment.GameModeModule
     
     private Dictionary< IGameMode, GameObject > _spawnedGameModes = new Dictionary< IGameMode, GameObject >();
 
-    public HotseatGameMode GameMode => _hotseatGameMode;
+    public HotseatGameMode HotseatGameMode => _hotseatGameMode;
     public VSComputerGameMode VsComputerGameMode => _vsComputerGameMode;
     public BirdsHuntGameMode HuntGameMode => _birdsHuntGameMode;
     public ApplesGameMode ApplesGameMode => _applesGameMode;
