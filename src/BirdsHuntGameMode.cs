@@ -191,9 +191,9 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
 
             // Borders sit half the camera's maximum width plus five collider widths from the
             // character, so items enter and leave off screen.
-            float ScreenWidth = _leftBorder.GetComponent<BoxCollider2D>().size.x * 5;
+            float offScreenMargin = _leftBorder.GetComponent<BoxCollider2D>().size.x * 5;
 
-            float distance = _currentGameCamera.GetMaxCameraWidthInUnits() / 2f + ScreenWidth;
+            float distance = _currentGameCamera.GetMaxCameraWidthInUnits() / 2f + offScreenMargin;
             _leftBorder.localPosition = new Vector3(-distance, 0f, 0f);
             _rightBorder.localPosition = new Vector3(distance, 0f, 0f);
 
@@ -204,7 +204,7 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
         }
     }
 
-    private void OnHitBorder(BorderHitMessage obj)
+    private void OnHitBorder(BorderHitMessage borderHitMessage)
     {
 
     }
@@ -295,11 +295,11 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
         return moneyBonus;
     }
 
-    private void OnHit(BirdHitMessage obj)
+    private void OnHit(BirdHitMessage birdHitMessage)
     {
         _itemsHitCount++;
 
-        if (obj.BirdController.BirdType == BirdsModule.Enums.BirdType.Dove)
+        if (birdHitMessage.BirdController.BirdType == BirdsModule.Enums.BirdType.Dove)
         {
             _totalScores = (_totalScores ?? 0) + 1;
 
@@ -308,24 +308,24 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
 
         Scripts.UI.Menu.MenuController.Instance.UpdateBirdsCounter(_totalScores ?? 0);
 
-        if (obj.BirdController.CurrentTimeBonus > 0)
+        if (birdHitMessage.BirdController.CurrentTimeBonus > 0)
         {
             Scripts.UI.Menu.MenuController.Instance.BlinkTimer();
         }
 
         // Bonus time and coins come from the hit item itself, so birds and bonus items all go
         // through the same path. Only doves add to the score.
-        _currentTimerValue += obj.BirdController.CurrentTimeBonus;
-        _totalCoinsReward += obj.BirdController.CurrentMoneyBonus;
+        _currentTimerValue += birdHitMessage.BirdController.CurrentTimeBonus;
+        _totalCoinsReward += birdHitMessage.BirdController.CurrentMoneyBonus;
 
         if (_currencyManager != null)
         {
-            _currencyManager.AddCurrency(obj.BirdController.CurrentMoneyBonus, "Bird");
+            _currencyManager.AddCurrency(birdHitMessage.BirdController.CurrentMoneyBonus, "Bird");
         }
 
         // Only the projectile of the very first shot counts for the bullseye reward. It is cleared
         // on a hit, and again whenever input is re-enabled, so a later turn cannot award it.
-        if (_firstProjectile != null && obj.ProjectileController == _firstProjectile)
+        if (_firstProjectile != null && birdHitMessage.ProjectileController == _firstProjectile)
         {
             AudioController.Instance.SoundsManager.PlayOnce("Bullseye", false);
 
@@ -511,20 +511,20 @@ public class BirdsHuntGameMode : MonoBehaviour, GameModeModule.Interfaces.IGameM
 
         // The panel reports whether the player bought extra time: true restores the timer, false
         // ends the round.
-        diedPanel.OnDiedFinished = (b) =>
+        diedPanel.OnDiedFinished = (buybackSuccess) =>
         {
             // Removing the OnDiedFinished method has no effect here, because the handler was
             // assigned as a lambda. Assignment with = replaces any earlier handler instead.
             diedPanel.OnDiedFinished -= OnDiedFinished;
-            OnDiedFinished(b);
+            OnDiedFinished(buybackSuccess);
         };
 
         yield return new WaitForSeconds(5f);
     }
 
-    private void OnDiedFinished(bool b)
+    private void OnDiedFinished(bool buybackSuccess)
     {
-        if (b)
+        if (buybackSuccess)
         {
             _currentBuybacksCount++;
 

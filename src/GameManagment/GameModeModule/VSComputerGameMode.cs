@@ -350,9 +350,9 @@ namespace GameManagment.GameModeModule
 
             // Points the pointer panel at the opponent's head, found among the opponent's
             // BodyPartController children. No panel is shown if the opponent has no head part.
-            var damagedBodyPartController = ((ICharacter)(_currentCharacter == _leftCharacter
+            var damagedBodyPartController = (_currentCharacter == _leftCharacter
                     ? _rightCharacter
-                    : _leftCharacter)).CharacterTransform.gameObject.GetComponentsInChildren<BodyPartController>()
+                    : _leftCharacter).CharacterTransform.gameObject.GetComponentsInChildren<BodyPartController>()
                 .FirstOrDefault(t => t.HandlerBodyType == BodyPartType.Head);
 
             if (damagedBodyPartController != null)
@@ -512,24 +512,24 @@ namespace GameManagment.GameModeModule
         {
             var diedPanel = MenuController.Instance.ShowDiedPanel();
 
-            diedPanel.OnDiedFinished = b =>
+            diedPanel.OnDiedFinished = buybackSuccess =>
             {
                 diedPanel.OnDiedFinished -= OnDiedFinished;
-                OnDiedFinished(b);
+                OnDiedFinished(buybackSuccess);
             };
 
             yield return new WaitForSeconds(1);
         }
 
         /// <summary>
-        /// With b true, the left character gets 50 percent health back and becomes idle, any
-        /// projectile still in flight is destroyed, and the turn passes to the other side. With b
-        /// false, the fatality announcement is shown, using the victim's data, and the
-        /// wait-for-fatality state is entered.
+        /// With buybackSuccess true, the left character gets 50 percent health back and becomes
+        /// idle, any projectile still in flight is destroyed, and the turn passes to the other
+        /// side. With buybackSuccess false, the fatality announcement is shown, using the victim's
+        /// data, and the wait-for-fatality state is entered.
         /// </summary>
-        private void OnDiedFinished(bool b)
+        private void OnDiedFinished(bool buybackSuccess)
         {
-            if (b)
+            if (buybackSuccess)
             {
                 _currentBuybacksCount++;
                 _leftCharacter.HealthComponent.AddHealthPercent(50f);
@@ -563,20 +563,20 @@ namespace GameManagment.GameModeModule
 
             if (targetCharacter != null)
             {
-                string achiv;
+                string message;
 
                 if (targetCharacter.IsMale)
                 {
-                    achiv = $"FINISH HIM!";
+                    message = $"FINISH HIM!";
                     AudioController.Instance.SoundsManager.PlayOnce("FinishHim");
                 }
                 else
                 {
-                    achiv = $"FINISH HER!";
+                    message = $"FINISH HER!";
                     AudioController.Instance.SoundsManager.PlayOnce("Voice_finishHer");
                 }
 
-                MenuController.Instance.AddMessageToActionMessages(achiv);
+                MenuController.Instance.AddMessageToActionMessages(message);
             }
             else
             {
