@@ -185,7 +185,7 @@ namespace Scripts.UI.Menu
         /// that first callback can hide the loader. The bool result is ignored, so the buttons
         /// appear whether authentication succeeded or not.
         /// </summary>
-        private void OnLoadingFinished(bool b)
+        private void OnLoadingFinished(bool success)
         {
             PlayFabManager.Instance.OnAuthResult -= OnLoadingFinished;
             Assets.Scripts.PhotonNetworkManager.Instance.OnAuthResult -= OnLoadingFinished;
