@@ -83,10 +83,10 @@ public class ChestPanelHelper : MonoBehaviour
             Debug.Log("Start showing ads for chest bonus");
             // A finished ad opens the chest; a skipped or failed ad closes the panel with no
             // reward.
-            ADSManager.Instance.ShowRewardedADS((b) =>
+            ADSManager.Instance.ShowRewardedADS((finished) =>
             {
-                Debug.Log("Received ad callback for chest bonus:" + b.ToString());
-                if (b)
+                Debug.Log("Received ad callback for chest bonus:" + finished.ToString());
+                if (finished)
                 {
                     ShowChestAnimation();
                 }

@@ -48,7 +48,7 @@ namespace Scripts.UI.InGame.DiedPanel
             else if (ADSManager.Instance != null && ADSManager.Instance.IsRewardedVideoReady)
             {
                 // A finished video revives; a skipped or failed one counts as declined.
-                ADSManager.Instance.ShowRewardedADS((b) => Finish(b));
+                ADSManager.Instance.ShowRewardedADS((finished) => Finish(finished));
             }
             else
             {
