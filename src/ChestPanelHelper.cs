@@ -70,10 +70,10 @@ public class ChestPanelHelper : MonoBehaviour
         _ribbonText.text = $"{text}";
     }
 
-    public void SetRibbonText(string text, string text2)
+    public void SetRibbonText(string text, string secondLine)
     {
         _ribbonText.fontSize = _multiLinesTextSize;
-        _ribbonText.text = $"{text}\n{text2}";
+        _ribbonText.text = $"{text}\n{secondLine}";
     }
 
     private void ShowRewardedVideo()
