@@ -17,10 +17,10 @@ public class TapTriggerCustomConditioner
 
 		public float nextPhaseTimeout;
 
-		public Phase(AreaType ar, int cnt, float duration = 1f, float nextTimeout = 1f)
+		public Phase(AreaType areaType, int tapCount, float duration = 1f, float nextTimeout = 1f)
 		{
-			area = ar;
-			targetCount = cnt;
+			area = areaType;
+			targetCount = tapCount;
 			timeout = duration;
 			nextPhaseTimeout = nextTimeout;
 		}
