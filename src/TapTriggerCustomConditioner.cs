@@ -126,7 +126,7 @@ public class TapTriggerCustomConditioner
 		nextPhaseTimer = 0f;
 	}
 
-	public void OnTap(Vector3 v)
+	public void OnTap(Vector3 tapPosition)
 	{
 		if (_cooldownTimer > 0f)
 		{
@@ -143,7 +143,7 @@ public class TapTriggerCustomConditioner
 		case AreaType.botLeft:
 			// Corner regions are the outer third of each axis in screen pixels, origin
 			// bottom-left.
-			if (v.x < (float)Screen.width / 3f && v.y < (float)Screen.height / 3f)
+			if (tapPosition.x < (float)Screen.width / 3f && tapPosition.y < (float)Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -153,7 +153,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.botRight:
-			if (v.x > (float)Screen.width - (float)Screen.width / 3f && v.y < (float)Screen.height / 3f)
+			if (tapPosition.x > (float)Screen.width - (float)Screen.width / 3f && tapPosition.y < (float)Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -163,7 +163,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.topRight:
-			if (v.x > (float)Screen.width - (float)Screen.width / 3f && v.y > (float)Screen.height - (float)Screen.height / 3f)
+			if (tapPosition.x > (float)Screen.width - (float)Screen.width / 3f && tapPosition.y > (float)Screen.height - (float)Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -173,7 +173,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.topLeft:
-			if (v.x < (float)Screen.width / 3f && v.y > (float)Screen.height - (float)Screen.height / 3f)
+			if (tapPosition.x < (float)Screen.width / 3f && tapPosition.y > (float)Screen.height - (float)Screen.height / 3f)
 			{
 				currentTaps++;
 			}
