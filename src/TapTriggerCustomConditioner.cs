@@ -143,7 +143,7 @@ public class TapTriggerCustomConditioner
 		case AreaType.botLeft:
 			// Corner regions are the outer third of each axis in screen pixels, origin
 			// bottom-left.
-			if (tapPosition.x < (float)Screen.width / 3f && tapPosition.y < (float)Screen.height / 3f)
+			if (tapPosition.x < Screen.width / 3f && tapPosition.y < Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -153,7 +153,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.botRight:
-			if (tapPosition.x > (float)Screen.width - (float)Screen.width / 3f && tapPosition.y < (float)Screen.height / 3f)
+			if (tapPosition.x > Screen.width - Screen.width / 3f && tapPosition.y < Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -163,7 +163,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.topRight:
-			if (tapPosition.x > (float)Screen.width - (float)Screen.width / 3f && tapPosition.y > (float)Screen.height - (float)Screen.height / 3f)
+			if (tapPosition.x > Screen.width - Screen.width / 3f && tapPosition.y > Screen.height - Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -173,7 +173,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.topLeft:
-			if (tapPosition.x < (float)Screen.width / 3f && tapPosition.y > (float)Screen.height - (float)Screen.height / 3f)
+			if (tapPosition.x < Screen.width / 3f && tapPosition.y > Screen.height - Screen.height / 3f)
 			{
 				currentTaps++;
 			}
