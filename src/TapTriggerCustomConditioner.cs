@@ -42,7 +42,7 @@ public class TapTriggerCustomConditioner
 
 	private Phase[] phases = new Phase[1]
 	{
-		new Phase(AreaType.topRight, 6, 0.5f, 0.8f)
+		new Phase(AreaType.topRight, 6, _tapTime, _tmr)
 	};
 
 	private Phase[] phasesAfterFirstSuccess = new Phase[1]
