@@ -38,11 +38,11 @@ public class TapTriggerCustomConditioner
 
 	private const float _tapTime = 0.5f;
 
-	private const float _tmr = 0.8f;
+	private const float _nextPhaseTime = 0.8f;
 
 	private Phase[] phases = new Phase[1]
 	{
-		new Phase(AreaType.topRight, 6, _tapTime, _tmr)
+		new Phase(AreaType.topRight, 6, _tapTime, _nextPhaseTime)
 	};
 
 	private Phase[] phasesAfterFirstSuccess = new Phase[1]
