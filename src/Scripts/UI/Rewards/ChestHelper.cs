@@ -134,8 +134,8 @@ namespace Scripts.UI.Rewards
 
         public void OpenFreeChest()
         {
-            string json = CalculateTimeForOpening();
-            SetNextFreeChestOpening(json);
+            string nextOpenTime = CalculateTimeForOpening();
+            SetNextFreeChestOpening(nextOpenTime);
             SetButtonState(false);
             MenuController.Instance.ShowRoulette(null, null);
             StartTimerTick();
