@@ -309,7 +309,7 @@ namespace Scripts.UI.Rewards
                 _chestData = data.Data[1];
                 // A counter above 29 means all thirty days were claimed, so the calendar restarts
                 // at day one, claimable today.
-                if (string.IsNullOrEmpty(_chestData.OpenDateTime) || _chestData.TimesOpenedCount > 29)
+                if (string.IsNullOrEmpty(_chestData.OpenDateTime) || _chestData.TimesOpenedCount > _lastOpenDay)
                 {
                     SetChestDataToDefault();
                 }
