@@ -109,13 +109,13 @@ namespace Scripts.UI.Rewards
                     RemoveRewardsFromRow(i);
                 }
                 
-                SetRewardsLine(i: i);
+                SetRewardsLine(rowIndex: i);
             }
         }
         
         /// <summary>Set a row of UI elements for rewards.</summary>
-        /// <param name="i">Index of the starting element of the current row.</param>
-        private void SetRewardsLine(int i)
+        /// <param name="rowIndex">Index of the starting element of the current row.</param>
+        private void SetRewardsLine(int rowIndex)
         {
             // This is integer division: thirty rewards give ten per row, and with thirty-one the
             // last entry is never placed.
@@ -124,8 +124,8 @@ namespace Scripts.UI.Rewards
             {
                 // The index runs row by row. Row 2, column 4 with ten per row is index 24, shown
                 // as "Day 25".
-                int dayIndex = i * step + j;
-                Transform day = Instantiate(_rewardPrefab, _calendar.GetChild(i)).transform;
+                int dayIndex = rowIndex * step + j;
+                Transform day = Instantiate(_rewardPrefab, _calendar.GetChild(rowIndex)).transform;
                 day.name = _rewards[dayIndex].Name;
             
                 Transform dayNumber = day.Find("Day");
