@@ -46,7 +46,7 @@ public class AchievementListHelper : MonoBehaviour
     /// </summary>
     private void UpdateAchievementList(AchievementData achievement)
     {
-        var achievementTransform = achievement.Name;
+        var rowName = achievement.Name;
 
         // lastStage stays empty when no stage is received, giving "Name " with a trailing space.
         if (achievement.AchievementStages.Count > 0)
@@ -60,10 +60,10 @@ public class AchievementListHelper : MonoBehaviour
                 }
             }
 
-            achievementTransform = $"{achievement.Name} {lastStage}";
+            rowName = $"{achievement.Name} {lastStage}";
         }
         // Find returns null when no row has that name, and the next line then throws.
-        var recievedAchievementTransform = _content.Find(achievementTransform);
+        var recievedAchievementTransform = _content.Find(rowName);
         // An empty counter marks a locked row, so it is unlocked only the first time.
         if(String.IsNullOrEmpty(recievedAchievementTransform.Find("Counter").GetComponentInChildren<TextMeshProUGUI>().text))
         {
