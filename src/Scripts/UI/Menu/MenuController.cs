@@ -648,12 +648,12 @@ namespace Scripts.UI.Menu
 
         public void ContinueTournament()
         {
-            TournamentManager t = TournamentManager.Instance;
-            if (t.CurrentTournament != null)
+            TournamentManager tournamentManager = TournamentManager.Instance;
+            if (tournamentManager.CurrentTournament != null)
             {
                 var gameManager = GameManager.Instance;
                 SelectGameMode(GameModeType.Tournament);
-                gameManager.BeginGameMode(_selectedGameModeType, t.GetSelectedCharacter(), t.GetCurrentOponent());
+                gameManager.BeginGameMode(_selectedGameModeType, tournamentManager.GetSelectedCharacter(), tournamentManager.GetCurrentOponent());
             }
             else
             {
@@ -1263,10 +1263,10 @@ namespace Scripts.UI.Menu
             if (tournamentVersus != null)
             {
                 ShowMenu(tournamentVersus);
-                var t = TournamentManager.Instance;
+                var tournamentManager = TournamentManager.Instance;
                 // When the character's place equals the opponent count, this is the first
                 // tournament match, so the panel is initialised. Otherwise it advances one step.
-                if (t.GetCharacterPlace() == t.GetOponentsCount())
+                if (tournamentManager.GetCharacterPlace() == tournamentManager.GetOponentsCount())
                 {
                     tournamentVersus.GetComponent<TournamentVersusPanelHelper>().Init();
                 }
