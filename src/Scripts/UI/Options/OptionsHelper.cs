@@ -44,8 +44,7 @@ namespace Scripts.UI.Options
                 androidBuildCode = CurrentBundleVersion.androidBuildNumber;
 #endif
 
-                string finalText = $"Ver.: {Application.version + "." + androidBuildCode}";
-                _versionText.text = finalText;
+                _versionText.text = $"Ver.: {Application.version + "." + androidBuildCode}";
             }            
         }
 
