@@ -70,10 +70,10 @@ public class ChestPanelHelper : MonoBehaviour
         _ribbonText.text = $"{text}";
     }
 
-    public void SetRibbonText(string text, string text2)
+    public void SetRibbonText(string text, string secondLine)
     {
         _ribbonText.fontSize = _multiLinesTextSize;
-        _ribbonText.text = $"{text}\n{text2}";
+        _ribbonText.text = $"{text}\n{secondLine}";
     }
 
     private void ShowRewardedVideo()
@@ -83,10 +83,10 @@ public class ChestPanelHelper : MonoBehaviour
             Debug.Log("Start showing ads for chest bonus");
             // A finished ad opens the chest; a skipped or failed ad closes the panel with no
             // reward.
-            ADSManager.Instance.ShowRewardedADS((b) =>
+            ADSManager.Instance.ShowRewardedADS((finished) =>
             {
-                Debug.Log("Received ad callback for chest bonus:" + b.ToString());
-                if (b)
+                Debug.Log("Received ad callback for chest bonus:" + finished.ToString());
+                if (finished)
                 {
                     ShowChestAnimation();
                 }

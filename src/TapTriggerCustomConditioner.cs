@@ -17,10 +17,10 @@ public class TapTriggerCustomConditioner
 
 		public float nextPhaseTimeout;
 
-		public Phase(AreaType ar, int cnt, float duration = 1f, float nextTimeout = 1f)
+		public Phase(AreaType areaType, int tapCount, float duration = 1f, float nextTimeout = 1f)
 		{
-			area = ar;
-			targetCount = cnt;
+			area = areaType;
+			targetCount = tapCount;
 			timeout = duration;
 			nextPhaseTimeout = nextTimeout;
 		}
@@ -38,11 +38,11 @@ public class TapTriggerCustomConditioner
 
 	private const float _tapTime = 0.5f;
 
-	private const float _tmr = 0.8f;
+	private const float _nextPhaseTime = 0.8f;
 
 	private Phase[] phases = new Phase[1]
 	{
-		new Phase(AreaType.topRight, 6, 0.5f, 0.8f)
+		new Phase(AreaType.topRight, 6, _tapTime, _nextPhaseTime)
 	};
 
 	private Phase[] phasesAfterFirstSuccess = new Phase[1]
@@ -126,7 +126,7 @@ public class TapTriggerCustomConditioner
 		nextPhaseTimer = 0f;
 	}
 
-	public void OnTap(Vector3 v)
+	public void OnTap(Vector3 tapPosition)
 	{
 		if (_cooldownTimer > 0f)
 		{
@@ -143,7 +143,7 @@ public class TapTriggerCustomConditioner
 		case AreaType.botLeft:
 			// Corner regions are the outer third of each axis in screen pixels, origin
 			// bottom-left.
-			if (v.x < (float)Screen.width / 3f && v.y < (float)Screen.height / 3f)
+			if (tapPosition.x < Screen.width / 3f && tapPosition.y < Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -153,7 +153,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.botRight:
-			if (v.x > (float)Screen.width - (float)Screen.width / 3f && v.y < (float)Screen.height / 3f)
+			if (tapPosition.x > Screen.width - Screen.width / 3f && tapPosition.y < Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -163,7 +163,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.topRight:
-			if (v.x > (float)Screen.width - (float)Screen.width / 3f && v.y > (float)Screen.height - (float)Screen.height / 3f)
+			if (tapPosition.x > Screen.width - Screen.width / 3f && tapPosition.y > Screen.height - Screen.height / 3f)
 			{
 				currentTaps++;
 			}
@@ -173,7 +173,7 @@ public class TapTriggerCustomConditioner
 			}
 			break;
 		case AreaType.topLeft:
-			if (v.x < (float)Screen.width / 3f && v.y > (float)Screen.height - (float)Screen.height / 3f)
+			if (tapPosition.x < Screen.width / 3f && tapPosition.y > Screen.height - Screen.height / 3f)
 			{
 				currentTaps++;
 			}
