@@ -45,11 +45,6 @@ namespace Scripts.UI.Roulette
 
         private void Start()
         {
-            // Only characters not yet bought can be drawn; SetCharacterReward removes each one
-            // drawn, so one spin never shows the same character twice; StartRoll refills the list
-            // for each spin.
-            characterDatabase = GameDataBase.Instance.Data.Characters.FindAll(x => !x.IsBuyed);
-
             if (Rewards == null || Rewards.Count == 0)
             {
                 // With no list assigned (the inspector leaves it empty), the strip gets 50
@@ -170,6 +165,8 @@ namespace Scripts.UI.Roulette
                 RemoveAllRewards();
             }
 
+            // Only characters not yet bought can be drawn; SetCharacterReward removes each one
+            // drawn, so one spin never shows the same character twice.
             characterDatabase = GameDataBase.Instance.Data.Characters.FindAll(x => !x.IsBuyed);
             SetRevards();
 
